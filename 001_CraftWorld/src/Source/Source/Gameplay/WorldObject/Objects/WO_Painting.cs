@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using Craft_World.Cameras;
+using Craft_World.Inventory;
+using Craft_World.Network;
+using Craft_World.Sounds;
+using Craft_World.WorldEngine;
+using NORTALOR.CONTENT;
+using NORTALOR.MATH;
+using NORTALOR.PARTICLES;
+using NORTALOR.PARTICLES.PARTICLETYPES;
+using NortaLor.Source;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Craft_World.Source.Gameplay
+{
+	public class WO_Painting : WorldObjectBase
+	{
+		public static List<Texture2D> PaintingTextures = new List<Texture2D>();
+		static Model MyModel;
+
+		public int MyPicture;
+		
+		public WO_Painting() { }
+		
+		public WO_Painting(Vector3 in_Pos, ItemDirection in_Direction) : base(in_Pos, ItemType.Sapling, in_Direction)
+		{
+			this.ObjectSize = new Vector3(1, 1, 1);
+			this.Bounds = new BoundingBox(in_Pos, in_Pos + ObjectSize);
+			
+			MyPicture = Settings.GetPaintingID;
+		}
+		
+		public override void LoadContent()
+		{
+			if (HasBeenLoaded)
+			{
+				return;
+			}
+
+			MyModel = g_ContentLoader.GameContent.Load<Model>("Models\\Items\\Painting");
+
+			PaintingTextures.Add(g_ContentLoader.GameContent.Load<Texture2D>("Textures\\Painting1"));
+		
+
+			HasBeenLoaded = true;
+		}
+
+		public override void Render(Region in_Region)
+		{
+			if (PaintingTextures.Count > MyPicture)
+			{
+				((BasicEffect)MyModel.Meshes[0].Effects[0]).Texture = PaintingTextures[MyPicture];
+			}
+			else
+			{
+				((BasicEffect)MyModel.Meshes[0].Effects[0]).Texture = PaintingTextures[0];
+			}
+
+			if (Direction == ItemDirection.W)
+			{
+				((BasicEffect)MyModel.Meshes[0].Effects[0]).World = Matrix.CreateRotationY(MathHelper.Pi) * Matrix.CreateTranslation(new Vector3(0.54f, .5f, .5f) + Position);
+			}
+
+			if (Direction == ItemDirection.S)
+			{
+				((BasicEffect)MyModel.Meshes[0].Effects[0]).World = Matrix.CreateRotationY(MathHelper.PiOver2) * Matrix.CreateTranslation(new Vector3(0.5f, .5f, 0.54f) + Position);
+				
+			}
+
+			if (Direction == ItemDirection.E)
+			{
+				((BasicEffect)MyModel.Meshes[0].Effects[0]).World = Matrix.CreateTranslation(new Vector3(0.46f, 0.5f, .5f) + Position);
+			}
+
+			if (Direction == ItemDirection.N)
+			{
+				((BasicEffect)MyModel.Meshes[0].Effects[0]).World = Matrix.CreateRotationY(MathHelper.PiOver2 + MathHelper.Pi) * Matrix.CreateTranslation(new Vector3(0.5f, .5f, 0.46f) + Position);
+			}
+
+			((BasicEffect)MyModel.Meshes[0].Effects[0]).View = ((Camera3D)PeldezaGame.GameCamera).View;
+			((BasicEffect)MyModel.Meshes[0].Effects[0]).Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+
+			MyModel.Meshes[0].Draw();
+		}
+
+		public override void AddToWorld(Point3D in_InPos)
+		{
+		}
+
+		public override void RemoveFromWorld(Point3D in_InPos)
+		{
+			LightingManager.LM_PipeLine.AddRegionToAsyncProcessViaBlockPosition(in_InPos);
+		}
+	}
+}

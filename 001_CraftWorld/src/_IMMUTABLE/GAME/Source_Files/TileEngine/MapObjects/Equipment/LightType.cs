@@ -1,0 +1,14 @@
+namespace Craft_World.Source.Gameplay
+{
+    public enum LightType : byte
+    {
+        TorchN,
+        TorchS,
+        TorchE,
+        TorchW,
+        LanternN,
+        LanternS,
+        LanternE,
+        LanternW,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Craft_World.WorldEngine
+{
+	public enum PhoneQualitySettings
+	{
+		Low,
+		Medium,
+		High
+	}
+}

@@ -1,0 +1,8 @@
+namespace Craft_World.WorldEngine
+{
+    internal enum RenderMode
+    {
+        Standard,
+        NoAO
+    }
+}

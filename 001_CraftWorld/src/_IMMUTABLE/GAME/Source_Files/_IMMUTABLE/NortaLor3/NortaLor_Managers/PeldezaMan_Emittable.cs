@@ -1,0 +1,10 @@
+namespace NORTALOR.MANAGERS
+{
+    public enum EmittableBlastParticleTypes : byte
+    {
+        Fire,
+        Smoke,
+        Spark,
+        MAX_STATES
+    }
+}

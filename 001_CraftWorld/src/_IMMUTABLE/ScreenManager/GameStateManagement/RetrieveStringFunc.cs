@@ -1,0 +1,4 @@
+namespace GameStateManagement
+{
+    public delegate void RetrieveStringFunc(string in_String);
+}
