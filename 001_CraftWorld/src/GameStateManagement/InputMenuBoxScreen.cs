@@ -9,8 +9,6 @@ using NORTALOR.CONTROLLERS;
 
 namespace GameStateManagement
 {
-    public delegate void RetrieveStringFunc(string in_SearchString);
-
     public class InputMenuBoxScreen : GameScreen
     {
         #region Fields

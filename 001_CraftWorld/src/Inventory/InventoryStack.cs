@@ -9,6 +9,8 @@ using Microsoft.Xna.Framework;
 using Craft_World.WorldEngine;
 using NORTALOR;
 using SyleMex.WorldEngine;
+using RENDERING_2D = NORTALOR.RENDERING_2D;
+using CONTROLLERS = NORTALOR.CONTROLLERS;
 
 #endregion
 

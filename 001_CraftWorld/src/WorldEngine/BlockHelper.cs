@@ -1,7 +1,7 @@
 using Craft_World.Inventory;
 namespace Craft_World.WorldEngine
 {
-	public class BlockHelper
+	public static class BlockHelper
 	{
 		public static FullBlockData DiggingBlockData;
 		public static int GetHealth (BlockType type)
@@ -55,7 +55,7 @@ namespace Craft_World.WorldEngine
 			}
 			return result;
 		}
-		public static bool IsPhysicsSolidBlock (BlockType type)
+		public static bool IsPhysicsSolidBlock (this BlockType type)
 		{
 			bool result;
 			if ((byte)type > 30)
@@ -102,7 +102,7 @@ namespace Craft_World.WorldEngine
 		{
 			return false;
 		}
-		public static bool IsDiggable (BlockType type)
+		public static bool IsDiggable (this BlockType type)
 		{
 			bool result;
 			if ((byte)type <= 30)
@@ -191,7 +191,7 @@ namespace Craft_World.WorldEngine
 			}
 			return result;
 		}
-		public static bool IsCanAttachTo (BlockType type)
+		public static bool IsCanAttachTo (this BlockType type)
 		{
 			BlockType blockType = type;
 			bool result;
@@ -267,7 +267,7 @@ namespace Craft_World.WorldEngine
 			}
 			return result;
 		}
-		public static BlockTexture GetTexture (BlockType blockType, BlockFaceDirection faceDir, BlockType blockAbove)
+		public static BlockTexture GetTexture (BlockType blockType, BlockFaceDirection faceDir, BlockType blockAbove = BlockType.None)
 		{
 			BlockType blockType2 = blockType;
 			BlockTexture result;

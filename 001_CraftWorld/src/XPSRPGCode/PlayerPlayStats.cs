@@ -1,3 +1,4 @@
+using System;
 using Craft_World.WorldEngine;
 using System.IO;
 using System.Windows;

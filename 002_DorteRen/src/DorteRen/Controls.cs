@@ -17,6 +17,10 @@ namespace DorteRen
         Background,
         Middleground,
         Foreground,
+        First = Middleground,
+        Second = Foreground,
+        BELOW_PARENT = Background,
+        PARENT = Middleground,
     }
     public abstract class Control
     {

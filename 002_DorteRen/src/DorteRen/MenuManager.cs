@@ -60,6 +60,13 @@ namespace DorteRen
             for (int i = 0; i < GameWindows.Count; i++)
             {
                 GameWindows[i].HandleInput(in_GameTime);
+
+                // A click outside the window is a loss of focus
+                if (GameWindows[i].GetFocusType == WindowFocusType.SelfCollapseOnLossOfFocus && GameWindows[i].GetIsOpen
+                    && g_Controller.GET.IsButtonDown(MouseButton.Left) && GameWindows[i].ContainsMouse() == false)
+                {
+                    GameWindows[i].CloseControl();
+                }
             }
         }
 
@@ -79,6 +86,11 @@ namespace DorteRen
                     }
                     else if (GameWindows[i].GetFocusType == WindowFocusType.PauseGame)
                     {
+                        WindowHasGameFocus = true;
+                    }
+                    else if (GameWindows[i].GetFocusType != WindowFocusType.Passive)
+                    {
+                        WindowHasMouseFocus = true;
                         WindowHasGameFocus = true;
                     }
                 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NORTALOR;
-using NORTALOR.DESIGN_PATTERNS;
 using Microsoft.Xna.Framework.Graphics;
 using GameStateManagement;
 using Microsoft.Xna.Framework.Input;
@@ -13,9 +12,7 @@ using NORTALOR.CONTENT;
 using NORTALOR.RENDERING_2D;
 using DorteRen;
 using NORTALOR.CONTROLLERS;
-using NORTALOR.FILES;
 using LanraVan.States;
-using NORTALOR.CELL_PHONE;
 using Craft_World;
 using NortaLor.Source;
 
@@ -483,7 +480,7 @@ namespace GameStateManagement
                 if (IsLoadingSlow == true)
                 {
                     Alive++;
-                    Color myWhite = new Color(255, 255, 255, TransitionAlpha);
+                    Color myWhite = new Color(255, 255, 255, (int)TransitionAlpha);
 
                     g_Camera2D.BeginHudRender(BlendState.NonPremultiplied);
 
@@ -523,11 +520,11 @@ namespace GameStateManagement
             {
                 if (i < WorldSelectScreen.RegionsLoadedThisGame)
                 {
-                    RenderFilledRegionRect(HighLeftPosition + new Vector2(i * InnerCellWidth, 0), new Point(InnerCellWidthLoadingScreen, InnerCellHeightLoadingScreen), new Color(25, 200, 25, in_Alpha));
+                    RenderFilledRegionRect(HighLeftPosition + new Vector2(i * InnerCellWidth, 0), new Point(InnerCellWidthLoadingScreen, InnerCellHeightLoadingScreen), new Color(25, 200, 25, (int)in_Alpha));
                 }
                 else
                 {
-                    RenderFilledRegionRect(HighLeftPosition + new Vector2(i * InnerCellWidth, 0), new Point(InnerCellWidthLoadingScreen, InnerCellHeightLoadingScreen), new Color(25, 50, 25, in_Alpha));
+                    RenderFilledRegionRect(HighLeftPosition + new Vector2(i * InnerCellWidth, 0), new Point(InnerCellWidthLoadingScreen, InnerCellHeightLoadingScreen), new Color(25, 50, 25, (int)in_Alpha));
                 }
             }
         }

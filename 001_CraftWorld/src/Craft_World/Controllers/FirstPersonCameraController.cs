@@ -1,3 +1,4 @@
+using System;
 using NORTALOR.CONTROLLERS;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;

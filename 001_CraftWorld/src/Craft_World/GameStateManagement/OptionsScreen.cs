@@ -18,9 +18,8 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using mtiks = com.mtiks.winmobile.mtiks;
-using windowsPhoneMarketplaceDecompiled;
 using Microsoft.Phone.Tasks;
-using NortaLor.Source.HazzahGame;
+using static NortaLor.Source.HazzahGame;
 using Craft_World.WorldEngine;
 #endregion
 
@@ -266,7 +265,7 @@ namespace GameStateManagement
 
 
                Rectangle onScreenHalfRightRect = new Rectangle(g_EngineConstants.BBWidthDiv2, (int)(g_EngineConstants.BBHeightDiv2 + rightMid.Y - 130 * MenuEntryBase.GetScreenScaleVS800by480().Y), 0, 0);
-               onScreenHalfRightRect = onScreenHalfRightRect.Inflate(320 * MenuEntryBase.GetScreenScaleVS800by480().X, 220 * MenuEntryBase.GetScreenScaleVS800by480().Y);
+               onScreenHalfRightRect = MyExtensions.Inflate(onScreenHalfRightRect, 320 * MenuEntryBase.GetScreenScaleVS800by480().X, 220 * MenuEntryBase.GetScreenScaleVS800by480().Y);
 
                g_Camera2D.RenderSpriteRect(g_ContentLoader.GET.OptionsBackground, onScreenHalfRightRect, new Microsoft.Xna.Framework.Color(200, 200, 200, 255), 0.0f);
            }

@@ -1,3 +1,4 @@
+using NORTALOR;
 using NORTALOR.CONTENT;
 using NORTALOR.RENDERING_2D;
 
@@ -7,13 +8,11 @@ using Microsoft.Xna.Framework.Input;
 using System;
 using System.Collections.Generic;
 
-using UI_Framework_Library;
 using System.Diagnostics;
 using Craft_World;
 using Craft_World.WorldEngine;
 using LanraVan.States;
 using NortaLor.Source.Types;
-using windowsPhoneMarketplaceDecompiled;
 
 
 

@@ -12,7 +12,6 @@ namespace GameStateManagement
     using System;
     using System.Collections.Generic;
 
-    using UI_Framework_Library;
 
     using NORTALOR.RENDERING_2D;
     using NORTALOR.CONTROLLERS;
@@ -314,7 +313,7 @@ namespace GameStateManagement
 
             g_Camera2D.SpriteBatch.Draw(blankTexture, new Rectangle(0, 0, device.Viewport.Width,
                                                      device.Viewport.Height),
-                            new Color(0, 0, 0, (byte)(alpha)));
+                            new Color(0, 0, 0, (int)(byte)(alpha)));
             g_Camera2D.SpriteBatch.End();
 
 

@@ -1,6 +1,5 @@
 using Craftworld.Peldeza.world.chunk;
 using NORTALOR.MATH;
-using Craftworld.Peldeza.utilities;
 
 namespace Craftworld.Peldeza.generators
 {

@@ -6,7 +6,6 @@ using System.IO;
 using Microsoft.Xna.Framework.Input;
 using NORTALOR.OUTPUT;
 using Microsoft.Xna.Framework.GamerServices;
-using NORTALOR.GAME_SCREENS;
 
 namespace Craft_World.Inventory
 {

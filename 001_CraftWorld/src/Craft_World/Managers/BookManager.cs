@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework.Graphics;
-using Craft_World.Source.CW_Main;
 using System.Collections.Generic;
 using Craft_World.BookSystem;
 using System.IO;

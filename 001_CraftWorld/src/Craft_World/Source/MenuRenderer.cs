@@ -18,7 +18,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Craft_World.WorldEngine;
 using Craft_World.Inventory;
-using Craft_World.GameStateManagement;
+using GameStateManagement;
 
 using NORTALOR.RENDERING_2D;
 using NORTALOR.GENERAL;
@@ -70,7 +70,7 @@ namespace Craft_World
         {
             MenuContent = new ContentManager( in_Game.Services );
 
-            MenuContent.RootDirectory = "MenuContent";
+            MenuContent.RootDirectory = in_Game.Content.RootDirectory;
         }
 
         public void LoadContent()

@@ -7,7 +7,7 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using Craft_World.Network.LightingManager;
+using static Craft_World.Network.LightingManager;
 using Craft_World.RegionManagement;
 using Craft_World.Source;
 using Craft_World.Source.Gameplay;
@@ -19,7 +19,6 @@ using NORTALOR.MANAGERS;
 using NORTALOR.MATH;
 using NORTALOR.OUTPUT;
 using NORTALOR.RENDERING_3D;
-using NORTALOR.SOUND;
 using LanraVan;
 using LanraVan.States;
 using SyleMex.WorldEngine;
@@ -29,8 +28,6 @@ using Craft_World.Cameras;
 using Craft_World.Inventory;
 using Craft_World.Network;
 using Craft_World.Save;
-using Craft_World.Source.Gameplay.WorldItems;
-using Craft_World.WorldEngine.CraftWorldTypes;
 using NORTALOR.RENDERING_2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -710,23 +707,23 @@ namespace Craft_World.WorldEngine
             switch (blockType)
             {
                 case BlockType.Torch:
-                    r.RegionObjects.Add(new WO_Torch(new Vector3(x, y, z), ItemDirection.North));
+                    r.RegionObjects.Add(new WO_Torch(new Vector3(x, y, z), ItemDirection.N));
                     break;
                 case BlockType.Lantern:
-                    r.RegionObjects.Add(new WO_Lantern(new Vector3(x, y, z), ItemDirection.North));
+                    r.RegionObjects.Add(new WO_Lantern(new Vector3(x, y, z), ItemDirection.N));
                     break;
                 case BlockType.Painting:
-                    r.RegionObjects.Add(new WO_Painting(new Vector3(x, y, z), ItemDirection.North));
+                    r.RegionObjects.Add(new WO_Painting(new Vector3(x, y, z), ItemDirection.N));
                     break;
                 case BlockType.Chest:
-                    r.RegionObjects.Add(new WO_Chest(new Vector3(x, y, z), ItemDirection.North));
+                    r.RegionObjects.Add(new WO_Chest(new Vector3(x, y, z), ItemDirection.N));
                     break;
                 case BlockType.WorkBench:
-                    r.RegionObjects.Add(new WO_WorkBench(new Vector3(x, y, z), ItemDirection.North));
+                    r.RegionObjects.Add(new WO_WorkBench(new Vector3(x, y, z), ItemDirection.N));
                     break;
                 case BlockType.ResurrectionStone:
                 {
-                    r.RegionObjects.Add(new WO_ResurrectionStone(new Vector3(x, y, z), ItemDirection.North));
+                    r.RegionObjects.Add(new WO_ResurrectionStone(new Vector3(x, y, z), ItemDirection.N));
 
                     // Set HasPlacedRessurectionStone to true
                     Player.GET.HasPlacedRessurectionStone = true;
@@ -748,7 +745,7 @@ namespace Craft_World.WorldEngine
                     if (playerX > x)
                     {
                         r.RegionObjects.Add(new WO_WoodDoor(new Vector3(x, y, z),
-                            ItemDirection.North));
+                            ItemDirection.N));
 
                         r.AddBlock(x % Settings.RegionSizeXZ, y % Settings.RegionSizeY,
                             z % Settings.RegionSizeXZ,
@@ -761,7 +758,7 @@ namespace Craft_World.WorldEngine
                     else if (playerX < x)
                     {
                         r.RegionObjects.Add(new WO_WoodDoor(new Vector3(x, y, z),
-                            ItemDirection.South));
+                            ItemDirection.S));
 
                         r.AddBlock(x % Settings.RegionSizeXZ, y % Settings.RegionSizeY,
                             z % Settings.RegionSizeXZ,
@@ -774,7 +771,7 @@ namespace Craft_World.WorldEngine
                     else if (playerZ > z)
                     {
                         r.RegionObjects.Add(new WO_WoodDoor(new Vector3(x, y, z),
-                            ItemDirection.West));
+                            ItemDirection.W));
 
                         r.AddBlock(x % Settings.RegionSizeXZ, y % Settings.RegionSizeY,
                             z % Settings.RegionSizeXZ,
@@ -787,7 +784,7 @@ namespace Craft_World.WorldEngine
                     else if (playerZ < z)
                     {
                         r.RegionObjects.Add(new WO_WoodDoor(new Vector3(x, y, z),
-                            ItemDirection.East));
+                            ItemDirection.E));
 
                         r.AddBlock(x % Settings.RegionSizeXZ, y % Settings.RegionSizeY,
                             z % Settings.RegionSizeXZ,
@@ -1134,7 +1131,7 @@ namespace Craft_World.WorldEngine
 
             lock (PreLoadQueue)
             {
-                PreLoadQueue.Enqueue(in_Region);
+                PreLoadQueue.Add(in_Region);
             }
         }
 
@@ -1203,7 +1200,9 @@ namespace Craft_World.WorldEngine
             {
                 if (PreLoadQueue.Count > 0)
                 {
-                    return PreLoadQueue.Dequeue();
+                    Region first = PreLoadQueue[0];
+                    PreLoadQueue.RemoveAt(0);
+                    return first;
                 }
             }
             return null;
@@ -1478,7 +1477,7 @@ namespace Craft_World.WorldEngine
                 
                 // add to pre-light list
                 if (!PreLightList.Contains(r))
-                    PreLightList.Enqueue(r);
+                    PreLightList.Add(r);
             }
         }
 
@@ -1759,7 +1758,8 @@ namespace Craft_World.WorldEngine
             {
                 if (PreLightList[0].HasAllNeigboursGenerated())
                 {
-                    Region obj = PreLightList.Dequeue();
+                    Region obj = PreLightList[0];
+                    PreLightList.RemoveAt(0);
                     if (LightQueue.Contains(obj))
                         throw new Exception("Region added to light que twice");
                     obj.BufferGroup.History.Add(obj.RegionPosition + " - Region, proceeded to lighting from prelight");
@@ -1767,7 +1767,8 @@ namespace Craft_World.WorldEngine
                 }
                 else
                 {
-                    Region obj = PreLightList.Dequeue();
+                    Region obj = PreLightList[0];
+                    PreLightList.RemoveAt(0);
                     ShouldRequeue.Enqueue(obj);
                     obj.BufferGroup.History.Add(obj.RegionPosition + " - Region, back in prelight list");
                 }
@@ -1798,7 +1799,8 @@ namespace Craft_World.WorldEngine
 
                         MakeRegionCount81 = true;
 
-                        LoadQueue.Enqueue(PreLoadQueue.Dequeue());
+                        LoadQueue.Enqueue(PreLoadQueue[0]);
+                        PreLoadQueue.RemoveAt(0);
                     }
                 }
 

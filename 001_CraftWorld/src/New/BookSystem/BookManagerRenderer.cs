@@ -5,7 +5,6 @@ using NORTALOR;
 using NORTALOR.CONTROLLERS;
 using NORTALOR.RENDERING_2D;
 using NORTALOR.RENDERING_3D;
-using NORTALOR.STORAGE;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
@@ -48,7 +47,7 @@ namespace Craft_World.BookSystem
             Rectangle BoundingBox = g_EngineConstants.FullScreen;
             Vector2 BorderSizing = new Vector2(140, 48) * MenuEntryBase.GetScreenScaleVS800by480();
 
-            BoundingBox = BoundingBox.Inflate( BorderSizing.X, BorderSizing.Y );
+            BoundingBox = MyExtensions.Inflate( BoundingBox, BorderSizing.X, BorderSizing.Y );
 
             g_Camera2D.RenderSpriteRect( BookUnderlay, BoundingBox, Color.White, 0.0f );
 

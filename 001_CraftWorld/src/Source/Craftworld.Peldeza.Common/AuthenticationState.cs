@@ -8,5 +8,7 @@ namespace Craft_World
         FAIL_NotReady,
         FAIL_Offline,
         PASS_UserFound,
+        FAIL_NoInputInTextBox,
+        FAIL_ServerStillOffline,
     }
 }

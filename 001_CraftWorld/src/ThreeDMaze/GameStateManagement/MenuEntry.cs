@@ -9,8 +9,7 @@ using NORTALOR;
 using NORTALOR.RENDERING_2D;
 using NORTALOR.MATH;
 using NORTALOR.CONTROLLERS;
-using LanraVan.Audio;
-using NortaLor.Source.PeldezaGame;
+using static NortaLor.Source.PeldezaGame;
 #endregion
 
 namespace GameStateManagement

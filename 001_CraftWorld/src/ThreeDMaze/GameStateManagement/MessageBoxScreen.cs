@@ -106,7 +106,7 @@ namespace GameStateManagement
                     tempYCoord.Y += CurrentTransitionOffset * 512 * MenuEntryBase.GetScreenScaleVS800by480().Y;
 
             Rectangle BackgroundBase = new Rectangle(NORTALOR.g_EngineConstants.BBWidthDiv2, (int)(NORTALOR.g_EngineConstants.BBHeightDiv2 + tempYCoord.Y - (130*MenuEntryBase.GetScreenScaleVS800by480().Y)), 0, 0);
-            BackgroundBase = BackgroundBase.Inflate( 190 * MenuEntryBase.GetScreenScaleVS800by480().X,120 * MenuEntryBase.GetScreenScaleVS800by480().Y);
+            BackgroundBase = MyExtensions.Inflate(BackgroundBase, 190 * MenuEntryBase.GetScreenScaleVS800by480().X,120 * MenuEntryBase.GetScreenScaleVS800by480().Y);
 
             NORTALOR.RENDERING_2D.g_Camera2D.RenderSpriteRect(NORTALOR.CONTENT.g_ContentLoader.GET.OptionsBackground, BackgroundBase, new Color(200, 200, 200, 255), 0f);
 

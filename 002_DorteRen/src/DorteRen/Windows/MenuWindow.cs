@@ -12,7 +12,15 @@ namespace DorteRen.Windows
         Passive,
         TakeMouse,
         PauseGame,
+        Both,                       // takes the mouse and pauses the game
+        Modal,                      // takes the mouse and pauses the game
+        Full,                       // takes the mouse and pauses the game
+        NeuronFocus,                // takes the mouse and pauses the game
+        SelfCollapseOnLossOfFocus,  // as Both, and closes on a click outside it
         MAX_TYPES,
+        NotFocused = Passive,
+        Focused = TakeMouse,
+        MODAL = Modal,
     }
     public class MenuWindow : Control
     {

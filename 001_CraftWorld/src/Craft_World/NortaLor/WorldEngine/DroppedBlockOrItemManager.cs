@@ -13,6 +13,7 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
 using Region = Craft_World.WorldEngine.Region;
 using World = Craft_World.WorldEngine.World;
+using VertexPositionColorTexture = Craft_World.Vertex.VertexPositionColorTexture;
 
 
 namespace SyleMex.WorldEngine
@@ -311,7 +312,7 @@ namespace SyleMex.WorldEngine
 			Vector3 LowRightBack = Vector3.Transform(new Vector3(1.0f, -1.0f, 1.0f), in_Rot)* scalar + Position;
 
 			Index = 4;
-			BlockTexture texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.FRONTFACE);
+			BlockTexture texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.ZIncreasing);
 			Vector2[] uvCoords = Region.UVMappings[(((int) texture)*6) + Index];
 
 			in_TempVerts[0] = new VertexPositionColorTexture(TopLeftFront, ref Light, ref uvCoords[0]);
@@ -321,7 +322,7 @@ namespace SyleMex.WorldEngine
 			in_TempVerts[4] = new VertexPositionColorTexture(LowRightFront, ref Light, ref uvCoords[4]);
 			in_TempVerts[5] = new VertexPositionColorTexture(LowLeftFront, ref Light, ref uvCoords[5]);
 			Index = 5;
-			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.BACKFACE);
+			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.ZDecreasing);
 			uvCoords = Region.UVMappings[((int) texture*6) + Index];
 			in_TempVerts[6] = new VertexPositionColorTexture(TopLeftBack, ref Light, ref uvCoords[0]);
 			in_TempVerts[7] = new VertexPositionColorTexture(TopRightBack, ref Light, ref uvCoords[1]);
@@ -330,7 +331,7 @@ namespace SyleMex.WorldEngine
 			in_TempVerts[10] = new VertexPositionColorTexture(TopRightBack, ref Light, ref uvCoords[4]);
 			in_TempVerts[11] = new VertexPositionColorTexture(LowRightBack, ref Light, ref uvCoords[5]);
 			Index = 2;
-			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.RIGHTFACE);
+			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.YIncreasing);
 			uvCoords = Region.UVMappings[((int) texture*6) + Index];
 			in_TempVerts[12] = new VertexPositionColorTexture(TopLeftBack, ref Light, ref uvCoords[0]);
 			in_TempVerts[13] = new VertexPositionColorTexture(TopRightBack, ref Light, ref uvCoords[1]);
@@ -339,7 +340,7 @@ namespace SyleMex.WorldEngine
 			in_TempVerts[16] = new VertexPositionColorTexture(TopRightFront, ref Light, ref uvCoords[4]);
 			in_TempVerts[17] = new VertexPositionColorTexture(TopLeftFront, ref Light, ref uvCoords[5]);
 			Index = 3;
-			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.LEFTFACE);
+			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.YDecreasing);
 			uvCoords = Region.UVMappings[((int) texture*6) + Index];
 			in_TempVerts[18] = new VertexPositionColorTexture(LowRightFront, ref Light, ref uvCoords[0]);
 			in_TempVerts[19] = new VertexPositionColorTexture(LowRightBack, ref Light, ref uvCoords[1]);
@@ -348,7 +349,7 @@ namespace SyleMex.WorldEngine
 			in_TempVerts[22] = new VertexPositionColorTexture(LowRightBack, ref Light, ref uvCoords[4]);
 			in_TempVerts[23] = new VertexPositionColorTexture(LowLeftBack, ref Light, ref uvCoords[5]);
 			Index = 1;
-			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.TOPFACE);
+			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.XDecreasing);
 			uvCoords = Region.UVMappings[((int) texture*6) + Index];
 			in_TempVerts[24] = new VertexPositionColorTexture(TopLeftBack, ref Light, ref uvCoords[0]);
 			in_TempVerts[25] = new VertexPositionColorTexture(TopLeftFront, ref Light, ref uvCoords[1]);
@@ -357,7 +358,7 @@ namespace SyleMex.WorldEngine
 			in_TempVerts[28] = new VertexPositionColorTexture(LowLeftFront, ref Light, ref uvCoords[4]);
 			in_TempVerts[29] = new VertexPositionColorTexture(LowLeftBack, ref Light, ref uvCoords[5]);
 			Index = 0;
-			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.BOTTOMFACE);
+			texture = BlockHelper.GetTexture(in_BlockType, BlockFaceDirection.XIncreasing);
 			uvCoords = Region.UVMappings[((int) texture*6) + Index];
 			in_TempVerts[30] = new VertexPositionColorTexture(TopRightFront, ref Light, ref uvCoords[0]);
 			in_TempVerts[31] = new VertexPositionColorTexture(TopRightBack, ref Light, ref uvCoords[1]);

@@ -15,7 +15,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using mtiks;
+using com.mtiks.winmobile;
 
 using Craft_World.WorldEngine;
 using Craft_World.Inventory;

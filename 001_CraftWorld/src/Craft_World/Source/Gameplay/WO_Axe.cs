@@ -15,12 +15,12 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using mtiks;
+using com.mtiks.winmobile;
 
 using Craft_World.WorldEngine;
 using Craft_World.Inventory;
 using NORTALOR.RENDERING_2D;
-using Craft_World.Network.LightingManager;
+using static Craft_World.Network.LightingManager;
 #endregion
 
 namespace Craft_World.Source.Gameplay

@@ -16,11 +16,10 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using mtiks;
+using com.mtiks.winmobile;
 using NORTALOR.RENDERING_2D;
 using Craft_World.WorldEngine;
 using Craft_World.Inventory;
-using Craft_World.GameStateManagement;
 using Craft_World.BookSystem;
 #endregion
 

@@ -4,7 +4,7 @@ using Craft_World.BookSystem;
 using Craft_World.Cameras;
 using Craft_World.Source.Gameplay;
 using Craft_World.WorldEngine;
-using Craft_World.WorldEngine.Settings;
+using static Craft_World.WorldEngine.Settings;
 using NORTALOR.CONTROLLERS;
 using NORTALOR.MATH;
 using NORTALOR.RENDERING_2D;

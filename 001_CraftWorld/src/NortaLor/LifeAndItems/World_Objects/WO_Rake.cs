@@ -3,7 +3,6 @@ using System.IO;
 using NORTALOR;
 using NORTALOR.MATH;
 using NORTALOR.CONTROLLERS;
-using NORTALOR.CONTENT_MANAGEMENT;
 using NORTALOR.RENDERING_3D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -11,13 +10,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
 using Craft_World.WorldEngine;
 using Craft_World.Inventory;
-using Craft_World.Effects;
-using Craft_World.Settings_Things;
-using Craft_World.LevelSystem;
-using Craft_World.PlayerComponents;
-using Craft_World.Server;
 using Craft_World.Network;
-using NORTALOR.CONTENT_MANAGEMENT.ASYNC_RENDER_PIPELINE;
 
 namespace Craft_World.Source.Gameplay
 {

@@ -9,7 +9,6 @@ using System.Windows;
 using Microsoft.Xna.Framework.Graphics;
 using System.IO;
 using NORTALOR.MATH;
-using Craft_World.Source.GameState_Stuff.GameScreens;
 using NORTALOR.CONTROLLERS;
 
 namespace Craft_World.Source.Gameplay

@@ -9,7 +9,6 @@ using Microsoft.Phone.Tasks;
 using NortaLor.Source;
 using NORTALOR;
 using NORTALOR.MATH;
-using NORTALOR.EXTENSIONS;
 using NORTALOR.RENDERING_2D;
 using NORTALOR.CONTENT;
 using NORTALOR.CONTROLLERS;

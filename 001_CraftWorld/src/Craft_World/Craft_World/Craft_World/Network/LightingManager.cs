@@ -870,6 +870,21 @@ namespace Craft_World.Network
         {
             BlocksToProcess.Enqueue(in_GlobalPosition);
         }
+        /// <summary>
+        /// Queues the region holding this block to be re-lit and re-meshed on the placement thread.
+        /// </summary>
+        public void AddRegionToAsyncProcessViaBlockPosition(Point3D in_GlobalPosition)
+        {
+            Region r = World.GET.RegionsInMemory[(in_GlobalPosition.x / Settings.RegionSizeXZ) * Settings.RegionSizeXZ,
+                (in_GlobalPosition.z / Settings.RegionSizeXZ) * Settings.RegionSizeXZ];
+
+            if (r != null)
+            {
+                World.GET.AsyncRebuildRegion(r);
+                World.GET.IsMicroPipeAsleep = false;
+                World.GET.PlacementSignaler.Set();
+            }
+        }
         public void PropogateCollectedLightSources()
         {
             while (BlocksToProcess.Count > 0)

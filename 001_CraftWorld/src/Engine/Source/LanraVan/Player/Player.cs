@@ -25,7 +25,6 @@ namespace LanraVan
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
 
-    using Utility;
 
     using Craft_World.MainGame_Extension;
     using Craft_World.Network;
@@ -721,7 +720,7 @@ namespace LanraVan
 
                 BlockType lookingAt = World.GET.BlockAtSafe( (int)targetPoint.X, (int)targetPoint.Y, (int)targetPoint.Z );
 
-                if( lookingAt < BlockType.None || lookingAt > BlockType.Coal )
+                if( lookingAt > BlockType.Mushroom )
                 {
                     CurrentlyTouchingBlock = lookingAt;
                     g_LineManager.AddBox( targetPointInt + Vector3.One / 2f, new Vector3( 1.09f + ( (float)Math.Sin(in_GameTime.TotalGameTime.TotalSeconds * 2) * .014f ) ), color );

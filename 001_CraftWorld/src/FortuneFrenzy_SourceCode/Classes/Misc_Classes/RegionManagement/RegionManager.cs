@@ -1,23 +1,13 @@
 using System.Collections.Concurrent;
-using Craft_World.PhotoAlbumSystem;
 using Craft_World.WorldEngine;
 using Microsoft.Xna.Framework;
 using NORTALOR.MATH;
-using Craft_World.WorldEngine.Generation;
-using Craft_World.WorldEngine.MultiThreading;
-using NORTALOR.STATES;
-using Craft_World.WorldEngine.ModificationEvent;
-using Craft_World.WorldEngine.Serialization;
-using Craft_World.WorldEngine.BlockChanges;
 using Microsoft.Xna.Framework.Content;
 
 using NORTALOR.CONTENT;
-using NORTALOR.DEBUGGING;
-using NORTALOR.PHYSICS.COLLISIONS;
-using Craft_World.Source.Particles;
 using System.Collections.Generic;
 using NortaLor.Source.Types;
-using Craft_World.WorldEngine.Settings;
+using static Craft_World.WorldEngine.Settings;
 
 namespace Craft_World.RegionManagement
 {

@@ -1,12 +1,8 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using NORTALOR.PARTICLES.ParticleEffects;
-using NORTALOR.PARTICLES.ParticleMeshes;
 using NORTALOR.RENDERING_3D;
 using NORTALOR.MATH;
 using NORTALOR.CONTROLLERS;
-using NORTALOR.ENVIRONMENT.SKYBOX;
-using NORTALOR.ENVIRONMENT;
 using NORTALOR.GENERAL;
 
 namespace NORTALOR.MANAGERS

@@ -12,7 +12,7 @@ using Craft_World.Cameras;
 using Craft_World.WorldEngine;
 using DorteRen;
 using NORTALOR.GENERAL;
-using Craft_World.WorldEngine.Settings;
+using static Craft_World.WorldEngine.Settings;
 using NORTALOR.MATH;
 using Craft_World.BookSystem;
 using NORTALOR.RENDERING_2D;

@@ -4,11 +4,10 @@ using Craft_World.Inventory;
 using DorteRen.Windows;
 using Microsoft.Xna.Framework;
 using DorteRen;
-using NORTALOR.SCENEGRAPH;
 using com.mtiks.winmobile;
 using System.IO;
-using Craft_World.Database;
 using NORTALOR.MATH;
+using MyExtensions = System.MyExtensions;
 
 namespace Craft_World.Source.Gameplay
 {

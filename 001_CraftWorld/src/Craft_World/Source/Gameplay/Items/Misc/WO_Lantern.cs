@@ -1,16 +1,13 @@
 using System;
 using Craft_World.WorldEngine;
-using NORTALOR.SCENEGRAPH;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Craft_World.Source.MetaData;
 using Craft_World;
 using Craft_World.Source.Gameplay;
 using NORTALOR.MANAGERS;
 using System.IO;
 using Craft_World.Inventory;
-using Craft_World.Database;
-using Craft_World.WorldEngine.LightingManager;
+using static Craft_World.Network.LightingManager;
 using Craft_World.Network;
 using NORTALOR.MATH;
 

@@ -1,15 +1,11 @@
 using System;
 using Craft_World.WorldEngine;
 using LanraVan;
-using Craft_World.Helpers;
 using Microsoft.Xna.Framework;
-using Craft_World.PhysicsSim;
-using NORTALOR.SCENEGRAPH;
 using Microsoft.Xna.Framework.Graphics;
 using System.IO;
 using Craft_World.Inventory;
-using Craft_World.WorldEngine.LightingManager;
-using Craft_World.Database;
+using static Craft_World.Network.LightingManager;
 using Craft_World.Network;
 using NORTALOR.MATH;
 

@@ -1,5 +1,4 @@
 using Craft_World.Inventory;
-using NORTALOR.SCENEGRAPH;
 using Microsoft.Xna.Framework;
 
 namespace Craft_World.Source.Gameplay

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Craft_World.WorldEngine;
 using Craft_World.Network;
-using LanraVan.Model_Objects;
 using LanraVan;
 using NORTALOR;
 using NORTALOR.CONTROLLERS;
@@ -65,7 +64,7 @@ namespace GameStateManagement
             {
                 MenuEntries.Clear();
 
-                if (WorldEngine.Settings.GameSettings.LastSelectedWorld != -1)
+                if (Craft_World.WorldEngine.Settings.GameSettings.LastSelectedWorld != -1)
                 {
                     MenuEntryBase ResumeGameMenu = new MenuEntryBase("Resume Game");
                     ResumeGameMenu.Selected += ResumeWorld;
@@ -88,7 +87,7 @@ namespace GameStateManagement
             MenuEntries.Add(OnlineMenuEntry);
             MenuEntries.Add(AboutMenuEntry);
             MenuEntries.Add(OptionsMenuEntry);
-            if (WorldEngine.Settings.IsTrialMode)
+            if (Craft_World.WorldEngine.Settings.IsTrialMode)
                 MenuEntries.Add(BuyEntry);
         }
 
@@ -96,8 +95,8 @@ namespace GameStateManagement
         {
             new GameManager(); //to create Singleton
             GameManager.GET.LoadWorldNamesOnDisk();
-            GameManager.GET.SetCurrentWorldName("World " + (WorldEngine.Settings.GameSettings.LastSelectedWorld));
-            WorldSelectScreen.WorldLoaded = WorldEngine.Settings.GameSettings.LastSelectedWorld;
+            GameManager.GET.SetCurrentWorldName("World " + (Craft_World.WorldEngine.Settings.GameSettings.LastSelectedWorld));
+            WorldSelectScreen.WorldLoaded = Craft_World.WorldEngine.Settings.GameSettings.LastSelectedWorld;
             WorldSelectScreen.RegionsLoadedThisGame = 0;
 
             //exits the main menu screen
@@ -254,9 +253,9 @@ namespace GameStateManagement
             g_Camera2D.SpriteBatch.End();
             
             g_Camera2D.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
-            g_Camera2D.RenderSprite(HeaderImage, new Vector2(g_EngineConstants.BBWidthDiv2, 100 * MenuEntryBase.GetScreenScaleVS800by480().Y), 1.4f * MenuEntryBase.GetScreenScaleVS800by480().Y, 0, new Color(255, 255, 255, TransitionAlpha));
+            g_Camera2D.RenderSprite(HeaderImage, new Vector2(g_EngineConstants.BBWidthDiv2, 100 * MenuEntryBase.GetScreenScaleVS800by480().Y), 1.4f * MenuEntryBase.GetScreenScaleVS800by480().Y, 0, new Color(255, 255, 255, (int)TransitionAlpha));
 
-            g_Camera2D.RenderSprite(MainMenuScreenOverlay, new Vector2(g_EngineConstants.BBWidthDiv2, 460 * MenuEntryBase.GetScreenScaleVS800by480().Y), 1.0f * MenuEntryBase.GetScreenScaleVS800by480().Y, 0, new Color(255, 255, 255, TransitionAlpha));
+            g_Camera2D.RenderSprite(MainMenuScreenOverlay, new Vector2(g_EngineConstants.BBWidthDiv2, 460 * MenuEntryBase.GetScreenScaleVS800by480().Y), 1.0f * MenuEntryBase.GetScreenScaleVS800by480().Y, 0, new Color(255, 255, 255, (int)TransitionAlpha));
 
             Vector2 disclaimerPos = new Vector2(g_Camera2D.ScreenWidthDiv2, g_Camera2D.ScreenHeight * 0.34f);
 

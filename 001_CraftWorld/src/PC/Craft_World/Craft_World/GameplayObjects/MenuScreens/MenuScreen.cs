@@ -37,6 +37,8 @@ namespace GameStateManagement
         /// <summary>
         /// Constructor.
         /// </summary>
+        public MenuScreen(string in_MenuTitle) : this(in_MenuTitle, null) { }
+
         public MenuScreen(string in_MenuTitle, Type in_ScreenToQuitTo) 
         {
             //store for drawing on the screen
@@ -314,8 +316,8 @@ namespace GameStateManagement
 
                      //logic so as the tiles 
                 int frame1 = (int)time % sz.X, frame2 = frame1 - sz.X;
-                g_Camera2D.RenderSpriteRect(GameScreen.BackgroundImage1, new Rectangle((int)Math.Round(frame1 * MenuEntryBase.GetScreenScaleVS800by480().X, 0), 0, (int)Math.Round(sz.X * MenuEntryBase.GetScreenScaleVS800by480().X, 0), g_EngineConstants.FullScreen.Height), new Color(255, 255, 255, fade), 0f);
-                g_Camera2D.RenderSpriteRect(GameScreen.BackgroundImage1, new Rectangle((int)Math.Round(frame2 * MenuEntryBase.GetScreenScaleVS800by480().X, 0), 0, (int)Math.Round(sz.X * MenuEntryBase.GetScreenScaleVS800by480().X, 0), g_EngineConstants.FullScreen.Height), new Color(255, 255, 255, fade), 0f);
+                g_Camera2D.RenderSpriteRect(GameScreen.BackgroundImage1, new Rectangle((int)Math.Round(frame1 * MenuEntryBase.GetScreenScaleVS800by480().X, 0), 0, (int)Math.Round(sz.X * MenuEntryBase.GetScreenScaleVS800by480().X, 0), g_EngineConstants.FullScreen.Height), new Color(255, 255, 255, (int)fade), 0f);
+                g_Camera2D.RenderSpriteRect(GameScreen.BackgroundImage1, new Rectangle((int)Math.Round(frame2 * MenuEntryBase.GetScreenScaleVS800by480().X, 0), 0, (int)Math.Round(sz.X * MenuEntryBase.GetScreenScaleVS800by480().X, 0), g_EngineConstants.FullScreen.Height), new Color(255, 255, 255, (int)fade), 0f);
                 g_Camera2D.EndRender();
             }
         }

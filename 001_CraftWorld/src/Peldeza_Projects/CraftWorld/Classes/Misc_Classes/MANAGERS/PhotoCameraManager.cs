@@ -1,25 +1,17 @@
-using Craft_World.Source.GUI;
+using System;
 using NORTALOR;
 using NORTALOR.CONTENT;
-using NORTALOR.ENVIRONMENT;
 using NORTALOR.MANAGERS;
 using NORTALOR.MATH;
 using NORTALOR.RENDERING_2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 using Craft_World.Inventory;
-using Craft_World.Source.Misc;
 using Craft_World.WorldEngine;
-using Craft_World.WorldEngine.Settings;
-using NORTALOR.DATA_MANAGEMENT;
-using NORTALOR.ENCRYPTION;
+using static Craft_World.WorldEngine.Settings;
 
 using NORTALOR.GENERAL;
-using Craft_World.WorldEngine.MultiThreading;
-using NORTALOR.DEBUGGING;
-using GameStateManagement.Menus.Craft_World_Menu_System;
 using DorteRen;
 
 namespace Craft_World.Source

@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using Craft_World.Cameras;
 using Craft_World.Inventory;
 using Craft_World.Network;
-using Craft_World.Sounds;
 using Craft_World.WorldEngine;
 using NORTALOR.CONTENT;
 using NORTALOR.MATH;
-using NORTALOR.PARTICLES;
-using NORTALOR.PARTICLES.PARTICLETYPES;
 using NortaLor.Source;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -23,7 +20,7 @@ namespace Craft_World.Source.Gameplay
 		
 		public WO_Painting() { }
 		
-		public WO_Painting(Vector3 in_Pos, ItemDirection in_Direction) : base(in_Pos, ItemType.Sapling, in_Direction)
+		public WO_Painting(Vector3 in_Pos, ItemDirection in_Direction) : base(in_Pos, ItemType.Painting, in_Direction)
 		{
 			this.ObjectSize = new Vector3(1, 1, 1);
 			this.Bounds = new BoundingBox(in_Pos, in_Pos + ObjectSize);
@@ -91,6 +88,33 @@ namespace Craft_World.Source.Gameplay
 		public override void RemoveFromWorld(Point3D in_InPos)
 		{
 			LightingManager.LM_PipeLine.AddRegionToAsyncProcessViaBlockPosition(in_InPos);
+		}
+
+		public override void PrimaryAction(GameTime in_GameTime)
+		{
+		}
+
+		public override void SecondaryAction(GameTime in_GameTime)
+		{
+		}
+
+		public override void Poke()
+		{
+		}
+
+		protected override void SaveItem(System.IO.StreamWriter sw)
+		{
+			System.MyExtensions.WriteLine(MyPicture, sw);
+			System.MyExtensions.WriteLine(Position, sw);
+			System.MyExtensions.WriteLine((int)Direction, sw);
+		}
+
+		protected override void LoadItem(System.IO.StreamReader sr)
+		{
+			MyPicture = System.MyExtensions.Read(MyPicture, sr);
+			Position = System.MyExtensions.Read(Vector3.Zero, sr);
+			Direction = (ItemDirection)System.MyExtensions.Read(0, sr);
+			HasLoadedFromFile = true;
 		}
 	}
 }

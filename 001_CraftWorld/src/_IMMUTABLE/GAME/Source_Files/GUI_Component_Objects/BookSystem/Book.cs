@@ -2,7 +2,6 @@ namespace Craft_World.BookSystem
 {
 	using System.Collections.Generic;
 	using NORTALOR.CONTENT;
-	using NORTALOR.UI.XMLComponents;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
 

@@ -23,21 +23,16 @@ using NortaLor.Source.Types;
 using DorteRen;
 
 using DorteRen.Buttons;
-using DorteRen.Lists;
 using DorteRen.Windows;
 
 using NORTALOR;
-using NORTALOR.BlockCollision3D;
 using NORTALOR.CONTENT;
 using NORTALOR.CONTROLLERS;
-using NORTALOR.HELPERS;
 using NORTALOR.MANAGERS;
 using NORTALOR.MATH;
 using NORTALOR.RENDERING_2D;
 using NORTALOR.RENDERING_3D;
-using NORTALOR.SHADERS;
 
-using Microsoft.Phone.Info;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -561,7 +556,7 @@ namespace LanraVan.States
                     float bookLightUpAmount = (float)(blackAlphaEdge4 * Math.Sin((this.TimeInSecondsSinceStart * 3)));
 
                     Rectangle bookRec = new Rectangle(HUDOpenInventory.GetDestRect.X - HUDOpenInventory.GetDestRect.Width + (int)(8 * MenuEntryBase.GetScreenScaleVS800by480().X), HUDOpenInventory.GetDestRect.Y + (int)(8 * MenuEntryBase.GetScreenScaleVS800by480().Y), 0, 0);
-                    bookRec = bookRec.Inflate(HUDOpenInventory.GetDestRect.Width * 2f + 2f, HUDOpenInventory.GetDestRect.Height * 1f + 2f);
+                    bookRec = MyExtensions.Inflate(bookRec, HUDOpenInventory.GetDestRect.Width * 2f + 2f, HUDOpenInventory.GetDestRect.Height * 1f + 2f);
                     g_Camera2D.RenderSpriteRect(
                         this.InventorySpriteBright,
                         bookRec,
@@ -896,12 +891,12 @@ namespace LanraVan.States
 
 
             Color greenColor = new Color(0, 255, 0, _oOverlayAlpha / 2);
-            Color redColor = new Color(255, 0, 0, _oOverlayAlpha);
-            Color whiteColor = new Color(255, 255, 255, _oOverlayAlpha);
-            Color blackColor = new Color(50, 0, 0, _oOverlayAlpha);
-            Color purpleColor = new Color(75, 0, 75, _oOverlayAlpha);
-            Color blueColor = new Color(0, 0, 50, _oOverlayAlpha);
-            Color transparentColor = new Color(100, 100, 100, (byte)(_oOverlayAlpha / 2));
+            Color redColor = new Color(255, 0, 0, (int)_oOverlayAlpha);
+            Color whiteColor = new Color(255, 255, 255, (int)_oOverlayAlpha);
+            Color blackColor = new Color(50, 0, 0, (int)_oOverlayAlpha);
+            Color purpleColor = new Color(75, 0, 75, (int)_oOverlayAlpha);
+            Color blueColor = new Color(0, 0, 50, (int)_oOverlayAlpha);
+            Color transparentColor = new Color(100, 100, 100, (int)(_oOverlayAlpha / 2));
        
 
 

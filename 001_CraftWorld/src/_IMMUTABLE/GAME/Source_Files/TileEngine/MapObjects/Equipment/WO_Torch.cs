@@ -27,7 +27,7 @@ namespace Craft_World.Source.Gameplay
         public WO_Torch(long in_ID)
             : base(in_ID)
         {
-            /// Do nothing...
+            ComplexType = ComplexItemType.SimpleEnum;
         }
 
         public WO_Torch(Vector3 in_Pos, ItemDirection in_Direction)

@@ -1,0 +1,8 @@
+namespace Craft_World.Save
+{
+    public enum PictureFormat
+    {
+        Png,
+        Jpeg
+    }
+}

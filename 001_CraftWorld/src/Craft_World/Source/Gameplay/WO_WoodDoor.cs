@@ -1,0 +1,93 @@
+using System.IO;
+using Craft_World.Inventory;
+using Craft_World.Network;
+using Craft_World.WorldEngine;
+using Microsoft.Xna.Framework;
+using NORTALOR.MATH;
+using MyExtensions = System.MyExtensions;
+
+namespace Craft_World.Source.Gameplay
+{
+    /// <summary>
+    /// A two block high wooden door, poking it opens or closes it.
+    /// </summary>
+    public class WO_WoodDoor : WorldObjectBase
+    {
+        public WO_WoodDoor()
+            : base()
+        {
+            BuildDoor();
+        }
+
+        public WO_WoodDoor(Vector3 in_Pos, ItemDirection in_Direction)
+            : base(in_Pos, ItemType.WoodDoor, in_Direction)
+        {
+            BuildDoor();
+        }
+
+        private void BuildDoor()
+        {
+            ComplexType = ComplexItemType.ComplexObject;
+            TypeOfBlock = BlockType.WoodDoor;
+            TypeOfItem = ItemType.WoodDoor;
+
+            // Closed: blocks movement
+            CanPhysicsPassThough = false;
+            ObjectSize = new Vector3(1, 2, 1);
+            Bounds = new BoundingBox(Position, Position + ObjectSize);
+        }
+
+        public override void LoadContent()
+        {
+            if (HasBeenLoaded == true) { return; }
+            HasBeenLoaded = true;
+        }
+
+        public override void Render(Region in_Region)
+        {
+            return;
+        }
+
+        public override void PrimaryAction(GameTime in_GameTime)
+        {
+            return;
+        }
+
+        public override void SecondaryAction(GameTime in_GameTime)
+        {
+            return;
+        }
+
+        public override void Poke()
+        {
+            // Open or close the door
+            CanPhysicsPassThough = !CanPhysicsPassThough;
+        }
+
+        public override void AddToWorld(Point3D in_InPos)
+        {
+            return;
+        }
+
+        public override void RemoveFromWorld(Point3D in_InPos)
+        {
+            LightingManager.LM_PipeLine.AddRegionToAsyncProcessViaBlockPosition(in_InPos);
+        }
+
+        protected override void SaveItem(StreamWriter sw)
+        {
+            MyExtensions.WriteLine(Position, sw);
+            MyExtensions.WriteLine((int)Direction, sw);
+            MyExtensions.WriteLine(CanPhysicsPassThough ? 1 : 0, sw);
+        }
+
+        protected override void LoadItem(StreamReader sr)
+        {
+            Position = MyExtensions.Read(Vector3.Zero, sr);
+            Direction = (ItemDirection)MyExtensions.Read(0, sr);
+            CanPhysicsPassThough = MyExtensions.Read(0, sr) == 1;
+            Bounds = new BoundingBox(Position, Position + ObjectSize);
+            HasLoadedFromFile = true;
+        }
+    }
+}

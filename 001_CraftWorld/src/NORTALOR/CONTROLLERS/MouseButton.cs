@@ -1,0 +1,11 @@
+namespace NORTALOR.CONTROLLERS
+{
+    public enum MouseButton
+    {
+        Left,
+        Right,
+        LeftButton = Left,
+        LeftMouse = Left,
+        LEFT = Left,
+    }
+}

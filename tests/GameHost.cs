@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Xna.Framework.Input;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Craft_World;
+
+namespace CraftWorld.Tests
+{
+    /// <summary>
+    /// One game for the whole test run, made and driven on one thread (its window and GL context live there).
+    /// Saves go to a fresh folder, not the user's own store.
+    /// </summary>
+    public static class GameHost
+    {
+        static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+        static MainGame Game;
+
+        // What the desktop platform's own loop does after each frame: the graphics work other threads
+        // (the loading screen's) queued for this one. RunOneFrame alone leaves it waiting.
+        static readonly MethodInfo RunQueuedDeviceWork = typeof(Microsoft.Xna.Framework.Game).Assembly
+            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+
+        [ModuleInitializer]
+        internal static void UseTemporaryStore()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "CraftWorldTests-" + Environment.ProcessId);
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+            Environment.SetEnvironmentVariable("ALSOFT_DRIVERS", "null");
+            new Thread(() => { foreach (Action a in Work.GetConsumingEnumerable()) a(); }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Runs in_Action on the game thread, with the game started (splash screen added).</summary>
+        public static void Run(Action<MainGame> in_Action)
+        {
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                Work.Add(() =>
+                {
+                    try
+                    {
+                        if (Game == null)
+                        {
+                            Game = new MainGame();
+                            Game.RunOneFrame();
+                        }
+                        in_Action(Game);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (error != null)
+                ExceptionDispatchInfoThrow(error);
+        }
+
+        /// <summary>Runs whole frames of the real game loop until in_Until holds; false after in_Seconds.</summary>
+        public static bool RunFramesUntil(MainGame in_Game, Func<bool> in_Until, double in_Seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(in_Seconds);
+            while (!in_Until())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                in_Game.RunOneFrame();
+                RunQueuedDeviceWork.Invoke(null, null);
+            }
+            return true;
+        }
+
+        /// <summary>Holds exactly these keys down, as the desktop platform reports them to Keyboard.GetState.</summary>
+        public static void HoldKeys(params Keys[] in_Keys)
+        {
+            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { new List<Keys>(in_Keys) });
+        }
+
+        /// <summary>True once the game has asked its platform to end (Game.Exit), which then clears the request.</summary>
+        public static bool TakeExitRequest(MainGame in_Game)
+        {
+            object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(in_Game);
+            FieldInfo exiting = platform.GetType().GetField("_isExiting", BindingFlags.Instance | BindingFlags.NonPublic);
+            bool requested = (int)exiting.GetValue(platform) > 0;
+            exiting.SetValue(platform, 0);
+            return requested;
+        }
+
+        static void ExceptionDispatchInfoThrow(Exception in_Error)
+        {
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(in_Error).Throw();
+        }
+    }
+}
