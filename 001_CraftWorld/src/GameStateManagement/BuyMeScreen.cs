@@ -53,18 +53,6 @@ namespace GameStateManagement
             IsOpen = false;
         }
 
-        public override void Update(GameTime in_GameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
-        {
-            // Bought: the time limit is gone, back to the game
-            if (Guide.IsTrialMode == false && IsExiting == false)
-            {
-                Craft_World.WorldEngine.Settings.IsTrialMode = false;
-                ExitScreen();
-            }
-
-            base.Update(in_GameTime, otherScreenHasFocus, coveredByOtherScreen);
-        }
-
         public override void Draw(GameTime in_GameTime)
         {
             g_Camera2D.BeginHudRender(BlendState.NonPremultiplied);

@@ -9,7 +9,7 @@ using MyExtensions = System.MyExtensions;
 namespace Craft_World.Source.Gameplay
 {
     /// <summary>
-    /// A two block high wooden door, poking it opens or closes it.
+    /// A two block high wooden door that blocks the way.
     /// </summary>
     public class WO_WoodDoor : WorldObjectBase
     {
@@ -31,7 +31,6 @@ namespace Craft_World.Source.Gameplay
             TypeOfBlock = BlockType.WoodDoor;
             TypeOfItem = ItemType.WoodDoor;
 
-            // Closed: blocks movement
             CanPhysicsPassThough = false;
             ObjectSize = new Vector3(1, 2, 1);
             Bounds = new BoundingBox(Position, Position + ObjectSize);
@@ -60,8 +59,7 @@ namespace Craft_World.Source.Gameplay
 
         public override void Poke()
         {
-            // Open or close the door
-            CanPhysicsPassThough = !CanPhysicsPassThough;
+            return;
         }
 
         public override void AddToWorld(Point3D in_InPos)
@@ -78,14 +76,12 @@ namespace Craft_World.Source.Gameplay
         {
             MyExtensions.WriteLine(Position, sw);
             MyExtensions.WriteLine((int)Direction, sw);
-            MyExtensions.WriteLine(CanPhysicsPassThough ? 1 : 0, sw);
         }
 
         protected override void LoadItem(StreamReader sr)
         {
             Position = MyExtensions.Read(Vector3.Zero, sr);
             Direction = (ItemDirection)MyExtensions.Read(0, sr);
-            CanPhysicsPassThough = MyExtensions.Read(0, sr) == 1;
             Bounds = new BoundingBox(Position, Position + ObjectSize);
             HasLoadedFromFile = true;
         }
