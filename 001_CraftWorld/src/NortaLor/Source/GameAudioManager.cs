@@ -55,6 +55,8 @@ namespace NortaLor.Source
         {
             string path = Path.Combine(ContentRoot, MusicDirectory + in_Name + MusicExtension);
 
+            // The last song holds one of OpenAL's few voices (sound effects share them) until disposed.
+            StopSong();
             CurrentSong = Song.FromUri(in_Name, new Uri(path));
             MediaPlayer.Play(CurrentSong);
         }
@@ -64,6 +66,8 @@ namespace NortaLor.Source
             if (MediaPlayer.State != MediaState.Stopped)
                 MediaPlayer.Stop();
 
+            if (CurrentSong != null)
+                CurrentSong.Dispose();
             CurrentSong = null;
         }
 
