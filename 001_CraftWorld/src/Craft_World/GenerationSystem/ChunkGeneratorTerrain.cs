@@ -1,10 +1,11 @@
 using Craftworld.Peldeza.world.chunk;
 using NORTALOR.MATH;
+using Craftworld.Peldeza.utilities;
 
 namespace Craftworld.Peldeza.generators
 {
 
-    public class ChunkGeneratorTerrain : ChunkGenerator
+    public class ChunkGeneratorTerrain : ChunkGenerator, Craft_World.WorldEngine.Generators.IRegionGenerator
     {
         //3D helpers
         protected internal const int SAMPLE_RATE_3D_HOR = 8;
@@ -93,6 +94,47 @@ namespace Craftworld.Peldeza.generators
                 Step3(c, ref DensityMap, ref HumidityMap, ref TemperatureMap, ref NoiseMap, x);
             }
         }
+        /// <summary>
+        /// Generates the region's chunk and copies its blocks in; the region keeps the chunk's array layout.
+        /// </summary>
+        public void GenerateRegionDirectly(int xWidth, int yHeight, int zLength, NortaLor.Source.Types.RegionPoint RegionPosition, Craft_World.WorldEngine.Region in_Region)
+        {
+            Chunk c = new Chunk(new Microsoft.Xna.Framework.Vector3(RegionPosition.X, 0, RegionPosition.Z));
+            FastRandom.SetQuickSeed(RegionPosition.X * 7919 + RegionPosition.Z); // the sand edge's jitter repeats with the region
+            generate(c);
+
+            for (int x = 0; x < xWidth; ++x)
+            {
+                for (int z = 0; z < zLength; ++z)
+                {
+                    int Column = (x * zLength + z) * yHeight;
+                    for (int y = 0; y < yHeight; ++y)
+                    {
+                        in_Region.BlockData[Column + y] = y < Chunk.chunkDimensionY ? ToBlockType(c.getBlock(x, y, z)) : Craft_World.WorldEngine.BlockType.None;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The chunk's block numbers as BlockTypes: 1 the bottom layer, 70 water up to the water level, 20 rock,
+        /// 77 the inner layer's other stone, 60 sand, 30 dirt, 50 grass on the top block; 0 (and anything else) air.
+        /// </summary>
+        private static Craft_World.WorldEngine.BlockType ToBlockType(byte in_Block)
+        {
+            switch (in_Block)
+            {
+                case 1: return Craft_World.WorldEngine.BlockType.BedRock;
+                case 70: return Craft_World.WorldEngine.BlockType.Water;
+                case 20: return Craft_World.WorldEngine.BlockType.Rock;
+                case 77: return Craft_World.WorldEngine.BlockType.Gravel;
+                case 60: return Craft_World.WorldEngine.BlockType.Sand;
+                case 30: return Craft_World.WorldEngine.BlockType.Dirt;
+                case 50: return Craft_World.WorldEngine.BlockType.Grass;
+                default: return Craft_World.WorldEngine.BlockType.None;
+            }
+        }
+
         private void Step4(Chunk c, ref float[,,] DensityMap, int x)
         {
             if (x % SAMPLE_RATE_3D_HOR == 0)

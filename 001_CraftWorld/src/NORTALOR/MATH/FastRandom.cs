@@ -1,9 +1,13 @@
+// ChunkGeneratorTerrain imports both NORTALOR.MATH and Craftworld.Peldeza.utilities and names FastRandom bare:
+// the bare name means this one.
+global using FastRandom = NORTALOR.MATH.FastRandom;
+
 namespace NORTALOR.MATH
 {
     /// <summary>
-    /// utilities.FastRandom's engine name.
+    /// Craftworld.Peldeza.utilities.FastRandom's engine name.
     /// </summary>
-    public class FastRandom : utilities.FastRandom
+    public class FastRandom : Craftworld.Peldeza.utilities.FastRandom
     {
         public FastRandom()
         {

@@ -1,13 +1,13 @@
 using System;
 
-namespace utilities
+namespace Craftworld.Peldeza.utilities
 {
     /// <summary>
     /// Xorshift random numbers: quick, and the same sequence for the same seed.
     /// </summary>
     public class FastRandom
     {
-        private static readonly FastRandom Quick = new FastRandom();
+        private static FastRandom Quick = new FastRandom();
 
         private long Seed;
 
@@ -52,6 +52,14 @@ namespace utilities
         public static float GetQuickFloat(float in_Min, float in_Max)
         {
             return in_Min + (float)Quick.NextDouble() * (in_Max - in_Min);
+        }
+
+        /// <summary>
+        /// Restarts the shared generator, so what follows repeats for the same seed.
+        /// </summary>
+        public static void SetQuickSeed(int in_Seed)
+        {
+            Quick = new FastRandom(in_Seed);
         }
     }
 }

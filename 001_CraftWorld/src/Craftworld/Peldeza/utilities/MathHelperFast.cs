@@ -1,4 +1,4 @@
-namespace utilities
+namespace Craftworld.Peldeza.utilities
 {
     public class MathHelperFast
     {

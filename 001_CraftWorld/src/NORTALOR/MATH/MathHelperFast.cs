@@ -1,9 +1,0 @@
-namespace NORTALOR.MATH
-{
-    /// <summary>
-    /// utilities.MathHelperFast's engine name.
-    /// </summary>
-    public class MathHelperFast : utilities.MathHelperFast
-    {
-    }
-}
