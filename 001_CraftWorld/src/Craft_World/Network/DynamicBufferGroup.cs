@@ -51,7 +51,7 @@ namespace Craft_World.Network
             ReleaseMemory();
 
             BufferVertices = new DynamicVertexBuffer(device, typeof(VertexPositionColorTexture), in_VertexCount, BufferUsage.WriteOnly);
-            BufferIndices = new DynamicIndexBuffer(device, typeof(ushort), (int)(in_VertexCount * RegionBufferManager.BufferMulti), BufferUsage.WriteOnly);
+            BufferIndices = new DynamicIndexBuffer(device, IndexElementSize.SixteenBits, (int)(in_VertexCount * RegionBufferManager.BufferMulti), BufferUsage.WriteOnly);
 
             UsedVertexCount = 0;
             UsedIndiceCount = 0;

@@ -39,7 +39,7 @@ namespace Craft_World.Network
                 var newSize = PeldezaMath.Rand.Next(DefaultBufferSizeMin, DefaultBufferSizeMax);
 
                 DynamicVertexBuffer vert = new DynamicVertexBuffer(g_Camera2D.Device, typeof(Craft_World.Vertex.VertexPositionColorTexture), newSize, BufferUsage.WriteOnly);
-                DynamicIndexBuffer ind = new DynamicIndexBuffer(g_Camera2D.Device, typeof(ushort), (int)(newSize * BufferMulti), BufferUsage.WriteOnly);
+                DynamicIndexBuffer ind = new DynamicIndexBuffer(g_Camera2D.Device, IndexElementSize.SixteenBits, (int)(newSize * BufferMulti), BufferUsage.WriteOnly);
                 WorldVertexBuffers.Add(new DynamicBufferGroup(ref vert, ref ind));
             }
         }
@@ -118,7 +118,7 @@ namespace Craft_World.Network
                 try
                 {
                     vert = new DynamicVertexBuffer(g_Camera2D.Device, typeof(Craft_World.Vertex.VertexPositionColorTexture), newSize, BufferUsage.WriteOnly);
-                    ind = new DynamicIndexBuffer(g_Camera2D.Device, typeof(ushort), (ushort)(newSize * BufferMulti), BufferUsage.WriteOnly);
+                    ind = new DynamicIndexBuffer(g_Camera2D.Device, IndexElementSize.SixteenBits, (ushort)(newSize * BufferMulti), BufferUsage.WriteOnly);
                 }
                 catch (Exception)
                 {
