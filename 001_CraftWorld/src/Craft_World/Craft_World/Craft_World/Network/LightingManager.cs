@@ -59,6 +59,7 @@ namespace Craft_World.Network
 
             LM_PipeLine.DigLightsToProcess = new Queue<Point3D>();
             LM_BlockPlace.DigLightsToProcess = new Queue<Point3D>();
+            LM_BlockPlace.BlocksToProcess = new Queue<Point3D>(1024);
         }
 
         #region Propagation Methods

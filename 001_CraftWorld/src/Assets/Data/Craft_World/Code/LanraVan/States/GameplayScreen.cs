@@ -164,6 +164,7 @@ namespace LanraVan.States
             Craft_World.BookSystem.BookManagerBase.GET.LoadContent();
             EquipmentManager.GET.LoadContent();
             EquipmentManager.GET.Initialize();
+            SyleMex.WorldEngine.DroppedBlockOrItemManager.GET.LoadContent();
             SkyDome.GET.LoadContent();
             SkyDome.GET.Startup(g_Camera2D.Device);
             g_PhoneSkyBox.GET.Startup(g_Camera2D.Device);
