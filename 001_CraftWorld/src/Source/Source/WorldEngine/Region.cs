@@ -900,7 +900,7 @@ namespace Craft_World.WorldEngine
                     {
                         BlockBright = ERRORLIGHTING;
                     }
-                    BlockBright -= 20;
+                    BlockBright = (byte)Math.Max(0, BlockBright - 20);
                     byte quartLightBlockBrightTL = (byte)(BlockBright * aoTL);
                     byte quartLightBlockBrightTR = (byte)(BlockBright * aoTR);
                     byte quartLightBlockBrightBL = (byte)(BlockBright * aoBL);
@@ -932,7 +932,7 @@ namespace Craft_World.WorldEngine
                     {
                         BlockBright = ERRORLIGHTING;
                     }
-                    BlockBright -= 20;
+                    BlockBright = (byte)Math.Max(0, BlockBright - 20);
                     byte quartLightBlockBrightTL1 = (byte)(BlockBright * aoTL);
                     byte quartLightBlockBrightTR1 = (byte)(BlockBright * aoTR);
                     byte quartLightBlockBrightBL1 = (byte)(BlockBright * aoBL);
@@ -980,7 +980,7 @@ namespace Craft_World.WorldEngine
                     {
                         BlockBright = LightingData[index1];
                     }
-                    BlockBright -= 39;
+                    BlockBright = (byte)Math.Max(0, BlockBright - 39);
                     byte quartLightBlockBrightTL3 = (byte)(BlockBright * aoTL);
                     byte quartLightBlockBrightTR3 = (byte)(BlockBright * aoTR);
                     byte quartLightBlockBrightBL3 = (byte)(BlockBright * aoBL);
@@ -1012,7 +1012,7 @@ namespace Craft_World.WorldEngine
                     {
                         BlockBright = ERRORLIGHTING;
                     }
-                    BlockBright -= 20;
+                    BlockBright = (byte)Math.Max(0, BlockBright - 20);
                     byte quartLightBlockBrightTL4 = (byte)(BlockBright * aoTL);
                     byte quartLightBlockBrightTR4 = (byte)(BlockBright * aoTR);
                     byte quartLightBlockBrightBL4 = (byte)(BlockBright * aoBL);
@@ -1044,7 +1044,7 @@ namespace Craft_World.WorldEngine
                     {
                         BlockBright = ERRORLIGHTING;
                     }
-                    BlockBright -= 20;
+                    BlockBright = (byte)Math.Max(0, BlockBright - 20);
                     byte quartLightBlockBrightTL5 = (byte)(BlockBright * aoTL);
                     byte quartLightBlockBrightTR5 = (byte)(BlockBright * aoTR);
                     byte quartLightBlockBrightBL5 = (byte)(BlockBright * aoBL);
@@ -1366,6 +1366,8 @@ namespace Craft_World.WorldEngine
         public void ResetAndReadyForPipeline(RegionPoint in_Position)
         {
             RegionPosition = in_Position;
+            AsyncGeneratingDone = AsyncLightingDone = false; // a pooled region's old state must not pass for the new one's
+            CurrentUnsavedEditCount = LightingFunctionCount = 0;
             RegionObjects.Clear();
 
             SHOULDJUSTBUFFERFLIP = false;
@@ -1559,7 +1561,7 @@ namespace Craft_World.WorldEngine
                 {
                     return BlockType.BedRock;
                 }
-                else if (rely > Settings.RegionSizeY)
+                else if (rely >= Settings.RegionSizeY)
                 {
                     return BlockType.None;
                 }
@@ -1685,7 +1687,7 @@ namespace Craft_World.WorldEngine
                 {
                     return 128;
                 }
-                else if (rely > Settings.RegionSizeY)
+                else if (rely >= Settings.RegionSizeY)
                 {
                     return 128;
                 }
