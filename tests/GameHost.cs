@@ -6,7 +6,12 @@ using Microsoft.Xna.Framework.Input;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Linq;
 using Craft_World;
+using Craft_World.WorldEngine;
+using GameStateManagement;
+using LanraVan.States;
+using Xunit;
 
 namespace CraftWorld.Tests
 {
@@ -82,6 +87,36 @@ namespace CraftWorld.Tests
         {
             typeof(Keyboard).GetMethod("SetKeys", BindingFlags.Static | BindingFlags.NonPublic)
                 .Invoke(null, new object[] { new List<Keys>(in_Keys) });
+        }
+
+        /// <summary>Presses and releases a key over two frames.</summary>
+        public static void Press(MainGame in_Game, Keys in_Key)
+        {
+            HoldKeys(in_Key);
+            in_Game.RunOneFrame();
+            HoldKeys();
+            in_Game.RunOneFrame();
+        }
+
+        /// <summary>Plays World 1 as a player reaches it: world select, its first slot, the loading screen, the game.</summary>
+        public static void EnterWorld(MainGame in_Game)
+        {
+            g_ScreenManager.GET.AddScreen(new WorldSelectScreen());
+            Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is WorldSelectScreen && s.ScreenState == ScreenState.Active), 10));
+            Press(in_Game, Keys.Enter);
+            Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
+                && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 90));
+        }
+
+        /// <summary>Leaves the world as the pause window's Exit does (saving it) and waits for the main menu.</summary>
+        public static void LeaveWorld(MainGame in_Game)
+        {
+            g_ScreenManager.GET.AddScreen(new QuittingScreen(false));
+            g_ScreenManager.GET.GetScreens().First(s => s is GameplayScreen).ExitScreen();
+            Assert.True(RunFramesUntil(in_Game, () => !g_ScreenManager.GET.GetScreens().Any(s => s is QuittingScreen || s is GameplayScreen)
+                && g_ScreenManager.GET.GetScreens().Any(s => s is MainMenuScreen), 60));
+            Settings.GameSettings.LastSelectedWorld = -1;
+            Settings.GET.Save();
         }
 
         /// <summary>True once the game has asked its platform to end (Game.Exit), which then clears the request.</summary>

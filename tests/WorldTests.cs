@@ -18,14 +18,6 @@ namespace CraftWorld.Tests
 {
     public class WorldTests
     {
-        static void Press(Microsoft.Xna.Framework.Game in_Game, Keys in_Key)
-        {
-            GameHost.HoldKeys(in_Key);
-            in_Game.RunOneFrame();
-            GameHost.HoldKeys();
-            in_Game.RunOneFrame();
-        }
-
         static Region Generate(int in_Seed, int in_X, int in_Z)
         {
             ChunkGenerator._pGen1 = new PerlinNoise(in_Seed);
@@ -47,7 +39,7 @@ namespace CraftWorld.Tests
             {
                 g_ScreenManager.GET.AddScreen(new WorldSelectScreen());
                 Assert.True(GameHost.RunFramesUntil(game, () => g_ScreenManager.GET.GetScreens().Any(s => s is WorldSelectScreen && s.ScreenState == ScreenState.Active), 10));
-                Press(game, Keys.Enter);
+                GameHost.Press(game, Keys.Enter);
                 Assert.Equal(1, Settings.GameSettings.LastSelectedWorld);
                 Assert.Equal("World 1", GameManager.GET.CurrentWorldSummary.GetCurrentWorldName);
 
@@ -68,16 +60,10 @@ namespace CraftWorld.Tests
                 Assert.True(GameHost.RunFramesUntil(game, () => r.AsyncGeneratingDone, 30));
                 BlockType[] generated = (BlockType[])r.BlockData.Clone();
                 Array.Fill(r.BlockData, BlockType.Brick);
-                Press(game, Keys.X);
+                GameHost.Press(game, Keys.X);
                 Assert.Equal(generated, r.BlockData);
 
-                // back to the main menu through the quitting screen
-                g_ScreenManager.GET.AddScreen(new QuittingScreen(false));
-                g_ScreenManager.GET.GetScreens().First(s => s is GameplayScreen).ExitScreen();
-                Assert.True(GameHost.RunFramesUntil(game, () => !g_ScreenManager.GET.GetScreens().Any(s => s is QuittingScreen || s is GameplayScreen)
-                    && g_ScreenManager.GET.GetScreens().Any(s => s is MainMenuScreen), 60));
-                Settings.GameSettings.LastSelectedWorld = -1;
-                Settings.GET.Save();
+                GameHost.LeaveWorld(game);
             });
         }
 
