@@ -42,6 +42,8 @@ namespace Craft_World
 
             Content.RootDirectory = "Content";
             IsMouseVisible = true;
+            // One update per drawn frame: the screens read their clicks in Draw, so no click may fall between two updates.
+            IsFixedTimeStep = false;
         }
 
         protected override void Initialize()
