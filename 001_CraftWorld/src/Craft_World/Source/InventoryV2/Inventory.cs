@@ -92,7 +92,6 @@ namespace Craft_World.Inventory
 
             g_Controller.GET.AddInputEvent(() => { return g_Controller.GET.IsKeyDown(Keys.I)
                                                                                 && (PeldezaGame.GameDebug == null
-                                                                                  || PeldezaGame.GameDebug.DebugCommandUI.Focused
                                                                                   || PeldezaGame.GameDebug.DebugCommandUI.Focused == false); }, () =>
                     {
                         InventoryWindow.ToggleOpenOrClosed();
@@ -400,7 +399,7 @@ namespace Craft_World.Inventory
         public void SaveInventory(StreamWriter sw)
         {
             sw.WriteLine(Inventory.SaveFileVersion);
-            for (int Y = 0; Y < InventoryAreaX; Y++)
+            for (int Y = 0; Y < InventoryAreaY; Y++)
             {
                 for (int X = 0; X < InventoryAreaX; X++)
                 {
@@ -425,7 +424,7 @@ namespace Craft_World.Inventory
              
             int FileVersion = byte.Parse(sr.ReadLine());
 
-            for (int Y = 0; Y < InventoryAreaX; Y++)
+            for (int Y = 0; Y < InventoryAreaY; Y++)
             {
                 for (int X = 0; X < InventoryAreaX; X++)
                 {
@@ -488,7 +487,7 @@ namespace Craft_World.Inventory
                 }
             }
 
-            HeldIndex = int.MaxValue.Read(sr);
+            HeldIndex = 0.Read(sr);
             PlayerBelt[HeldIndex, 0].SetAsHeldStack();
         }
 
