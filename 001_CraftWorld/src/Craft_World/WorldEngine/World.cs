@@ -334,6 +334,7 @@ namespace Craft_World.WorldEngine
             g_Camera2D.Device.RasterizerState = rs;
             g_Camera2D.Device.SamplerStates[0] = SamplerState.PointClamp;
             RenderRegionsSolid(in_GameTime);
+            RenderRegionObjects();
 
             g_LineManager.GET.Render(((Camera3D)PeldezaGame.GameCamera).View, ((Camera3D)PeldezaGame.GameCamera).Projection);
 
@@ -344,6 +345,9 @@ namespace Craft_World.WorldEngine
             {
                 RegionsToRenderThisFrame[i].SimpleDrawWater();
             }
+            Vector3 CameraPosition = ((Camera3D)PeldezaGame.GameCamera).Position;
+            Vector3 CameraForward = ((Camera3D)PeldezaGame.GameCamera).rotationMatrix.Forward;
+            UniversalParticleManager.GET.Render(in_GameTime, ref ((Camera3D)PeldezaGame.GameCamera).View, ref ((Camera3D)PeldezaGame.GameCamera).Projection, ref CameraPosition, ref CameraForward);
             EquipmentManager.GET.Draw(in_GameTime);
             if (BlockAtSafe((int)((Camera3D)PeldezaGame.GameCamera).Position.X, (int)((Camera3D)PeldezaGame.GameCamera).Position.Y, (int)((Camera3D)PeldezaGame.GameCamera).Position.Z) == BlockType.Water)
             {
@@ -452,6 +456,22 @@ namespace Craft_World.WorldEngine
                     {
                         RegionsToRenderThisFrame[i].SimpleDraw();
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws the placed objects (torches, lanterns, paintings, doors) of the regions drawn this frame.
+        /// </summary>
+        private void RenderRegionObjects()
+        {
+            for (int i = 0; i < RegionsToRenderThisFrame.Count; ++i)
+            {
+                Region r = RegionsToRenderThisFrame[i].ParentRegion;
+                for (int j = 0; j < r.RegionObjects.Count; j++)
+                {
+                    r.RegionObjects[j].LoadContent();
+                    r.RegionObjects[j].Render(r);
                 }
             }
         }
@@ -1743,6 +1763,7 @@ namespace Craft_World.WorldEngine
                 while (LightQueue.Count > 0)
                 {
                     Region r = LightQueue.Dequeue();
+                    LM_PipeLine.GatherRegionLightSources(r);
                     AddRegionToBuild(ref r);
                 }
                 M.Stop(true);
@@ -1896,6 +1917,7 @@ namespace Craft_World.WorldEngine
                 {
                     // Generate downlighting
                     LM_PipeLine.GenerateBaseDownlighting(RegionToProcess);
+                    LM_BlockPlace.GatherRegionLightSources(RegionToProcess);
 
                     RegionToProcess.BuildGraphicsVertexBuffers(false);
                     RegionToProcess.RecalculateBounds();

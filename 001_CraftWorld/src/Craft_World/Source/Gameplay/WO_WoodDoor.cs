@@ -2,7 +2,10 @@ using System.IO;
 using Craft_World.Inventory;
 using Craft_World.Network;
 using Craft_World.WorldEngine;
+using Craft_World.Cameras;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using NortaLor.Source;
 using NORTALOR.MATH;
 using MyExtensions = System.MyExtensions;
 
@@ -13,6 +16,8 @@ namespace Craft_World.Source.Gameplay
     /// </summary>
     public class WO_WoodDoor : WorldObjectBase
     {
+        static Model MyModel;
+
         public WO_WoodDoor()
             : base()
         {
@@ -40,11 +45,22 @@ namespace Craft_World.Source.Gameplay
         {
             if (HasBeenLoaded == true) { return; }
             HasBeenLoaded = true;
+
+            MyModel = NORTALOR.CONTENT.g_ContentLoader.GameContent.Load<Model>("Models\\Items\\WoodDoor");
         }
 
+        /// <summary>
+        /// Stands the door in its cell, turned to face the way it was placed.
+        /// </summary>
         public override void Render(Region in_Region)
         {
-            return;
+            float Rotation = (Direction == ItemDirection.N || Direction == ItemDirection.S) ? MathHelper.PiOver2 : 0f;
+
+            BasicEffect Effect = (BasicEffect)MyModel.Meshes[0].Effects[0];
+            Effect.World = Matrix.CreateRotationY(Rotation) * Matrix.CreateTranslation(Position + new Vector3(0.5f, 0f, 0.5f));
+            Effect.View = ((Camera3D)PeldezaGame.GameCamera).View;
+            Effect.Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+            MyModel.Meshes[0].Draw();
         }
 
         public override void PrimaryAction(GameTime in_GameTime)

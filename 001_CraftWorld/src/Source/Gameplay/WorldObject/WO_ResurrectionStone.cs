@@ -21,6 +21,7 @@ namespace Craft_World.Source.Gameplay
             : base(in_Pos, ItemType.ResurrectionStone, in_Direction)
         {
             SetupRessurectionStone();
+            Bounds = new BoundingBox(in_Pos, in_Pos + Vector3.One);
             com.mtiks.winmobile.mtiks.Instance.postEventAttributes("Has placed a " + TypeOfBlock, new Dictionary<string, string> { { "Location :", in_Pos.ToString() } });
         }
 
@@ -63,7 +64,11 @@ namespace Craft_World.Source.Gameplay
             Player.GET.HasPlacedRessurectionStone = false;
             Player.GET.SpawnPosition = Player.GET.GetDefaultSpawnPosition;
         }
-        protected override void SaveItem(StreamWriter sw){}
-        protected override void LoadItem(StreamReader sr) { }
+        protected override void SaveItem(StreamWriter sw) { System.MyExtensions.WriteLine(Position, sw); }
+        protected override void LoadItem(StreamReader sr)
+        {
+            Position = System.MyExtensions.Read(Vector3.Zero, sr);
+            Bounds = new BoundingBox(Position, Position + Vector3.One);
+        }
     }
 }

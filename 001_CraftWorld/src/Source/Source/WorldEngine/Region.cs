@@ -116,7 +116,7 @@ namespace Craft_World.WorldEngine
         /// </summary>
         public void LoadRegionObjects()
         {
-            int L = 0;
+            int L = RegionObjects.Count;
             for (int i = 0; i < L; i++)
             {
                 RegionObjects[i].LoadFromFile();
@@ -1085,7 +1085,7 @@ namespace Craft_World.WorldEngine
         /// </summary>
         public void AddBlock(int x, int y, int z, BlockType blockType)
         {
-            if ((byte)blockType >= 100)
+            if (blockType >= BlockType.ERROR)
             {
                 //we're out of bounds and need to blow it off, it might signify a wireblock switch
                 return;

@@ -882,9 +882,47 @@ namespace Craft_World.Network
             if (r != null)
             {
                 World.GET.AsyncRebuildRegion(r);
+
+                // a light source's light reaches into the neighbours too
+                foreach (Region n in new Region[] { r._N, r._S, r._E, r._W, r._NE, r._NW, r._SE, r._SW })
+                {
+                    if (n != null && n.AsyncProcessStage == ProcessStage.Ready)
+                        World.GET.AsyncRebuildRegion(n);
+                }
                 World.GET.IsMicroPipeAsleep = false;
                 World.GET.PlacementSignaler.Set();
             }
+        }
+
+        /// <summary>
+        /// After a region's downlighting: lights the cells around each torch and lantern in it and in its neighbours.
+        /// </summary>
+        public void GatherRegionLightSources(Region in_Region)
+        {
+            BlocksToProcess.Clear();
+
+            foreach (Region n in new Region[] { in_Region, in_Region._N, in_Region._S, in_Region._E, in_Region._W, in_Region._NE, in_Region._NW, in_Region._SE, in_Region._SW })
+            {
+                if (n == null)
+                    continue;
+
+                for (int i = 0; i < n.RegionObjects.Count; i++)
+                {
+                    Craft_World.Source.Gameplay.WorldObjectBase o = n.RegionObjects[i];
+                    if (o.TypeOfBlock == BlockType.Torch || o.TypeOfBlock == BlockType.Lantern)
+                    {
+                        Point3D p = new Point3D(o.Position);
+                        int index = (p.x % Settings.RegionSizeXZ) * Region.MultiSize + (p.z % Settings.RegionSizeXZ) * Settings.RegionSizeY + p.y;
+                        byte light = o.TypeOfBlock == BlockType.Torch ? TORCHLIGHT : LANTERNLIGHT;
+
+                        if (n.LightingData[index] < light)
+                            n.LightingData[index] = light;
+                        EnqueBlock(p);
+                    }
+                }
+            }
+
+            PropogateCollectedLightSources();
         }
         public void PropogateCollectedLightSources()
         {
@@ -904,10 +942,42 @@ namespace Craft_World.Network
                     Point3D dynamicPos = new Point3D(pos.x % Settings.RegionSizeXZ, pos.y, pos.z % Settings.RegionSizeXZ);
 
                     int index = dynamicPos.x * Region.MultiSize + dynamicPos.z * Settings.RegionSizeY + dynamicPos.y;
+                    if (r.LightingData[index] <= MinimumLightStep)
+                        continue;
                     byte lightValue = (byte)(r.LightingData[index] - MinimumLightStep);
 
-                    LightingCheckBlockDown(dynamicPos.x, dynamicPos.y, dynamicPos.z, r, index, lightValue);
+                    LightingCheckBlock(pos + new Point3D(0, -1, 0), lightValue);
+                    LightingCheckBlock(pos + new Point3D(0, 1, 0), lightValue);
+                    LightingCheckBlock(pos + new Point3D(1, 0, 0), lightValue);
+                    LightingCheckBlock(pos + new Point3D(-1, 0, 0), lightValue);
+                    LightingCheckBlock(pos + new Point3D(0, 0, 1), lightValue);
+                    LightingCheckBlock(pos + new Point3D(0, 0, -1), lightValue);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Gives a cell (world position) this light when it is brighter than its own and the cell is not solid, and queues it to spread on.
+        /// </summary>
+        private void LightingCheckBlock(Point3D in_GlobalPosition, byte in_NextLightStep)
+        {
+            if (in_GlobalPosition.y < 0 || in_GlobalPosition.y >= Settings.RegionSizeY)
+                return;
+
+            Region r = World.GET.RegionsInMemory[(in_GlobalPosition.x / Settings.RegionSizeXZ) * Settings.RegionSizeXZ,
+                (in_GlobalPosition.z / Settings.RegionSizeXZ) * Settings.RegionSizeXZ];
+            if (r == null)
+                return;
+
+            int local = (in_GlobalPosition.x % Settings.RegionSizeXZ) * Region.MultiSize + (in_GlobalPosition.z % Settings.RegionSizeXZ) * Settings.RegionSizeY + in_GlobalPosition.y;
+            if ((r.BlockData[local] & BlockType.SolidPhysical) == BlockType.SolidPhysical)
+                return;
+
+            if (in_NextLightStep > r.LightingData[local])
+            {
+                r.LightingData[local] = in_NextLightStep;
+                EnqueBlock(in_GlobalPosition);
+                r.SolidVertsDirty = true;
             }
         }
 

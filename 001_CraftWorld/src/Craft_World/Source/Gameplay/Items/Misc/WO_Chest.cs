@@ -37,8 +37,10 @@ namespace Craft_World.Source.Gameplay
 
         private void BuildChest()
         {
+            ComplexType = ComplexItemType.ComplexObject;
             TypeOfBlock = BlockType.Chest;
             TypeOfItem = ItemType.Chest;
+            Bounds = new BoundingBox(Position, Position + Vector3.One);
 
             Items = new InventoryStack[ChestSpaceX, ChestSpaceY];
             ChestMenu = new MenuWindow("Chest", MenuManager.GET.LeftSideWindowPosition, MenuManager.GET.LeftWindowSize, ChestSpaceX, ChestSpaceY, WindowFocusType.MODAL);
@@ -133,6 +135,7 @@ namespace Craft_World.Source.Gameplay
             byte LoadedFileVersion = byte.Parse(sr.ReadLine());
 
             Position = MyExtensions.Read(Vector3.Zero, sr);
+            Bounds = new BoundingBox(Position, Position + Vector3.One);
 
             for (int X = 0; X < ChestSpaceX; X++)
             {

@@ -17,18 +17,19 @@ namespace Craft_World.Source.Gameplay
     {
         private static Model MyModel;
 
-        public WO_Lantern() : base() { }
+        public WO_Lantern() : base() { ComplexType = ComplexItemType.ComplexObject; TypeOfItem = ItemType.Lantern; TypeOfBlock = BlockType.Lantern; }
 
         public WO_Lantern(Vector3 in_Pos, ItemDirection in_Direction)
             : base(in_Pos, ItemType.Lantern, in_Direction)
         {
+            ComplexType = ComplexItemType.ComplexObject;
             ObjectSize = new Vector3(1.0f, 1.0f, 1.0f);
             Bounds = new Microsoft.Xna.Framework.BoundingBox(in_Pos, in_Pos + ObjectSize);
         }
 
         public override void LoadContent()
         {
-            MyModel = null;
+            MyModel = NORTALOR.CONTENT.g_ContentLoader.GameContent.Load<Model>("Models\\Items\\Lantern");
         }
 
         public override void Render(Region in_Region)
@@ -53,22 +54,19 @@ namespace Craft_World.Source.Gameplay
 
         public override void PrimaryAction(Microsoft.Xna.Framework.GameTime in_GameTime)
         {
-            throw new NotImplementedException("Action not implemented.");
         }
 
         public override void SecondaryAction(Microsoft.Xna.Framework.GameTime in_GameTime)
         {
-            throw new NotImplementedException("Action not implemented.");
         }
 
         public override void Poke()
         {
-            throw new NotImplementedException("Action not implemented.");
         }
 
         public override void AddToWorld(Point3D in_InPos)
         {
-            throw new NotImplementedException("Action not implemented.");
+            LightingManager.LM_PipeLine.AddRegionToAsyncProcessViaBlockPosition(in_InPos);
         }
 
         public override void RemoveFromWorld(Point3D in_InPos)
@@ -78,12 +76,16 @@ namespace Craft_World.Source.Gameplay
 
         protected override void SaveItem(StreamWriter sw)
         {
-            throw new NotImplementedException("Action not implemented.");
+            System.MyExtensions.WriteLine(Position, sw);
+            System.MyExtensions.WriteLine((int)Direction, sw);
         }
 
         protected override void LoadItem(StreamReader sr)
         {
-            throw new NotImplementedException("Action not implemented.");
+            Position = System.MyExtensions.Read(Vector3.Zero, sr);
+            Direction = (ItemDirection)System.MyExtensions.Read(0, sr);
+            Bounds = new Microsoft.Xna.Framework.BoundingBox(Position, Position + Vector3.One);
+            HasLoadedFromFile = true;
         }
     }
 }

@@ -18,10 +18,11 @@ namespace Craft_World.Source.Gameplay
 
 		public int MyPicture;
 		
-		public WO_Painting() { }
+		public WO_Painting() { ComplexType = ComplexItemType.ComplexObject; TypeOfItem = ItemType.Painting; TypeOfBlock = BlockType.Painting; }
 		
 		public WO_Painting(Vector3 in_Pos, ItemDirection in_Direction) : base(in_Pos, ItemType.Painting, in_Direction)
 		{
+			ComplexType = ComplexItemType.ComplexObject;
 			this.ObjectSize = new Vector3(1, 1, 1);
 			this.Bounds = new BoundingBox(in_Pos, in_Pos + ObjectSize);
 			
@@ -114,6 +115,7 @@ namespace Craft_World.Source.Gameplay
 			MyPicture = System.MyExtensions.Read(MyPicture, sr);
 			Position = System.MyExtensions.Read(Vector3.Zero, sr);
 			Direction = (ItemDirection)System.MyExtensions.Read(0, sr);
+			Bounds = new BoundingBox(Position, Position + Vector3.One);
 			HasLoadedFromFile = true;
 		}
 	}

@@ -21,7 +21,9 @@ namespace Craft_World.Source.Gameplay
         public WO_Torch()
             : base()
         {
-            /// Do nothing...
+            ComplexType = ComplexItemType.ComplexObject;
+            TypeOfItem = ItemType.Torch;
+            TypeOfBlock = BlockType.Torch;
         }
 
         public WO_Torch(long in_ID)
@@ -33,6 +35,7 @@ namespace Craft_World.Source.Gameplay
         public WO_Torch(Vector3 in_Pos, ItemDirection in_Direction)
             : base(in_Pos, ItemType.Torch, in_Direction)
         {
+            ComplexType = ComplexItemType.ComplexObject;
             ObjectSize = new Vector3(1, 1, 1);
             Bounds = new BoundingBox(in_Pos, in_Pos + ObjectSize);
         }
@@ -64,6 +67,7 @@ namespace Craft_World.Source.Gameplay
 			((BasicEffect)MyModel.Meshes[0].Effects[0]).View = ((Camera3D)PeldezaGame.GameCamera).View;
 			((BasicEffect)MyModel.Meshes[0].Effects[0]).World = Matrix.CreateRotationY(MathHelper.Pi * Offset) * Matrix.CreateTranslation(Position + Vector3.Transform(new Vector3(0.5f, 0.0f, 0.0f), Matrix.CreateRotationY(MathHelper.Pi * Offset)));
 			((BasicEffect)MyModel.Meshes[0].Effects[0]).Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+			MyModel.Meshes[0].Draw();
 		}
 
         public override void PrimaryAction(GameTime in_GameTime)
@@ -73,16 +77,16 @@ namespace Craft_World.Source.Gameplay
 
         public override void SecondaryAction(GameTime in_GameTime)
         {
-            throw new System.NotImplementedException("Action not implemented.");
+            LanraVan.Player.GET.DigBlock(DiggingDamage, in_GameTime);
         }
 
         public override void Poke()
         {
-            throw new System.NotImplementedException("Action not implemented.");
         }
 
         public override void AddToWorld(Point3D in_InPos)
         {
+            LightingManager.LM_PipeLine.AddRegionToAsyncProcessViaBlockPosition(in_InPos);
 		}
 
         public override void RemoveFromWorld(Point3D in_InPos)
@@ -92,11 +96,16 @@ namespace Craft_World.Source.Gameplay
 
         protected override void SaveItem(StreamWriter sw)
         {
-            throw new System.NotImplementedException("Action not implemented.");
+            System.MyExtensions.WriteLine(Position, sw);
+            System.MyExtensions.WriteLine((int)Direction, sw);
         }
 
         protected override void LoadItem(StreamReader sr)
         {
+            Position = System.MyExtensions.Read(Vector3.Zero, sr);
+            Direction = (ItemDirection)System.MyExtensions.Read(0, sr);
+            Bounds = new BoundingBox(Position, Position + Vector3.One);
+            HasLoadedFromFile = true;
         }
     }
 }
