@@ -17,7 +17,7 @@ namespace Craft_World.Source.Gameplay
         public WO_DebugCamera(long in_ID) : base(in_ID)
         {
             MaxDegradationHP = 100;
-            DegradationHP = MaxDegradationHP;
+            internalDegradationHP = MaxDegradationHP;
             ComplexType = ComplexItemType.ComplexObject;
             TypeOfItem = ItemType.DebugCamera;
             TypeOfBlock = BlockType.None;

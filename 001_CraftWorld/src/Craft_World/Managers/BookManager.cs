@@ -141,7 +141,7 @@ namespace Craft_World.BookSystem
                                                 }
                                                 result2.Add(line[t]);
                                             }
-                                            StringRemoveChar(ref line, result2.Count, 0);
+                                            StringRemoveChar(ref line, result2.Count + 1, 0);
                                             renderizee[renderizee.Count - 1].PictureName = new string(result2.ToArray());
                                         }
                                     }

@@ -629,6 +629,8 @@ namespace Craft_World
 
             if (BookManagerBase.GET.CurrentOpenBook == null)
                 LanraVan.Player.GET.IsUsingItem = true;
+            else
+                return;
 
             if (GetHeldObjectInstance == null)
             {
