@@ -3,6 +3,7 @@
 // output and errors are echoed; Up/Down walk the history. It draws itself with the font the game hands it.
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -82,8 +83,11 @@ namespace PerformanceUtility.GameDebugTools
             if (in_Command == null)
                 return;
 
-            string[] parts = in_Command.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length == 0)
+            // Words split on spaces; "quoted text" stays one argument.
+            List<string> parts = new List<string>();
+            foreach (Match word in Regex.Matches(in_Command, "\"([^\"]*)\"|(\\S+)"))
+                parts.Add(word.Groups[1].Success ? word.Groups[1].Value : word.Groups[2].Value);
+            if (parts.Count == 0)
                 return;
 
             if (in_EchoCommand)
@@ -104,8 +108,7 @@ namespace PerformanceUtility.GameDebugTools
                 return;
             }
 
-            List<string> args = new List<string>(parts);
-            args.RemoveAt(0);
+            List<string> args = parts.GetRange(1, parts.Count - 1);
 
             try
             {

@@ -92,7 +92,6 @@ namespace Craft_World.Inventory
 
             g_Controller.GET.AddInputEvent(() => { return g_Controller.GET.IsKeyDown(Keys.I)
                                                                                 && (PeldezaGame.GameDebug == null
-                                                                                  || PeldezaGame.GameDebug.DebugCommandUI.Focused
                                                                                   || PeldezaGame.GameDebug.DebugCommandUI.Focused == false); }, () =>
                     {
                         InventoryWindow.ToggleOpenOrClosed();

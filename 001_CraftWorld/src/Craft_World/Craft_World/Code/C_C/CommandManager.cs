@@ -6,6 +6,7 @@ using Craft_World.Inventory;
 using Craft_World.WorldEngine;
 using NORTALOR;
 using NORTALOR.MANAGERS;
+using NORTALOR.MATH;
 using NORTALOR.RENDERING_3D;
 using NortaLor.Source;
 using NortaLor.Source.Types;
@@ -35,7 +36,8 @@ namespace CellNameSpace
             {
                 for (byte i = 1; i < 254; i++)
                 {
-                    arguments.Add(((BlockType)i).ToString());
+                    if (System.Enum.IsDefined(typeof(BlockType), i))
+                        arguments.Add(((BlockType)i).ToString());
                 }
 
                 for (int i = 0; i < arguments.Count; ++i)
@@ -62,7 +64,8 @@ namespace CellNameSpace
             {
                 for (byte i = 1; i < 250; i++)
                 {
-                    arguments.Add(((ItemType)i).ToString());
+                    if (System.Enum.IsDefined(typeof(ItemType), i))
+                        arguments.Add(((ItemType)i).ToString());
                 }
 
                 for (int i = 0; i < arguments.Count; ++i)
@@ -375,12 +378,112 @@ namespace CellNameSpace
         }
         public static void DigBlock(IDebugCommandHost host, string command, IList<string> arguments)
         {
+            Point3D position;
+
+            if (arguments.Count == 3)
+            {
+                position = new Point3D(int.Parse(arguments[0], CultureInfo.InvariantCulture), int.Parse(arguments[1], CultureInfo.InvariantCulture), int.Parse(arguments[2], CultureInfo.InvariantCulture));
+            }
+            else if (arguments.Count == 0)
+            {
+                position = RandomColumnTop(0);
+            }
+            else
+            {
+                host.Echo(string.Format("Expected format of [] or [int, int, int]"));
+                return;
+            }
+
+            ChangeBlock(host, position, BlockType.None);
         }
         public static void AddBlock(IDebugCommandHost host, string command, IList<string> arguments)
         {
+            Point3D position;
+            BlockType type = BlockType.Rock;
+
+            if (arguments.Count == 3 || arguments.Count == 4)
+            {
+                position = new Point3D(int.Parse(arguments[0], CultureInfo.InvariantCulture), int.Parse(arguments[1], CultureInfo.InvariantCulture), int.Parse(arguments[2], CultureInfo.InvariantCulture));
+            }
+            else if (arguments.Count < 2)
+            {
+                position = RandomColumnTop(1);
+            }
+            else
+            {
+                host.Echo(string.Format("Expected format of [], [Blocktype], [int, int, int] or [int, int, int, Blocktype]"));
+                return;
+            }
+
+            if (arguments.Count == 1 || arguments.Count == 4)
+            {
+                type = (BlockType)System.Enum.Parse(typeof(BlockType), arguments[arguments.Count - 1], true);
+            }
+
+            ChangeBlock(host, position, type);
         }
         public static void AddBlocks(IDebugCommandHost host, string command, IList<string> arguments)
         {
+            if (arguments.Count != 6 && arguments.Count != 7)
+            {
+                host.Echo(string.Format("Expected format of [int, int, int, int, int, int] or [int, int, int, int, int, int, Blocktype]"));
+                return;
+            }
+
+            int[] corners = new int[6];
+            for (int i = 0; i < 6; ++i)
+            {
+                corners[i] = int.Parse(arguments[i], CultureInfo.InvariantCulture);
+            }
+            BlockType type = arguments.Count == 7 ? (BlockType)System.Enum.Parse(typeof(BlockType), arguments[6], true) : BlockType.Rock;
+
+            int count = 0;
+            for (int x = Math.Min(corners[0], corners[3]); x <= Math.Max(corners[0], corners[3]); ++x)
+                for (int y = Math.Min(corners[1], corners[4]); y <= Math.Max(corners[1], corners[4]); ++y)
+                    for (int z = Math.Min(corners[2], corners[5]); z <= Math.Max(corners[2], corners[5]); ++z)
+                        if (ChangeBlock(null, new Point3D(x, y, z), type))
+                            ++count;
+
+            host.Echo(string.Format("Placed " + count + " " + type + " blocks"));
+        }
+
+        // A column near the player: in_Above 0 gives its top block, 1 the empty cell over it.
+        private static Point3D RandomColumnTop(int in_Above)
+        {
+            int x = (int)Player.GET.Position.X + PeldezaMath.Rand.Next(-8, 9);
+            int z = (int)Player.GET.Position.Z + PeldezaMath.Rand.Next(-8, 9);
+            int y = Settings.RegionSizeY - 2;
+            while (y > 0 && World.GET.BlockAtSafe(x, y, z) == BlockType.None)
+                --y;
+            return new Point3D(x, y + in_Above, z);
+        }
+
+        // Sets one block through World.AddBlock and rebuilds around it, as the player's dig and place do.
+        private static bool ChangeBlock(IDebugCommandHost host, Point3D in_Position, BlockType in_Type)
+        {
+            if (in_Position.X < 0 || in_Position.Z < 0 || in_Position.Y < 0 || World.GET.RegionsInMemory[(in_Position.X / Settings.RegionSizeXZ) * Settings.RegionSizeXZ, (in_Position.Z / Settings.RegionSizeXZ) * Settings.RegionSizeXZ] == null)
+            {
+                if (host != null)
+                    host.Echo(string.Format("No region loaded at X:" + in_Position.X + " Y:" + in_Position.Y + " Z:" + in_Position.Z));
+                return false;
+            }
+
+            Region region = World.GET.AddBlock(in_Position.X, in_Position.Y, in_Position.Z, in_Type);
+            if (region == null)
+            {
+                if (host != null)
+                    host.Echo(string.Format("Y:" + in_Position.Y + " is above the world"));
+                return false;
+            }
+
+            World.GetDirtyBorderRegions(region, in_Position);
+            World.RebuildDirtyNeighbours(region);
+            World.GET.IsMicroPipeAsleep = false;
+            World.GET.PlacementSignaler.Set();
+
+            if (host != null)
+                host.Echo(string.Format((in_Type == BlockType.None ? "Dug out" : "Placed " + in_Type) + " at X:" + in_Position.X + " Y:" + in_Position.Y + " Z:" + in_Position.Z));
+            return true;
         }
         public static void MoveCamera(IDebugCommandHost host, string command, IList<string> arguments)
         {
@@ -535,10 +638,15 @@ namespace CellNameSpace
 
         private static void RunScript(IDebugCommandHost host, string command, IList<string> arguments)
         {
-            DebugCommandUI.HistoryAddOn = false;
+            if (arguments.Count != 1)
+            {
+                host.Echo(string.Format("Expected format of [string]"));
+                return;
+            }
             string filename = "Scripts\\" + arguments[0] + ".script";
             using (StreamReader reader = GetPlatformAgnosticStreamReader(filename))
             {
+                DebugCommandUI.HistoryAddOn = false;
                 while (!reader.EndOfStream)
                 {
                     string tLine = reader.ReadLine();
@@ -635,6 +743,7 @@ namespace CellNameSpace
             else
             {
                 host.Echo(string.Format("Expected format of [float, float, float, int]"));
+                return;
             }
 
             if (arguments.Count > 5)

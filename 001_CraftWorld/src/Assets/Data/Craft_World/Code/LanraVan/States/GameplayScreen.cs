@@ -407,7 +407,7 @@ namespace LanraVan.States
             if(Craft_World.BookSystem.BookManagerBase.GET.CurrentOpenBook==null)
                 Craft_World.BookSystem.BookManagerBase.GET.TimeSinceBookClosed += in_GameTime.GetElapsedSeconds();
 
-            if (g_Controller.GET.IsKeyDown(Keys.X))
+            if (g_Controller.GET.IsKeyDown(Keys.X) && (PeldezaGame.GameDebug == null || PeldezaGame.GameDebug.DebugCommandUI.Focused == false))
             {
                 foreach (KeyValuePair<RegionPoint, Region> kvp in World.GET.RegionsInMemory)
                 {
