@@ -142,7 +142,7 @@ namespace Craft_World.Inventory
 
             if (EquipmentManager.GET.HeldItemStack == this)
             {
-                EquipmentManager.ConvertStackToObject(this);
+                EquipmentManager.GET.SetHeldObjectInstance = EquipmentManager.ConvertStackToObject(this);
             }
         }
 

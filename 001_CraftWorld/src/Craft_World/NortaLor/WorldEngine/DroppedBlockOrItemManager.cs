@@ -123,18 +123,20 @@ namespace SyleMex.WorldEngine
 					}
 
 					DroppedListPool.Enqueue(DroppedListRendering[i]);
-					DroppedListRendering.RemoveAt(i);
+					DroppedListRendering.RemoveAt(i--);
+					continue;
 				}
 
 				if (dropVec.Y < 0 || dropVec.Y > Settings.RegionSizeY -1 )
 				{
 					DroppedListPool.Enqueue(DroppedListRendering[i]);
-					DroppedListRendering.RemoveAt(i);
+					DroppedListRendering.RemoveAt(i--);
+					continue;
 				}
 				if (distance > 100)
 				{
 					DroppedListPool.Enqueue(DroppedListRendering[i]);
-					DroppedListRendering.RemoveAt(i);
+					DroppedListRendering.RemoveAt(i--);
 				}
 			}
 		}

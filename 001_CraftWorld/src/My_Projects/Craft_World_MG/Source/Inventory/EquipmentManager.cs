@@ -456,7 +456,7 @@ namespace Craft_World
 
         public void Update(GameTime in_GameTime)
         {
-            if (g_Controller.GET.IsButtonReleased(MouseButton.Left))
+            if (!g_Controller.GET.IsButtonHeldOrDown(MouseButton.Left))
                 IfHasLostHeldItem = false;
 
             if (GameplayScreen.GET.IsNewGame && GameplayScreen.GET.TimeInSecondsSinceStart < GameplayScreen.GET.StartGameText4)
@@ -522,7 +522,7 @@ namespace Craft_World
                 }
                 else
                 {
-                    if (NORTALOR.CONTROLLERS.g_Controller.GET.WorldTouchScreen != new Vector2(-1, -1))
+                    if (NORTALOR.CONTROLLERS.g_Controller.GET.WorldTouchScreen != new Vector2(-1, -1) && NORTALOR.CONTROLLERS.g_Controller.GET.IsButtonHeldOrDown(MouseButton.Left))
                     {
                         if (PrimaryActionTimer > TimeBetweenActions)
                             DoPrimaryAction(in_GameTime);
