@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using NORTALOR;
 using NORTALOR.CONTENT;
+using NORTALOR.CONTROLLERS;
 using NORTALOR.MATH;
 using NORTALOR.RENDERING_2D;
 using LanraVan.States;
@@ -46,6 +47,17 @@ namespace GameStateManagement
             g_ScreenManager.GET.AddScreen(new QuittingScreen(false));
             GameplayScreen.GET.ExitScreen();
             ExitScreen();
+        }
+
+        // Up and Down reach the entries only with a pad: on a desktop Back (Escape) is the way out
+        public override void HandleInput(GameTime in_GameTime)
+        {
+            if (g_Controller.GET.IsButtonDown(Button.Back))
+            {
+                ExitWorld(this, null);
+                return;
+            }
+            base.HandleInput(in_GameTime);
         }
 
         public override void UnloadContent()

@@ -335,7 +335,7 @@ namespace LanraVan
 
         public void Update( GameTime in_GameTime )
         {
-            GameManager.GET.CurrentWorldSummary.TotalPlayTime = GameManager.GET.CurrentWorldSummary.TotalPlayTime.Add( new TimeSpan( 0, 0, 0, 0, in_GameTime.ElapsedGameTime.Milliseconds ) );
+            GameManager.GET.CurrentWorldSummary.TotalPlayTime = GameManager.GET.CurrentWorldSummary.TotalPlayTime.Add( in_GameTime.ElapsedGameTime );
 
             if( PeldezaGame.GameDebug != null && PeldezaGame.GameDebug.DebugCommandUI.Focused )
                 return;
