@@ -98,11 +98,19 @@ namespace CraftWorld.Tests
             in_Game.RunOneFrame();
         }
 
+        /// <summary>Opens world select from the main menu as its Single Player does (a menu left below would hold the loading screen).</summary>
+        public static void OpenWorldSelect(MainGame in_Game)
+        {
+            Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is MainMenuScreen && s.ScreenState == ScreenState.Active), 60));
+            LoadingScreenCraftWorld.LoadScreen(typeof(WorldSelectScreen), true);
+            MainMenuScreen.GET.ExitScreen();
+            Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is WorldSelectScreen && s.ScreenState == ScreenState.Active), 30));
+        }
+
         /// <summary>Plays World 1 as a player reaches it: world select, its first slot, the loading screen, the game.</summary>
         public static void EnterWorld(MainGame in_Game)
         {
-            g_ScreenManager.GET.AddScreen(new WorldSelectScreen());
-            Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is WorldSelectScreen && s.ScreenState == ScreenState.Active), 10));
+            OpenWorldSelect(in_Game);
             Press(in_Game, Keys.Enter);
             Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
                 && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 90));

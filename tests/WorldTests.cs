@@ -18,7 +18,7 @@ namespace CraftWorld.Tests
 {
     public class WorldTests
     {
-        static Region Generate(int in_Seed, int in_X, int in_Z)
+        internal static Region Generate(int in_Seed, int in_X, int in_Z)
         {
             ChunkGenerator._pGen1 = new PerlinNoise(in_Seed);
             ChunkGenerator._pGen2 = new PerlinNoise(in_Seed + 1);
@@ -37,8 +37,7 @@ namespace CraftWorld.Tests
         {
             GameHost.Run(game =>
             {
-                g_ScreenManager.GET.AddScreen(new WorldSelectScreen());
-                Assert.True(GameHost.RunFramesUntil(game, () => g_ScreenManager.GET.GetScreens().Any(s => s is WorldSelectScreen && s.ScreenState == ScreenState.Active), 10));
+                GameHost.OpenWorldSelect(game);
                 GameHost.Press(game, Keys.Enter);
                 Assert.Equal(1, Settings.GameSettings.LastSelectedWorld);
                 Assert.Equal("World 1", GameManager.GET.CurrentWorldSummary.GetCurrentWorldName);

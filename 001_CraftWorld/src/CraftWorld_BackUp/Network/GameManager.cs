@@ -148,6 +148,7 @@ namespace Craft_World.Network
             //First we wipe out any existing world summaries
             for (int i = 0; i < WorldSummaries.Count; ++i)
                 WorldSummaries[i] = new WorldSummaryData("EMPTY");
+            WorldNamesOnDisk.Clear();
 
             //Then we load the data
             string[] AllDirectories = g_SaveManager.GET.saveDevice.GetDirectories("CraftWorld");

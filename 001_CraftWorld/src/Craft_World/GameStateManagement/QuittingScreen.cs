@@ -83,7 +83,7 @@ namespace GameStateManagement
 					return;
 				}
 
-				tempStopWatch.Reset();
+				tempStopWatch.Restart();
 
 				if (RegionsToProcess.Count > 0)
 				{

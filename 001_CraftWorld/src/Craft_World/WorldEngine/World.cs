@@ -1112,6 +1112,7 @@ namespace Craft_World.WorldEngine
             }
           
             LanraVan.States.GameplayScreen.ISGAMEON = true;
+            QuittingScreen.ISQUITING = false; // a quit before this game is over
             ProcessRegionWorker = new Thread(GET.ProcessRegionsAsync);
             ProcessRegionWorker.Name = "Region Processing Thread";
             PlacementRegionWorker = new Thread(GET.ProcessPlacementRegionsAsync);
@@ -1581,7 +1582,7 @@ namespace Craft_World.WorldEngine
                     using (StreamReader reader = new StreamReader(stream))
                     {
                         // The first line is how many items are in the file
-                        int Count = MyExtensions.Read(int.MaxValue, reader);
+                        int Count = MyExtensions.Read(0, reader); // an unreadable count lists nothing
 
                         for (int i = 0; i < Count; i++)
                         {
@@ -1611,7 +1612,7 @@ namespace Craft_World.WorldEngine
                     using (StreamReader reader = new StreamReader(stream))
                     {
                         // The first line is how many items are in the file
-                        int Count = MyExtensions.Read(int.MaxValue, reader);
+                        int Count = MyExtensions.Read(0, reader); // an unreadable count lists nothing
 
                         for (int i = 0; i < Count; i++)
                         {
