@@ -14,6 +14,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using NortaLor.Source;
 using NortaLor.Source.Types;
+using NORTALOR.CONTROLLERS;
 using Xunit;
 
 namespace CraftWorld.Tests
@@ -66,7 +67,10 @@ namespace CraftWorld.Tests
                     GameHost.Press(game, Keys.Escape);
                     Vector3 left = Player.GET.Position;
                     string belt = Belt();
-                    g.PauseWindow.ButtonArray[0, 1].OnMouseLeftClick(); // Exit
+                    Point exit = g.PauseWindow.ButtonArray[0, 1].GetDestRect.Center; // a click on Exit, as the frame's input pass hands it over
+                    g_Controller.GET.MousePositionOnScreen = exit.ToVector2();
+                    g_Controller.GET.MouseStates.Insert(0, new MouseState(exit.X, exit.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+                    MenuManager.GET.HandleInput(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0)));
                     Assert.True(GameHost.RunFramesUntil(game, () => g_ScreenManager.GET.GetScreens().Any(s => s is MainMenuScreen)
                         && !g_ScreenManager.GET.GetScreens().Any(s => s is QuittingScreen || s is GameplayScreen), 60));
                     Assert.Equal("Resume Game", MainMenuScreen.GET.MenuEntries[0].Text);

@@ -61,8 +61,8 @@ namespace DorteRen
             {
                 GameWindows[i].HandleInput(in_GameTime);
 
-                // A click outside the window is a loss of focus
-                if (GameWindows[i].GetFocusType == WindowFocusType.SelfCollapseOnLossOfFocus && GameWindows[i].GetIsOpen
+                // A click outside the window is a loss of focus (a click can also have emptied GameWindows: the pause window's Exit)
+                if (i < GameWindows.Count && GameWindows[i].GetFocusType == WindowFocusType.SelfCollapseOnLossOfFocus && GameWindows[i].GetIsOpen
                     && g_Controller.GET.IsButtonDown(MouseButton.Left) && GameWindows[i].ContainsMouse() == false)
                 {
                     GameWindows[i].CloseControl();
