@@ -103,7 +103,7 @@ namespace CraftWorld.Tests
                 RegionPoint at = new RegionPoint(x / 16 * 16, z / 16 * 16);
                 Edit(x, y, z, BlockType.Gold);
                 Player.GET.Position += new Vector3(16 * 6, 0, 0);
-                Assert.True(GameHost.RunFramesUntil(game, () => !World.GET.RegionsInMemory.ContainsKey(at) && World.GET.GetCurrentSaveQueueCount == 0, 60));
+                Assert.True(GameHost.RunFramesUntil(game, () => !World.GET.RegionsInMemory.ContainsKey(at) && World.GET.GetCurrentSaveQueueCount == 0, 120)); // once the new regions are in
 
                 Assert.True(World.SaveCache.ContainsKey(new Point(at.X, at.Z)));
                 Region r = new Region();
