@@ -101,6 +101,8 @@ namespace CraftWorld.Tests
         /// <summary>Plays World 1 as a player reaches it: world select, its first slot, the loading screen, the game.</summary>
         public static void EnterWorld(MainGame in_Game)
         {
+            // A world chosen before the splash hands over to the main menu is dropped with the splash's screens
+            Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is MainMenuScreen) && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld), 60));
             g_ScreenManager.GET.AddScreen(new WorldSelectScreen());
             Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is WorldSelectScreen && s.ScreenState == ScreenState.Active), 10));
             Press(in_Game, Keys.Enter);
