@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.IsolatedStorage;
 using Microsoft.Xna.Framework.Input;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -107,13 +108,30 @@ namespace CraftWorld.Tests
             Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is WorldSelectScreen && s.ScreenState == ScreenState.Active), 30));
         }
 
-        /// <summary>Plays World 1 as a player reaches it: world select, its first slot, the loading screen, the game.</summary>
-        public static void EnterWorld(MainGame in_Game)
+        /// <summary>Plays World 1 as a player reaches it: world select, its first slot, the loading screen, the game.
+        /// A fresh World 1 unless in_Resume: each test starts as a new player would (with a new world's trial time).</summary>
+        public static void EnterWorld(MainGame in_Game, bool in_Resume = false)
         {
+            if (!in_Resume)
+            {
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                    DeleteFolder(store, "World 1");
+            }
             OpenWorldSelect(in_Game);
             Press(in_Game, Keys.Enter);
             Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
                 && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 90));
+        }
+
+        static void DeleteFolder(IsolatedStorageFile in_Store, string in_Folder)
+        {
+            if (!in_Store.DirectoryExists(in_Folder))
+                return;
+            foreach (string file in in_Store.GetFileNames(in_Folder + "/*"))
+                in_Store.DeleteFile(in_Folder + "/" + file);
+            foreach (string folder in in_Store.GetDirectoryNames(in_Folder + "/*"))
+                DeleteFolder(in_Store, in_Folder + "/" + folder);
+            in_Store.DeleteDirectory(in_Folder);
         }
 
         /// <summary>Leaves the world as the pause window's Exit does (saving it) and waits for the main menu.</summary>
