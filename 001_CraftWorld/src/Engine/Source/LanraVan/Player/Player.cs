@@ -340,7 +340,7 @@ namespace LanraVan
             if( PeldezaGame.GameDebug != null && PeldezaGame.GameDebug.DebugCommandUI.Focused )
                 return;
             
-            if( GameplayStats.Health < 0 )
+            if( GameplayStats.Health <= 0 )
             {
                 KillPlayer();
             }
@@ -405,8 +405,8 @@ namespace LanraVan
                 Position = new Vector3( Position.X, 0, Position.Z );
 
             // Update the position, apply walking physics, collisions, etc.
-            if( PeldezaGame.GameDebug != null )
-                if( PeldezaGame.GameDebug.DebugCommandUI.state == PerformanceUtility.GameDebugTools.State.Full
+            if( (PeldezaGame.GameDebug != null
+                && PeldezaGame.GameDebug.DebugCommandUI.state == PerformanceUtility.GameDebugTools.State.Full)
                     || MenuManager.GET.GetWindowMouseFocus )
                     return;
 
@@ -952,17 +952,17 @@ namespace LanraVan
             if (TryMove(UpperPoint, LowerPoint, nextPlayerPos, testVector))
             {
                 UpperPoint = nextPlayerPos + new Vector3(-0.2f, 0.1f, -0.2f);
-                LowerPoint = UpperPoint + new Vector3(-0.2f, -1.1f, -0.2f);
+                LowerPoint = nextPlayerPos + new Vector3(-0.2f, -1.1f, -0.2f);
 
                 if (TryMove(UpperPoint, LowerPoint, nextPlayerPos, testVector))
                 {
                     UpperPoint = nextPlayerPos + new Vector3(PlayerWidth, 0.1f, -0.2f);
-                    LowerPoint = UpperPoint + new Vector3(PlayerWidth, -1.1f, -0.2f);
+                    LowerPoint = nextPlayerPos + new Vector3(PlayerWidth, -1.1f, -0.2f);
 
                     if (TryMove(UpperPoint, LowerPoint, nextPlayerPos, testVector))
                     {
                         UpperPoint = nextPlayerPos + new Vector3(-0.2f, 0.1f, PlayerWidth);
-                        LowerPoint = UpperPoint + new Vector3(-0.2f, -1.1f, PlayerWidth);
+                        LowerPoint = nextPlayerPos + new Vector3(-0.2f, -1.1f, PlayerWidth);
 
                         if (TryMove(UpperPoint, LowerPoint, nextPlayerPos, testVector))
                         {
