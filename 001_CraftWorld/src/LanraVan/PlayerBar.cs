@@ -45,7 +45,7 @@ namespace LanraVan
         public void Render()
         {
             g_Camera2D.RenderSpriteRect(FrameTexture, FrameRect, Color.White, 0);
-            g_Camera2D.RenderSpriteRect(FillTexture, FillRect, Color.Lerp(Color.Red, Color.LimeGreen, ShownPercentage), 0);
+            g_Camera2D.RenderSpriteRect(FillTexture, FillRect, Color.White, 0);
         }
     }
 }
