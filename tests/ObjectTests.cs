@@ -150,7 +150,7 @@ namespace CraftWorld.Tests
                 Assert.NotEmpty(WO_Painting.PaintingTextures);
 
                 GameHost.LeaveWorld(game);
-                GameHost.EnterWorld(game);
+                GameHost.EnterWorld(game, true);
                 Region r = World.GET.RegionsInMemory[at[0].x / 16 * 16, at[0].z / 16 * 16];
                 for (int i = 0; i < kinds.Length; i++)
                 {
