@@ -80,11 +80,11 @@ namespace CraftWorld.Tests
                 world.TryPlayNewSong();
                 Assert.Same(playing, audio.CurrentSong);
 
-                // More songs than OpenAL has voices: each one that ends must let its voice go.
+                // More songs than OpenAL has voices: each one stopped must let its voice go.
                 for (int i = 0; i < 300; i++)
                 {
                     string last = audio.CurrentSong.Name;
-                    MediaPlayer.Stop();
+                    audio.StopSong();
                     world.TryPlayNewSong();
                     Assert.NotEqual(last, audio.CurrentSong.Name);
                 }

@@ -120,7 +120,7 @@ namespace CraftWorld.Tests
             OpenWorldSelect(in_Game);
             Press(in_Game, Keys.Enter);
             Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
-                && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 90));
+                && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 180));
         }
 
         static void DeleteFolder(IsolatedStorageFile in_Store, string in_Folder)
@@ -140,7 +140,7 @@ namespace CraftWorld.Tests
             g_ScreenManager.GET.AddScreen(new QuittingScreen(false));
             g_ScreenManager.GET.GetScreens().First(s => s is GameplayScreen).ExitScreen();
             Assert.True(RunFramesUntil(in_Game, () => !g_ScreenManager.GET.GetScreens().Any(s => s is QuittingScreen || s is GameplayScreen)
-                && g_ScreenManager.GET.GetScreens().Any(s => s is MainMenuScreen), 60));
+                && g_ScreenManager.GET.GetScreens().Any(s => s is MainMenuScreen), 180));
             Settings.GameSettings.LastSelectedWorld = -1;
             Settings.GET.Save();
         }

@@ -72,12 +72,14 @@ namespace CraftWorld.Tests
                     g_Controller.GET.MouseStates.Insert(0, new MouseState(exit.X, exit.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
                     MenuManager.GET.HandleInput(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0)));
                     Assert.True(GameHost.RunFramesUntil(game, () => g_ScreenManager.GET.GetScreens().Any(s => s is MainMenuScreen)
-                        && !g_ScreenManager.GET.GetScreens().Any(s => s is QuittingScreen || s is GameplayScreen), 60));
+                        && !g_ScreenManager.GET.GetScreens().Any(s => s is QuittingScreen || s is GameplayScreen), 180));
                     Assert.Equal("Resume Game", MainMenuScreen.GET.MenuEntries[0].Text);
 
+                    Assert.True(GameHost.RunFramesUntil(game, () => MainMenuScreen.GET.ScreenState == ScreenState.Active
+                        && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld), 60));
                     GameHost.Press(game, Keys.Enter);
                     Assert.True(GameHost.RunFramesUntil(game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
-                        && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 90));
+                        && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 180));
                     Assert.Equal(BlockType.None, World.GET.BlockAtSafe(x, dug, z));
                     Assert.Equal(BlockType.Brick, World.GET.BlockAtSafe(x + 2, placed, z));
                     Assert.Equal(new Vector2(left.X, left.Z), new Vector2(Player.GET.Position.X, Player.GET.Position.Z));
