@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameStateManagement;
+using Craft_World;
 using Craft_World.Network;
 using Craft_World.WorldEngine;
+using GameStateManagement;
 using LanraVan;
 using LanraVan.States;
 using Microsoft.Xna.Framework;
@@ -11,28 +12,27 @@ using Microsoft.Xna.Framework.Input;
 using NortaLor.Source;
 using NORTALOR;
 using NORTALOR.MATH;
-using Craft_World;
 using Xunit;
 
 namespace CraftWorld.Tests
 {
     /// <summary>
-    /// World 1 entered once for the player's tests, past its intro, with a 9x9 floor built in the sky
-    /// where the player stands; the floor is taken away again before leaving.
+    /// The player's jobs in one visit to World 1 (tests of other classes may run between two visits),
+    /// past its intro, on a 9x9 floor built in the sky where the player stands and taken away before leaving.
     /// </summary>
-    public class PlayerFloor : IDisposable
+    public class PlayerTests
     {
-        public const int FloorY = 100;
-        public static int X0, Z0;
-        public static readonly List<Point3D> Built = new List<Point3D>();
+        const int FloorY = 100;
+        static int X0, Z0;
+        static readonly List<Point3D> Built = new List<Point3D>();
 
-        public static void Build(BlockType in_Type, int in_X, int in_Y, int in_Z)
+        static void Build(BlockType in_Type, int in_X, int in_Y, int in_Z)
         {
             World.GET.AddBlock(X0 + in_X, FloorY + in_Y, Z0 + in_Z, in_Type);
             Built.Add(new Point3D(X0 + in_X, FloorY + in_Y, Z0 + in_Z));
         }
 
-        public static void RemoveBuiltFrom(int in_Index)
+        static void RemoveBuiltFrom(int in_Index)
         {
             for (int i = Built.Count - 1; i >= in_Index; i--)
             {
@@ -41,7 +41,24 @@ namespace CraftWorld.Tests
             }
         }
 
-        public PlayerFloor()
+        /// <summary>Stands the player on the floor, still, facing +X.</summary>
+        static void StandAt(MainGame in_Game, float in_X, float in_Z)
+        {
+            Player.GET.Position = new Vector3(X0 + in_X, FloorY + 2.45f, Z0 + in_Z);
+            Player.GET.Velocity = Vector3.Zero;
+            PeldezaGame.GameCamera.LeftRightRotation = -MathHelper.PiOver2;
+            PeldezaGame.GameCamera.UpDownRotation = 0;
+            GameHost.RunFramesUntil(in_Game, () => false, 0.5);
+        }
+
+        static void Frames(MainGame in_Game, int in_Count)
+        {
+            for (int i = 0; i < in_Count; i++)
+                in_Game.RunOneFrame();
+        }
+
+        [Fact]
+        public void ThePlayerWalksJumpsFallsSwimsLooksDiesAndRespawns()
         {
             GameHost.Run(game =>
             {
@@ -57,82 +74,39 @@ namespace CraftWorld.Tests
                 for (int x = 0; x < 9; x++)
                     for (int z = 0; z < 9; z++)
                         Build(BlockType.Rock, x, 0, z);
-            });
-        }
-
-        public void Dispose()
-        {
-            GameHost.Run(game =>
-            {
-                RemoveBuiltFrom(0);
-                GameHost.LeaveWorld(game);
-            });
-        }
-    }
-
-    public class PlayerTests : IClassFixture<PlayerFloor>
-    {
-        static int X0 { get { return PlayerFloor.X0; } }
-        static int Z0 { get { return PlayerFloor.Z0; } }
-        const int FloorY = PlayerFloor.FloorY;
-
-        static void Build(BlockType in_Type, int in_X, int in_Y, int in_Z)
-        {
-            PlayerFloor.Build(in_Type, in_X, in_Y, in_Z);
-        }
-
-        /// <summary>Stands the player on the floor, still, facing +X.</summary>
-        static void StandAt(MainGame in_Game, float in_X, float in_Z)
-        {
-            Player.GET.Position = new Vector3(X0 + in_X, FloorY + 2.45f, Z0 + in_Z);
-            Player.GET.Velocity = Vector3.Zero;
-            PeldezaGame.GameCamera.LeftRightRotation = -MathHelper.PiOver2;
-            PeldezaGame.GameCamera.UpDownRotation = 0;
-            GameHost.RunFramesUntil(in_Game, () => false, 0.5);
-        }
-
-        /// <summary>Runs in_Test with the player on the floor; what it builds is taken away after.</summary>
-        static void OnFloor(Action<MainGame> in_Test)
-        {
-            GameHost.Run(game =>
-            {
-                int floor = PlayerFloor.Built.Count;
-                StandAt(game, 1.5f, 4.5f);
                 try
                 {
-                    in_Test(game);
+                    foreach (Action<MainGame> job in new Action<MainGame>[] { WalkingIntoAWallStopsAtIt, ADoubleTapOfSpaceJumpsFromTheGroundButNotUnderABlock,
+                        AFallFromHeightCostsHealth, WaterSlowsWalking, TheMouseTurnsTheCameraAndItsPitchStopsStraightUp, AtNoHealthThePlayerDiesAndRespawnsWithFullHealth })
+                    {
+                        int floor = Built.Count;
+                        StandAt(game, 1.5f, 4.5f);
+                        job(game);
+                        GameHost.HoldKeys();
+                        RemoveBuiltFrom(floor);
+                    }
                 }
                 finally
                 {
                     GameHost.HoldKeys();
-                    PlayerFloor.RemoveBuiltFrom(floor);
+                    RemoveBuiltFrom(0);
+                    GameHost.LeaveWorld(game);
                 }
             });
         }
 
-        static void Frames(MainGame in_Game, int in_Count)
+        static void WalkingIntoAWallStopsAtIt(MainGame in_Game)
         {
-            for (int i = 0; i < in_Count; i++)
-                in_Game.RunOneFrame();
-        }
+            Build(BlockType.Rock, 5, 1, 4);
+            Build(BlockType.Rock, 5, 2, 4);
+            float startY = Player.GET.Position.Y;
 
-        [Fact]
-        public void WalkingIntoAWallStopsAtIt()
-        {
-            OnFloor(game =>
-            {
-                Build(BlockType.Rock, 5, 1, 4);
-                Build(BlockType.Rock, 5, 2, 4);
-                float startY = Player.GET.Position.Y;
+            GameHost.HoldKeys(Keys.W);
+            Frames(in_Game, 180);
 
-                GameHost.HoldKeys(Keys.W);
-                Frames(game, 180);
-                GameHost.HoldKeys();
-
-                Assert.InRange(Player.GET.Position.X - X0, 4.7f, 4.8f);
-                Assert.InRange(Player.GET.Position.Z - Z0, 4.45f, 4.55f);
-                Assert.Equal(startY, Player.GET.Position.Y, 2);
-            });
+            Assert.InRange(Player.GET.Position.X - X0, 4.7f, 4.8f);
+            Assert.InRange(Player.GET.Position.Z - Z0, 4.45f, 4.55f);
+            Assert.Equal(startY, Player.GET.Position.Y, 2);
         }
 
         static float JumpPeak(MainGame in_Game)
@@ -149,86 +123,66 @@ namespace CraftWorld.Tests
             return peak - start;
         }
 
-        [Fact]
-        public void ADoubleTapOfSpaceJumpsFromTheGroundButNotUnderABlock()
+        static void ADoubleTapOfSpaceJumpsFromTheGroundButNotUnderABlock(MainGame in_Game)
         {
-            OnFloor(game =>
-            {
-                Assert.InRange(JumpPeak(game), 0.3f, 1.2f);
+            Assert.InRange(JumpPeak(in_Game), 0.3f, 1.2f);
 
-                Build(BlockType.Rock, 1, 3, 4);
-                Assert.InRange(JumpPeak(game), 0f, 0.05f);
-            });
+            Build(BlockType.Rock, 1, 3, 4);
+            Assert.InRange(JumpPeak(in_Game), 0f, 0.05f);
         }
 
-        [Fact]
-        public void AFallFromHeightCostsHealth()
+        static void AFallFromHeightCostsHealth(MainGame in_Game)
         {
-            OnFloor(game =>
-            {
-                Player.GET.GameplayStats.Health = Player.GET.GameplayStats.MaxHealth;
-                Player.GET.Position += new Vector3(0, 3, 0);
-                Frames(game, 90);
+            Player.GET.GameplayStats.Health = Player.GET.GameplayStats.MaxHealth;
+            Player.GET.Position += new Vector3(0, 3, 0);
+            Frames(in_Game, 90);
 
-                Assert.Equal(FloorY + 2.45f, Player.GET.Position.Y, 2);
-                Assert.InRange(Player.GET.GameplayStats.Health, 1f, 99f);
-                Player.GET.GameplayStats.Health = Player.GET.GameplayStats.MaxHealth;
-            });
+            Assert.Equal(FloorY + 2.45f, Player.GET.Position.Y, 2);
+            Assert.InRange(Player.GET.GameplayStats.Health, 1f, 99f);
+            Player.GET.GameplayStats.Health = Player.GET.GameplayStats.MaxHealth;
         }
 
-        [Fact]
-        public void AtNoHealthThePlayerDiesAndRespawnsWithFullHealth()
+        static void WaterSlowsWalking(MainGame in_Game)
         {
-            OnFloor(game =>
-            {
-                Vector3 spawn = Player.GET.HasPlacedRessurectionStone ? Player.GET.SpawnPosition + new Vector3(.5f) : Player.GET.GetDefaultSpawnPosition;
-                Player.GET.GameplayStats.Health = 0;
+            GameHost.HoldKeys(Keys.W);
+            Frames(in_Game, 30);
+            float dry = Player.GET.Velocity.X;
+            GameHost.HoldKeys();
 
-                Assert.True(GameHost.RunFramesUntil(game, () => Player.GET.DEATHbackgroundAlpha.A > 0, 10));
-                Assert.True(GameHost.RunFramesUntil(game, () => Player.GET.GameplayStats.Health == Player.GET.GameplayStats.MaxHealth, 30));
-                Assert.Equal(spawn.X, Player.GET.Position.X, 2);
-                Assert.Equal(spawn.Z, Player.GET.Position.Z, 2);
-                Assert.True(GameHost.RunFramesUntil(game, () => !Player.GET.HasPlayerDiedInTheLast10Seconds, 30));
-                Assert.Equal(0, Player.GET.DEATHbackgroundAlpha.A);
-                Assert.Equal(Player.GET.GameplayStats.MaxHealth, Player.GET.GameplayStats.Health);
-            });
+            for (int x = 1; x < 9; x++)
+                Build(BlockType.Water, x, 2, 4);
+            StandAt(in_Game, 1.5f, 4.5f);
+            GameHost.HoldKeys(Keys.W);
+            Frames(in_Game, 30);
+
+            Assert.Equal(0.75f, Player.GET.Velocity.X / dry, 2);
         }
 
-        [Fact]
-        public void TheMouseTurnsTheCameraAndItsPitchStopsStraightUp()
+        static void TheMouseTurnsTheCameraAndItsPitchStopsStraightUp(MainGame in_Game)
         {
-            OnFloor(game =>
+            Point centre = new Point(g_EngineConstants.BBWidthDiv2, g_EngineConstants.BBHeightDiv2);
+            for (int i = 0; i < 20; i++)
             {
-                Point centre = new Point(g_EngineConstants.BBWidthDiv2, g_EngineConstants.BBHeightDiv2);
-                for (int i = 0; i < 20; i++)
-                {
-                    Mouse.SetPosition(centre.X + 20, centre.Y - 200);
-                    game.RunOneFrame();
-                }
+                Mouse.SetPosition(centre.X + 20, centre.Y - 200);
+                in_Game.RunOneFrame();
+            }
 
-                Assert.True(PeldezaGame.GameCamera.LeftRightRotation < -MathHelper.PiOver2 - 0.2f);
-                Assert.Equal(MathHelper.PiOver2, PeldezaGame.GameCamera.UpDownRotation, 4);
-            });
+            Assert.True(PeldezaGame.GameCamera.LeftRightRotation < -MathHelper.PiOver2 - 0.2f);
+            Assert.Equal(MathHelper.PiOver2, PeldezaGame.GameCamera.UpDownRotation, 4);
         }
 
-        [Fact]
-        public void WaterSlowsWalking()
+        static void AtNoHealthThePlayerDiesAndRespawnsWithFullHealth(MainGame in_Game)
         {
-            OnFloor(game =>
-            {
-                GameHost.HoldKeys(Keys.W);
-                Frames(game, 30);
-                float dry = Player.GET.Velocity.X;
-                GameHost.HoldKeys();
+            Vector3 spawn = Player.GET.HasPlacedRessurectionStone ? Player.GET.SpawnPosition + new Vector3(.5f) : Player.GET.GetDefaultSpawnPosition;
+            Player.GET.GameplayStats.Health = 0;
 
-                for (int x = 1; x < 9; x++)
-                    Build(BlockType.Water, x, 2, 4);
-                StandAt(game, 1.5f, 4.5f);
-                GameHost.HoldKeys(Keys.W);
-                Frames(game, 30);
-
-                Assert.Equal(0.75f, Player.GET.Velocity.X / dry, 2);
-            });
+            Assert.True(GameHost.RunFramesUntil(in_Game, () => Player.GET.DEATHbackgroundAlpha.A > 0, 10));
+            Assert.True(GameHost.RunFramesUntil(in_Game, () => Player.GET.GameplayStats.Health == Player.GET.GameplayStats.MaxHealth, 30));
+            Assert.Equal(spawn.X, Player.GET.Position.X, 2);
+            Assert.Equal(spawn.Z, Player.GET.Position.Z, 2);
+            Assert.True(GameHost.RunFramesUntil(in_Game, () => !Player.GET.HasPlayerDiedInTheLast10Seconds, 30));
+            Assert.Equal(0, Player.GET.DEATHbackgroundAlpha.A);
+            Assert.Equal(Player.GET.GameplayStats.MaxHealth, Player.GET.GameplayStats.Health);
         }
     }
 }
