@@ -72,6 +72,7 @@ namespace CraftWorld.Tests
                 GameplayScreen before = GameplayScreen.GET;
                 GameplayScreen world = new GameplayScreen();
                 GameplayScreen.GET = before;
+                audio.StopSong(); // a world played before this test may have left its song on
 
                 world.TryPlayNewSong();
                 Song playing = audio.CurrentSong;
