@@ -148,12 +148,11 @@ namespace CraftWorld.Tests
             GameHost.Run(game =>
             {
                 GameHost.EnterWorld(game);
+                LanraVan.States.GameplayScreen.GET.IsNewGame = false; // the new world's intro turns the camera itself
                 IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
                 int files = store.DirectoryExists("Screenshots") ? store.GetFileNames("Screenshots/*").Length : 0;
                 int pictures = WO_Painting.PaintingTextures.Count;
 
-                // the keys are read in Draw: one Update per Draw, so a press is not spent on an Update with no Draw after it
-                game.IsFixedTimeStep = false;
                 GameHost.Press(game, Keys.Y);
                 PeldezaGame.GameDebug.DebugCommandUI.ExecuteCommand("prtscn");
                 game.RunOneFrame();
@@ -169,7 +168,6 @@ namespace CraftWorld.Tests
                 Assert.Equal(turn - MathHelper.PiOver4, PeldezaGame.GameCamera.LeftRightRotation, 2);
                 GameHost.Press(game, Keys.J);
                 Assert.Equal(turn, PeldezaGame.GameCamera.LeftRightRotation, 2);
-                game.IsFixedTimeStep = true;
 
                 GameHost.LeaveWorld(game);
             });

@@ -60,6 +60,15 @@ namespace CraftWorld.Tests
                     catch (Exception ex)
                     {
                         error = ex;
+                        try
+                        {
+                            // the next test starts from the main menu, not inside this one's world
+                            if (g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen))
+                                LeaveWorld(Game);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                     done.Set();
                 });
