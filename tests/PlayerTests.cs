@@ -74,6 +74,7 @@ namespace CraftWorld.Tests
                 for (int x = 0; x < 9; x++)
                     for (int z = 0; z < 9; z++)
                         Build(BlockType.Rock, x, 0, z);
+                game.IsFixedTimeStep = true; // the same step every frame, so speeds compare frame for frame
                 try
                 {
                     foreach (Action<MainGame> job in new Action<MainGame>[] { WalkingIntoAWallStopsAtIt, ADoubleTapOfSpaceJumpsFromTheGroundButNotUnderABlock,
@@ -88,6 +89,7 @@ namespace CraftWorld.Tests
                 }
                 finally
                 {
+                    game.IsFixedTimeStep = false;
                     GameHost.HoldKeys();
                     RemoveBuiltFrom(0);
                     GameHost.LeaveWorld(game);
