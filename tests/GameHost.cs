@@ -108,6 +108,18 @@ namespace CraftWorld.Tests
             in_Game.RunOneFrame();
         }
 
+        /// <summary>Presses in_Key again until in_Until holds (a press can fall on a frame the screen takes no input).</summary>
+        public static bool PressUntil(MainGame in_Game, Keys in_Key, Func<bool> in_Until, double in_Seconds)
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Press(in_Game, in_Key);
+                if (RunFramesUntil(in_Game, in_Until, in_Seconds / 5))
+                    return true;
+            }
+            return false;
+        }
+
         /// <summary>Opens world select from the main menu as its Single Player does (a menu left below would hold the loading screen).</summary>
         public static void OpenWorldSelect(MainGame in_Game)
         {
@@ -127,7 +139,7 @@ namespace CraftWorld.Tests
                     DeleteFolder(store, "World 1");
             }
             OpenWorldSelect(in_Game);
-            Press(in_Game, Keys.Enter);
+            Assert.True(PressUntil(in_Game, Keys.Enter, () => g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld || s is GameplayScreen), 30));
             Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
                 && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 180));
         }
