@@ -142,6 +142,7 @@ namespace CraftWorld.Tests
             Assert.True(PressUntil(in_Game, Keys.Enter, () => g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld || s is GameplayScreen), 30));
             Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
                 && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 180));
+            GameplayScreen.GET.IsNewGame = false; // play as after a new world's intro, which holds the hands and turns the camera
         }
 
         static void DeleteFolder(IsolatedStorageFile in_Store, string in_Folder)
