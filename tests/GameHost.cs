@@ -99,11 +99,10 @@ namespace CraftWorld.Tests
                 .Invoke(null, new object[] { new List<Keys>(in_Keys) });
         }
 
-        /// <summary>Presses a key for two frames (a player's press lasts several), then releases it.</summary>
+        /// <summary>Presses and releases a key over two frames.</summary>
         public static void Press(MainGame in_Game, Keys in_Key)
         {
             HoldKeys(in_Key);
-            in_Game.RunOneFrame();
             in_Game.RunOneFrame();
             HoldKeys();
             in_Game.RunOneFrame();
