@@ -12,7 +12,8 @@ namespace NORTALOR.CONTROLLERS
     /// A desktop without a pad gets keys (and the mouse) for the pad's buttons and sticks:
     /// left stick = W/A/S/D; right stick = mouse movement while the mouse is captured.
     /// The mouse is captured (held at the screen centre, under the crosshair) while the game reads the right stick
-    /// each frame (first person play), and free otherwise (menus, open windows, books, console).
+    /// each frame (first person play) and Left Alt is not held, and free otherwise (menus, open windows, books, console),
+    /// so the HUD's buttons can be clicked while Left Alt is held.
     /// WorldTouchScreen = where a mouse button is held: the centre while captured, else the cursor outside the MenuRects.
     /// </summary>
     public class g_Controller
@@ -109,7 +110,7 @@ namespace NORTALOR.CONTROLLERS
         private void UpdateMouseCapture(MouseState in_Mouse, float in_Seconds)
         {
             bool WasCaptured = IsMouseCaptured;
-            IsMouseCaptured = RightStickReadSinceUpdate;
+            IsMouseCaptured = RightStickReadSinceUpdate && CurrentKeys.IsKeyUp(Keys.LeftAlt);
             RightStickReadSinceUpdate = false;
             MouseLookStick = Vector2.Zero;
             if (IsMouseCaptured == false)
