@@ -109,6 +109,12 @@ namespace CraftWorld.Tests
             Assert.InRange(Player.GET.Position.X - X0, 4.7f, 4.8f);
             Assert.InRange(Player.GET.Position.Z - Z0, 4.45f, 4.55f);
             Assert.Equal(startY, Player.GET.Position.Y, 2);
+
+            // turned off the wall's normal, the walk slides along it
+            PeldezaGame.GameCamera.LeftRightRotation += 0.5f;
+            Frames(in_Game, 10);
+            Assert.InRange(Player.GET.Position.X - X0, 4.7f, 4.8f);
+            Assert.InRange(Player.GET.Position.Z - Z0, 4.2f, 4.45f);
         }
 
         static float JumpPeak(MainGame in_Game)
@@ -175,7 +181,10 @@ namespace CraftWorld.Tests
 
         static void AtNoHealthThePlayerDiesAndRespawnsWithFullHealth(MainGame in_Game)
         {
-            Vector3 spawn = Player.GET.HasPlacedRessurectionStone ? Player.GET.SpawnPosition + new Vector3(.5f) : Player.GET.GetDefaultSpawnPosition;
+            // a resurrection stone's spawn on the floor (the default spawn's height over the world's random ground may cost a fall)
+            Player.GET.HasPlacedRessurectionStone = true;
+            Player.GET.SpawnPosition = new Vector3(X0 + 4, FloorY + 1, Z0 + 4);
+            Vector3 spawn = Player.GET.SpawnPosition + new Vector3(.5f);
             Player.GET.GameplayStats.Health = 0;
 
             Assert.True(GameHost.RunFramesUntil(in_Game, () => Player.GET.DEATHbackgroundAlpha.A > 0, 10));
@@ -185,6 +194,7 @@ namespace CraftWorld.Tests
             Assert.True(GameHost.RunFramesUntil(in_Game, () => !Player.GET.HasPlayerDiedInTheLast10Seconds, 30));
             Assert.Equal(0, Player.GET.DEATHbackgroundAlpha.A);
             Assert.Equal(Player.GET.GameplayStats.MaxHealth, Player.GET.GameplayStats.Health);
+            Player.GET.HasPlacedRessurectionStone = false;
         }
     }
 }
