@@ -27,6 +27,7 @@ namespace CraftWorld.Tests
                 GameHost.EnterWorld(game);
                 Assert.True(Settings.IsTrialMode);
                 TimeSpan played = GameManager.GET.CurrentWorldSummary.TotalPlayTime;
+                LoadingScreenCraftWorld.LoadScreen(typeof(OptionsScreen), false); // the pause window's Options, open as the time runs out
                 GameManager.GET.CurrentWorldSummary.TotalPlayTime = UserSettings.TrialTime + TimeSpan.FromSeconds(1);
 
                 Assert.True(GameHost.RunFramesUntil(game, () => BuyMeIsUp() && BuyMeScreen.IsOpen, 10));

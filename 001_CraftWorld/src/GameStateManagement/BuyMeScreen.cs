@@ -44,6 +44,11 @@ namespace GameStateManagement
         /// </summary>
         private void ExitWorld(object sender, PlayerIndexEventArgs e)
         {
+            // The pause window's Options may be open under this screen (the game runs on beneath it): it goes as its Back does,
+            // else the main menu's loading screen waits for it for ever
+            if (OptionsScreen.FromGameplay)
+                g_ScreenManager.GET.RemoveScreen(OptionsScreen.GET);
+            OptionsScreen.FromGameplay = false;
             g_ScreenManager.GET.AddScreen(new QuittingScreen(false));
             GameplayScreen.GET.ExitScreen();
             ExitScreen();
