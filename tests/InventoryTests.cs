@@ -140,6 +140,8 @@ namespace CraftWorld.Tests
                 Fill(grid, "TT/.I", Stack(ItemType.Plank, 1));
                 cm.CheckPersonalCrafting();
                 Assert.True(cm.ResultStack.IsStackEmpty());
+                GameHost.Press(game, Keys.Escape);   // Esc closes the bench's window, as it does the help window
+                Assert.False(bench.ChestMenu.GetIsOpen);
 
                 Fill(grid, "", null);
                 Fill(bench.WorkBenchCraftingStacks, "", null);
