@@ -73,6 +73,9 @@ namespace CraftWorld.Tests
                 GameHost.Press(game, Keys.I);
                 Assert.False(bag.GetIsOpen);
                 GameHost.Press(game, Keys.OemTilde);
+                bag.OpenControl();   // the backpack alone, as a poked workbench leaves it: I closes both
+                GameHost.Press(game, Keys.I);
+                Assert.False(bag.GetIsOpen || cm.PlayerCraftingWindow.GetIsOpen);
 
                 // 2. drags: onto an empty slot, onto the same kind (up to 99, the rest back), onto another kind (back)
                 bag.OpenControl();

@@ -95,7 +95,7 @@ namespace Craft_World.Inventory
                                                                                   || PeldezaGame.GameDebug.DebugCommandUI.Focused == false); }, () =>
                     {
                         InventoryWindow.ToggleOpenOrClosed();
-                        CraftingManager.GET.PlayerCraftingWindow.ToggleOpenOrClosed();
+                        CraftingManager.GET.PlayerCraftingWindow.SetIsOpen = InventoryWindow.GetIsOpen;
                     });
             SetupInventoryWindow(InventoryWindow, PlayerInventory, InventoryAreaX, InventoryAreaY);
 
