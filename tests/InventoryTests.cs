@@ -73,6 +73,9 @@ namespace CraftWorld.Tests
                 GameHost.Press(game, Keys.I);
                 Assert.False(bag.GetIsOpen);
                 GameHost.Press(game, Keys.OemTilde);
+                bag.OpenControl();   // the backpack alone, as a poked workbench leaves it: I closes both
+                GameHost.Press(game, Keys.I);
+                Assert.False(bag.GetIsOpen || cm.PlayerCraftingWindow.GetIsOpen);
 
                 // 2. drags: onto an empty slot, onto the same kind (up to 99, the rest back), onto another kind (back)
                 bag.OpenControl();
@@ -140,6 +143,8 @@ namespace CraftWorld.Tests
                 Fill(grid, "TT/.I", Stack(ItemType.Plank, 1));
                 cm.CheckPersonalCrafting();
                 Assert.True(cm.ResultStack.IsStackEmpty());
+                GameHost.Press(game, Keys.Escape);   // Esc closes the bench's window, as it does the help window
+                Assert.False(bench.ChestMenu.GetIsOpen);
 
                 Fill(grid, "", null);
                 Fill(bench.WorkBenchCraftingStacks, "", null);
