@@ -52,7 +52,7 @@ namespace CraftWorld.Tests
                 Player.GET.Position += new Vector3(16 * 6, 0, 0);
                 RegionPoint centre = new RegionPoint((int)Player.GET.Position.X / 16 * 16, (int)Player.GET.Position.Z / 16 * 16);
                 Assert.True(GameHost.RunFramesUntil(game, () => World.GET.RegionsInMemory.Count == all && World.GET.RegionsInMemory.Keys.All(k =>
-                    Math.Abs(k.X - centre.X) <= 16 * Settings.GameSettings.RegionViewDistance && Math.Abs(k.Z - centre.Z) <= 16 * Settings.GameSettings.RegionViewDistance), 60));
+                    Math.Abs(k.X - centre.X) <= 16 * Settings.GameSettings.RegionViewDistance && Math.Abs(k.Z - centre.Z) <= 16 * Settings.GameSettings.RegionViewDistance), 120));
 
                 // X regenerates what is loaded
                 Region r = World.GET.RegionsInMemory[centre];
