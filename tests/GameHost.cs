@@ -134,15 +134,19 @@ namespace CraftWorld.Tests
         public static void EnterWorld(MainGame in_Game, bool in_Resume = false)
         {
             if (!in_Resume)
-            {
-                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
-                    DeleteFolder(store, "World 1");
-            }
+                ForgetWorld1();
             OpenWorldSelect(in_Game);
             Assert.True(PressUntil(in_Game, Keys.Enter, () => g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld || s is GameplayScreen), 30));
             Assert.True(RunFramesUntil(in_Game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
                 && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 180));
             GameplayScreen.GET.IsNewGame = false; // play as after a new world's intro, which holds the hands and turns the camera
+        }
+
+        /// <summary>Removes World 1's save, so that it is made new when next chosen.</summary>
+        public static void ForgetWorld1()
+        {
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                DeleteFolder(store, "World 1");
         }
 
         static void DeleteFolder(IsolatedStorageFile in_Store, string in_Folder)

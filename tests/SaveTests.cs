@@ -15,6 +15,7 @@ using Microsoft.Xna.Framework.Input;
 using NortaLor.Source;
 using NortaLor.Source.Types;
 using NORTALOR.CONTROLLERS;
+using SyleMex.WorldEngine;
 using Xunit;
 
 namespace CraftWorld.Tests
@@ -58,6 +59,7 @@ namespace CraftWorld.Tests
                     Inventory.GET.PlayerBelt[1, 0].SetStack(BlockType.Brick, 7);
                     Player.GET.Position = new Vector3(x + 0.5f, dug + 3, z + 0.5f);
                     PeldezaGame.GameCamera.LeftRightRotation = 1.25f;
+                    DroppedBlockOrItemManager.GET.DroppedListRendering.Clear(); // the dug block's drop, picked up or not before the exit, would change the belt
 
                     // Escape pauses (the window holds the game's input), Escape again closes it
                     GameHost.Press(game, Keys.Escape);

@@ -37,6 +37,7 @@ namespace CraftWorld.Tests
         {
             GameHost.Run(game =>
             {
+                GameHost.ForgetWorld1(); // a new world, as each test's (another test may have left World 1 anywhere)
                 GameHost.OpenWorldSelect(game);
                 GameHost.Press(game, Keys.Enter);
                 Assert.Equal(1, Settings.GameSettings.LastSelectedWorld);
@@ -51,8 +52,9 @@ namespace CraftWorld.Tests
                 // streaming follows the player: the regions around the new position, and only those
                 Player.GET.Position += new Vector3(16 * 6, 0, 0);
                 RegionPoint centre = new RegionPoint((int)Player.GET.Position.X / 16 * 16, (int)Player.GET.Position.Z / 16 * 16);
-                Assert.True(GameHost.RunFramesUntil(game, () => World.GET.RegionsInMemory.Count == all && World.GET.RegionsInMemory.Keys.All(k =>
-                    Math.Abs(k.X - centre.X) <= 16 * Settings.GameSettings.RegionViewDistance && Math.Abs(k.Z - centre.Z) <= 16 * Settings.GameSettings.RegionViewDistance), 120));
+                bool ok = GameHost.RunFramesUntil(game, () => World.GET.RegionsInMemory.Count == all && World.GET.RegionsInMemory.Keys.All(k =>
+                    Math.Abs(k.X - centre.X) <= 16 * Settings.GameSettings.RegionViewDistance && Math.Abs(k.Z - centre.Z) <= 16 * Settings.GameSettings.RegionViewDistance), 120);
+                Assert.True(ok, string.Join(",", g_ScreenManager.GET.GetScreens().Select(s => s.GetType().Name)) + " at " + Player.GET.Position + ": " + World.GET.RegionsInMemory.Count + " regions");
 
                 // X regenerates what is loaded
                 Region r = World.GET.RegionsInMemory[centre];
