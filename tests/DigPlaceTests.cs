@@ -131,6 +131,18 @@ namespace CraftWorld.Tests
                 DroppedBlockOrItemManager.GET.Update(Time);
                 Assert.Equal(held + 4, Count(BlockType.Gold));
                 Assert.Empty(DroppedBlockOrItemManager.GET.DroppedListRendering.Intersect(near));
+
+                // eight blocks high in the air partly dug: the cracks over all their six sides are built
+                Vector3[] high = Enumerable.Range(0, 8).Select(i => new Vector3(block.X + 2 * i, Settings.RegionSizeY - 6, block.Z)).ToArray();
+                foreach (Vector3 b in high)
+                {
+                    Aim(b, BlockType.Rock);
+                    Player.GET.DigBlock(1f, Time);
+                }
+                EquipmentManager.GET.Draw(Time);
+                Assert.Equal(8 * 6, typeof(EquipmentManager).GetField("Faces", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(EquipmentManager.GET));
+                foreach (Vector3 b in high)
+                    World.GET.AddBlock((int)b.X, (int)b.Y, (int)b.Z, BlockType.None);
             });
         }
 

@@ -1,21 +1,27 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Craft_World;
 using Craft_World.Inventory;
 using Craft_World.Source.Gameplay;
 using Craft_World.WorldEngine;
 using DorteRen;
+using DorteRen.Buttons;
 using DorteRen.Windows;
 using LanraVan;
+using LanraVan.States;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using NortaLor.Source;
+using NORTALOR.CONTROLLERS;
 using Xunit;
 
 namespace CraftWorld.Tests
 {
     public class InventoryTests
     {
+        static readonly GameTime Step = new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(1 / 60.0));
+
         static InventoryStack Stack(BlockType in_Block, int in_Count)
         {
             InventoryStack s = new InventoryStack();
@@ -93,6 +99,30 @@ namespace CraftWorld.Tests
                 Assert.True(inv.MouseInventoryStack.IsStackEmpty());
                 foreach (InventoryStack s in slots)
                     s.EmptyThisStack();
+
+                // let go in the backpack off its slots, over a button of the closed pause window: back to its slot
+                MenuWindow pause = MenuManager.GET.GameWindows.First(w => w.Title == "Paused");
+                Rectangle overlap = Rectangle.Intersect(pause.ButtonArray[0, 0].GetDestRect, bag.GetDestRect);
+                Point off = Enumerable.Range(overlap.Left, overlap.Width).Select(px => new Point(px, overlap.Center.Y))
+                    .First(q => !bag.ButtonArray.Cast<MenuButton>().Any(b => b.GetDestRect.Contains(q)));
+                slots[0, 0].SetStack(BlockType.Sand, 5);
+                bag.ButtonArray[0, 0].OnDrag();
+                g_Controller.GET.MouseStates[1] = new MouseState(off.X, off.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                g_Controller.GET.MouseStates[0] = new MouseState(off.X, off.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                g_Controller.GET.MousePositionOnScreen = off.ToVector2();
+                bag.HandleInput(Step);
+                Assert.Equal(5, slots[0, 0].StackQuantity);
+                Assert.True(inv.MouseInventoryStack.IsStackEmpty());
+                slots[0, 0].EmptyThisStack();
+                g_Controller.GET.MouseStates[1] = g_Controller.GET.MouseStates[0] = new MouseState();
+
+                // the HUD's bag button pointed at is part of the menu: a click on it touches nothing in the world behind
+                MenuButton hudBag = (MenuButton)typeof(GameplayScreen).GetField("HUDOpenInventory", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameplayScreen.GET);
+                g_Controller.GET.MousePositionOnScreen = hudBag.GetDestRect.Center.ToVector2();
+                GameplayScreen.GET.UpdateHUD(Step);
+                Assert.Contains(g_Controller.GET.MenuRects, r => r.Contains(hudBag.GetDestRect.Center));
+                g_Controller.GET.MousePositionOnScreen = Vector2.Zero;
+                GameplayScreen.GET.UpdateHUD(Step);
 
                 // 3. number keys and shoulders choose the held stack and its object, wrapping round the belt
                 InventoryStack[,] belt = inv.PlayerBelt;

@@ -182,6 +182,35 @@ namespace CraftWorld.Tests
             });
         }
 
+        /// <summary>Clicks down the middle of the screen, top to bottom, on in_Screen's Draw; true if one of its entries was chosen.</summary>
+        static bool AnyEntryTakesAClick(MenuScreen in_Screen)
+        {
+            bool Chosen = false;
+            foreach (MenuEntryBase Entry in in_Screen.MenuEntries)
+                Entry.Selected += delegate { Chosen = true; };
+            for (int Y = 0; Y < g_EngineConstants.BBHeight; Y += 10)
+                Click(in_Screen, new Vector2(g_EngineConstants.BBWidthDiv2, Y), HalfSecond);
+            return Chosen;
+        }
+
+        [Fact]
+        public void AMenuThatIsLeavingTakesNoMoreClicks()
+        {
+            GameHost.Run(game =>
+            {
+                ChooseOnMainMenu(game, "Coming Soon");
+                Assert.Equal(ScreenState.TransitionOff, MainMenuScreen.GET.ScreenState);
+                Assert.False(AnyEntryTakesAClick(MainMenuScreen.GET));
+
+                Assert.True(GameHost.RunFramesUntil(game, () => g_ScreenManager.GET.GetScreens().Any(s => s is ComingSoonScreen && IsUp(s)), 30));
+                MenuScreen ComingSoon = (MenuScreen)g_ScreenManager.GET.GetScreens().First(s => s is ComingSoonScreen);
+                Press(Keys.Enter, game);   // its Back
+                Assert.Equal(ScreenState.TransitionOff, ComingSoon.ScreenState);
+                Assert.False(AnyEntryTakesAClick(ComingSoon));
+                Assert.True(GameHost.RunFramesUntil(game, () => IsUp(MainMenuScreen.GET), 30));
+            });
+        }
+
         /// <summary>Where MessageBoxScreen.Draw puts its Yes (0.2) or No (0.35) button.</summary>
         static Vector2 BoxButton(MessageBoxScreen in_Box, float in_FractionY)
         {
@@ -202,6 +231,7 @@ namespace CraftWorld.Tests
                 Assert.True(GameHost.RunFramesUntil(game, () => IsUp(Box), 10));
 
                 Click(Box, BoxButton(Box, 0.2f), HalfSecond);
+                Click(Box, BoxButton(Box, 0.2f), HalfSecond);   // a second click while it leaves
                 Assert.Equal("Accepted", Raised);
                 Assert.True(GameHost.RunFramesUntil(game, () => !g_ScreenManager.GET.ContainsScreen(Box), 10));
             });

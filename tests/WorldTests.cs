@@ -97,6 +97,18 @@ namespace CraftWorld.Tests
         }
 
         [Fact]
+        public void AnEmptyBufferPoolMakesIndicesForTheWholeRequest()
+        {
+            GameHost.Run(game =>
+            {
+                RegionBufferManager.GET.Startup();
+                RegionBufferManager.GET.WorldVertexBuffers.Clear();
+                DynamicBufferGroup made = RegionBufferManager.GET.GetEmptyBufferGroup(50000);
+                Assert.True(made.BufferIndices.IndexCount >= 50000 * 1.5);
+            });
+        }
+
+        [Fact]
         public void BlockAtLooksAcrossTheBorderIntoTheNeighbour()
         {
             GameHost.Run(game =>

@@ -222,7 +222,7 @@ namespace Craft_World.Inventory
                 in_Stack.OverwriteStack(ref placeHolder);
                 return;
             }
-            StackQuantity += in_Stack.StackQuantity;
+            AddToStack(ref in_Stack, in_Stack.StackQuantity);
         }
 
         //Returns Left over quant
@@ -349,6 +349,7 @@ namespace Craft_World.Inventory
                 MyItemType = in_InventoryItem.MyItemType;
                 MyBlockType = in_InventoryItem.MyBlockType;
                 StackQuantity = in_Quantity;
+                SetDegradation = in_InventoryItem.GetDegradation;
                 in_InventoryItem.StackQuantity -= in_Quantity;
                 if (in_InventoryItem.StackQuantity == 0)
                 {
@@ -761,7 +762,7 @@ namespace Craft_World.Inventory
         {
             MyExtensions.WriteLine((byte)MyItemType, sw);
             MyExtensions.WriteLine((byte)MyBlockType, sw);
-            MyExtensions.WriteLine((int)GetDegradation, sw);
+            MyExtensions.WriteLine(GetDegradation, sw);
             MyExtensions.WriteLine(StackQuantity, sw);
             MyExtensions.WriteLine(GetID, sw);
         }

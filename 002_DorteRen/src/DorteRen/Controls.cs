@@ -127,7 +127,7 @@ namespace DorteRen
             if (OnOpen != null && OnOpen()
                 && GetIsOpen == false && ClosedThisFrame == false)
             {
-                IsOpen = true;
+                SetIsOpen = true;
             }
 
             if (GetIsOpen == false)

@@ -178,7 +178,7 @@ namespace DorteRen
                 {
                     for (int k = 0; k < GameWindows[i].GetArraySize.Y; k++)
                     {
-                        if (GameWindows[i].ButtonArray[j, k].ContainsMouse())
+                        if (GameWindows[i].GetIsOpen && GameWindows[i].ButtonArray[j, k].ContainsMouse())
                         {
                             return true;
                         }
@@ -189,7 +189,7 @@ namespace DorteRen
             {
                 for (int j = 0; j < GameWindows[i].ButtonList.Count; j++)
                 {
-                   if (GameWindows[i].ButtonList[j].ContainsMouse())
+                   if (GameWindows[i].GetIsOpen && GameWindows[i].ButtonList[j].ContainsMouse())
                    {
                        return true;
                    }

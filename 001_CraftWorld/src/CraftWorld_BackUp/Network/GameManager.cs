@@ -201,11 +201,11 @@ namespace Craft_World.Network
                     {
                         Dictionary<string, string> EventDictionary = new Dictionary<string, string>();
 
-                        EventDictionary.Add("World 1", (WorldSummaries[0].GetCurrentWorldName != "").ToString());
-                        EventDictionary.Add("World 2", (WorldSummaries[1].GetCurrentWorldName != "").ToString());
-                        EventDictionary.Add("World 3", (WorldSummaries[2].GetCurrentWorldName != "").ToString());
-                        EventDictionary.Add("World 4", (WorldSummaries[3].GetCurrentWorldName != "").ToString());
-                        EventDictionary.Add("World 5", (WorldSummaries[4].GetCurrentWorldName != "").ToString());
+                        EventDictionary.Add("World 1", (WorldSummaries[0].GetCurrentWorldName != "EMPTY").ToString());
+                        EventDictionary.Add("World 2", (WorldSummaries[1].GetCurrentWorldName != "EMPTY").ToString());
+                        EventDictionary.Add("World 3", (WorldSummaries[2].GetCurrentWorldName != "EMPTY").ToString());
+                        EventDictionary.Add("World 4", (WorldSummaries[3].GetCurrentWorldName != "EMPTY").ToString());
+                        EventDictionary.Add("World 5", (WorldSummaries[4].GetCurrentWorldName != "EMPTY").ToString());
                         
                         com.mtiks.winmobile.mtiks.Instance.postEventAttributes("Worlds Used", EventDictionary);
                     }

@@ -58,7 +58,7 @@ namespace Craft_World.Controllers
 				return;
 			}
 
-			if (!Player.GET.isDebug)
+			if (Player.GET == null || !Player.GET.isDebug)
 			{
 				if (g_Controller.GET.RightThumbStick().X > 0)
                     PeldezaGame.GameCamera.LeftRightRotation -= g_Controller.GET.RightThumbStick().X * g_Controller.GET.RightThumbStick().X * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookXSensativity;

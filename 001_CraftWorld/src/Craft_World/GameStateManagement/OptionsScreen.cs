@@ -332,7 +332,7 @@ namespace GameStateManagement
 
                Rectangle entryRect = menuEntry.Draw(this, position, isSelected, in_GameTime);
 
-               if (g_Controller.GET.IsButtonDown(MouseButton.Left)
+               if (IsActive && g_Controller.GET.IsButtonDown(MouseButton.Left)
                          && entryRect.Contains(g_Controller.GET.MousePositionOnScreen.ToPoint()))
                {
                    OnSelectEntry(i, PlayerIndex.One);

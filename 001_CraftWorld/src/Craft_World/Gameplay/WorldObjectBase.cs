@@ -289,7 +289,7 @@ namespace Craft_World.Source.Gameplay
         {
             try
             {
-                var userStore = IsolatedStorageFile.GetUserStoreForApplication();
+                using var userStore = IsolatedStorageFile.GetUserStoreForApplication();
                 if (!userStore.DirectoryExists(WorldItemSaveDirectory))
                     return;
                 userStore.DeleteFile(WorldItemSaveDirectory + "/" + GetID + ItemSaveExtension);

@@ -1469,9 +1469,9 @@ namespace Craft_World.WorldEngine
                         FileNameBuilder.Append(r.RegionPosition.Z);
 
                         MicroTimer M = new MicroTimer("Load Timer: ", true);
+                        using IsolatedStorageFile Store = IsolatedStorageFile.GetUserStoreForApplication();
                         using (IsolatedStorageFileStream reader =
-                            IsolatedStorageFile.GetUserStoreForApplication()
-                                .OpenFile((FileNameBuilder.ToString()), FileMode.Open))
+                            Store.OpenFile((FileNameBuilder.ToString()), FileMode.Open))
                         {
                             using (BinaryReader rd = new BinaryReader(reader))
                             {
@@ -1570,7 +1570,7 @@ namespace Craft_World.WorldEngine
                 ave += LightingTimers[i];
             }
 
-            ave = ave/49;
+            ave = ave/LightingTimers.Count;
             AveLightString = ("Light Averadge: " + ave) + " ms";
 
             if (in_Restart)

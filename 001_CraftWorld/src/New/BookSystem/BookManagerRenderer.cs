@@ -68,9 +68,9 @@ namespace Craft_World.BookSystem
                 if ( NextPageButton.Contains( g_Controller.GET.MousePositionOnScreen.ToPoint() ) == true )
                 {
                     CurrentOpenBook.CurrentBookPage += 2;
-                    if ( CurrentOpenBook.CurrentBookPage >= CurrentOpenBook.PageCount )
+                    if ( CurrentOpenBook.CurrentBookPage > CurrentOpenBook.PageCount )
                     {
-                        CurrentOpenBook.CurrentBookPage = CurrentOpenBook.PageCount;
+                        CurrentOpenBook.CurrentBookPage -= 2;
                     }
                 }
                 else if ( PreviousPageButton.Contains( g_Controller.GET.MousePositionOnScreen.ToPoint() ) == true )

@@ -32,7 +32,7 @@ namespace NortaLor.Source
                 in_Pictures.Add(picture);
             }
 
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
             if (!store.DirectoryExists(ScreenShotDirectory))
                 store.CreateDirectory(ScreenShotDirectory);
 
@@ -45,6 +45,8 @@ namespace NortaLor.Source
                 else
                     picture.SaveAsJpeg(stream, picture.Width, picture.Height);
             }
+            if (in_Mode != GenerateScreenShotMode.SharedAsPiece)
+                picture.Dispose();
         }
     }
 }

@@ -111,7 +111,7 @@ namespace GameStateManagement
             NORTALOR.RENDERING_2D.g_Camera2D.RenderSpriteRect(NORTALOR.CONTENT.g_ContentLoader.GET.OptionsBackground, BackgroundBase, new Color(200, 200, 200, 255), 0f);
 
             Rectangle space = Yes.Draw(255, NORTALOR.MATH.PeldezaMath.GetScreenCoord(0f, 0.2f) + tempYCoord, false, in_GameTime);
-            if (NORTALOR.CONTROLLERS.g_Controller.GET.IsButtonDown(MouseButton.Left) && space.Contains(NORTALOR.CONTROLLERS.g_Controller.GET.MousePositionOnScreen.ToPoint()) && TimeOpen > 0.3f)
+            if (!Old && NORTALOR.CONTROLLERS.g_Controller.GET.IsButtonDown(MouseButton.Left) && space.Contains(NORTALOR.CONTROLLERS.g_Controller.GET.MousePositionOnScreen.ToPoint()) && TimeOpen > 0.3f)
             {
                 Old = true;
                 if (Accepted != null) 
@@ -119,7 +119,7 @@ namespace GameStateManagement
                 ExitScreen();
             }
             space = No.Draw(255, NORTALOR.MATH.PeldezaMath.GetScreenCoord(0f, 0.35f) + tempYCoord, false, in_GameTime);
-            if (NORTALOR.CONTROLLERS.g_Controller.GET.IsButtonDown(MouseButton.Left) && space.Contains(NORTALOR.CONTROLLERS.g_Controller.GET.MousePositionOnScreen.ToPoint()) && TimeOpen > 0.3f)
+            if (!Old && NORTALOR.CONTROLLERS.g_Controller.GET.IsButtonDown(MouseButton.Left) && space.Contains(NORTALOR.CONTROLLERS.g_Controller.GET.MousePositionOnScreen.ToPoint()) && TimeOpen > 0.3f)
             {
                 Old = true;
                 if(Cancelled != null) 

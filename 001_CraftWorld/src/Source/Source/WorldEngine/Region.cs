@@ -1114,7 +1114,7 @@ namespace Craft_World.WorldEngine
         {
             CurrentUnsavedEditCount++;
 
-            if (y > Settings.RegionSizeY || x > Settings.RegionSizeXZ || z > Settings.RegionSizeXZ)
+            if (y >= Settings.RegionSizeY || x >= Settings.RegionSizeXZ || z >= Settings.RegionSizeXZ)
             {
                 //out of bounds
                 return BlockType.None;
@@ -1975,6 +1975,9 @@ namespace Craft_World.WorldEngine
                             highestBlock++;
                         }
                     }
+                    DataToSave[index] = (byte)in_RegionToSave.BlockData[xz + shouldGo];
+                    DataToSave[index + 1] = (byte)highestBlock;
+                    index += 2;
                     ArrayHack[0] = (byte)(index / 2);
                     bw.Write(ArrayHack, 0, 1);
                     bw.Write(DataToSave, 0, index);

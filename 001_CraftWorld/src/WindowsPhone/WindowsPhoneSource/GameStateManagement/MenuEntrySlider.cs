@@ -113,7 +113,7 @@ namespace GameStateManagement
             MainRect.Width = (int)(MainRect.Width * MyValue);
             g_Camera2D.RenderSpriteRect(g_ContentLoader.GET.DefaultTextButton, MainRect, new Rectangle(0, 0, (int)(ButtontextImageSize.X * MyValue), ButtontextImageSize.Y), new Color(255, 255, 255, 255), 0);
 
-            g_Camera2D.RenderTextCenteredVertical(OnUpdate().ToDecimalPlace(1).ToString(), MainRect.GetCenterLeft().ToVector2() + new Vector2(20, 3) * GetScreenScaleVS800by480(), 1.25f * GetScreenScaleVS800by480().X, Color.White);
+            g_Camera2D.RenderTextCenteredVertical(MyValue.ToDecimalPlace(1).ToString(), MainRect.GetCenterLeft().ToVector2() + new Vector2(20, 3) * GetScreenScaleVS800by480(), 1.25f * GetScreenScaleVS800by480().X, Color.White);
             g_Camera2D.RenderSpriteRect(g_ContentLoader.GET.DefaultSliderButton, SliderRect, new Color(255, 255, 255, 255), 0);
             return Rectangle.Empty;
         }

@@ -127,6 +127,11 @@ namespace CellNameSpace
                 tempVector.Y = float.Parse(arguments[1], CultureInfo.InvariantCulture);
                 tempVector.Z = float.Parse(arguments[2], CultureInfo.InvariantCulture) * 10;
             }
+            else
+            {
+                host.Echo(string.Format("Expected format of [float, float, float]"));
+                return;
+            }
 
             Player.GET.Position = tempVector;
             Player.GET.Velocity = Vector3.Zero;

@@ -76,7 +76,7 @@ namespace Craft_World.Network
                     int localIndex = x * Region.MultiSize + z * Settings.RegionSizeY;
                     byte nextLightformula = DAYLIGHT;
                     bool leavesFound = false;
-                    for (int y = Settings.RegionSizeY - 1; y > 0; y--)
+                    for (int y = Settings.RegionSizeY - 1; y >= 0; y--)
                     {
                         int index = localIndex + y;
                         BlockType type = in_RegionToLight.BlockData[index];
@@ -126,7 +126,7 @@ namespace Craft_World.Network
                 for (int z = 0; z < Settings.RegionSizeXZ; z++)
                 {
                     int localIndex = x * Region.MultiSize + z * Settings.RegionSizeY;
-                    for (int y = Settings.RegionSizeY; y < Settings.RegionSizeY; y--)
+                    for (int y = Settings.RegionSizeY - 1; y >= 0; y--)
                     {
                         int index = localIndex + y;
                         BlockType type = in_RegionToLight.BlockData[index];
@@ -166,7 +166,7 @@ namespace Craft_World.Network
                                     }
                                 }
 
-                                if (x - 1 > 0)
+                                if (x - 1 >= 0)
                                 {
                                     if (DaylightPropogationArray[x - 1, y, z] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
                                     {
@@ -184,7 +184,7 @@ namespace Craft_World.Network
                                     }
                                 }
 
-                                if (z - 1 > 0)
+                                if (z - 1 >= 0)
                                 {
                                     if (DaylightPropogationArray[x, y, z - 1] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
                                     {
@@ -213,23 +213,23 @@ namespace Craft_World.Network
                                             }
                                         }
                                     }
-                                    else
-                                        if (x == 0)
+                                }
+                                else
+                                    if (x == 0)
+                                    {
+                                        if (in_RegionToLight._W != null)
                                         {
-                                            if (in_RegionToLight._W != null)
+                                            if (DaylightPropogationArray[x, y, z])
                                             {
-                                                if (DaylightPropogationArray[x, y, z])
+                                                int westIndex = (Settings.RegionSizeXZ - 1) * Region.MultiSize + z * Settings.RegionSizeY + y;
+                                                if (in_RegionToLight._W.LightingData[westIndex] < ADJACENT_TO_DAYLIGHT)
                                                 {
-                                                    int westIndex = (Settings.RegionSizeXZ - 1) * Region.MultiSize + z * Settings.RegionSizeY + y;
-                                                    if (in_RegionToLight._W.LightingData[westIndex] < ADJACENT_TO_DAYLIGHT)
-                                                    {
-                                                        in_RegionToLight._W.LightingData[westIndex] = ADJACENT_TO_DAYLIGHT;
-                                                        EnqueBlock(new Point3D(Settings.MemoryMapRegionCount - 1 + in_RegionToLight._W.RegionPosition.X, y, z + in_RegionToLight._W.RegionPosition.Z));
-                                                    }
+                                                    in_RegionToLight._W.LightingData[westIndex] = ADJACENT_TO_DAYLIGHT;
+                                                    EnqueBlock(new Point3D(Settings.RegionSizeXZ - 1 + in_RegionToLight._W.RegionPosition.X, y, z + in_RegionToLight._W.RegionPosition.Z));
                                                 }
                                             }
                                         }
-                                }
+                                    }
                                 #endregion
 
                                 #region am I in boarder? y region.
@@ -247,20 +247,20 @@ namespace Craft_World.Network
                                             }
                                         }
                                     }
-                                    else
+                                }
+                                else
+                                {
+                                    if (z == 0)
                                     {
-                                        if (z == 0)
+                                        if (in_RegionToLight._S != null)
                                         {
-                                            if (in_RegionToLight._S != null)
+                                            if (DaylightPropogationArray[x, y, 0])
                                             {
-                                                if (DaylightPropogationArray[x, y, 0])
+                                                int southIndex = x * Region.MultiSize + (Settings.RegionSizeXZ - 1) * Settings.RegionSizeY + y;
+                                                if (in_RegionToLight._S.LightingData[southIndex] < ADJACENT_TO_DAYLIGHT)
                                                 {
-                                                    int southIndex = x * Region.MultiSize + (Settings.RegionSizeXZ - 1) * Settings.RegionSizeY + y;
-                                                    if (in_RegionToLight._S.LightingData[southIndex] < ADJACENT_TO_DAYLIGHT)
-                                                    {
-                                                        in_RegionToLight._S.LightingData[southIndex] = ADJACENT_TO_DAYLIGHT;
-                                                        EnqueBlock(new Point3D(x + in_RegionToLight._S.RegionPosition.X, y, Settings.RegionSizeXZ - 1 + in_RegionToLight._S.RegionPosition.Z));
-                                                    }
+                                                    in_RegionToLight._S.LightingData[southIndex] = ADJACENT_TO_DAYLIGHT;
+                                                    EnqueBlock(new Point3D(x + in_RegionToLight._S.RegionPosition.X, y, Settings.RegionSizeXZ - 1 + in_RegionToLight._S.RegionPosition.Z));
                                                 }
                                             }
                                         }
@@ -540,7 +540,7 @@ namespace Craft_World.Network
                         Point3D p = new Point3D((int)r.RegionObjects[i].Position.X, (int)r.RegionObjects[i].Position.Y, (int)r.RegionObjects[i].Position.Z);
                         EnqueBlock(p);
 
-                        r.LightingData[p.x * Region.MultiSize + p.z * Settings.RegionSizeY + p.y] = TORCHLIGHT;
+                        r.LightingData[(p.x % Settings.RegionSizeXZ) * Region.MultiSize + (p.z % Settings.RegionSizeXZ) * Settings.RegionSizeY + p.y] = TORCHLIGHT;
                     }
                 }
                 #endregion
@@ -605,6 +605,8 @@ namespace Craft_World.Network
                     Point3D dynamicPos = new Point3D(pos.x % Settings.RegionSizeXZ, pos.y, pos.z % Settings.RegionSizeXZ);
 
                     int index = dynamicPos.x * Region.MultiSize + dynamicPos.z * Settings.RegionSizeY + dynamicPos.y;
+                    if (r.LightingData[index] <= MinimumLightStep)
+                        continue;
                     byte lightValue = (byte)(r.LightingData[index] - MinimumLightStep);
 
                     LightingCheckBlockDown(dynamicPos.x, dynamicPos.y, dynamicPos.z, r, index, lightValue);
@@ -727,7 +729,7 @@ namespace Craft_World.Network
                     {
                         if (borderNorthCount == 0)
                         {// north and east
-                            in_Region._NE.SolidVertsDirty = true;
+                            in_Region._NE?.SolidVertsDirty = true;
                         }
                     }
 
@@ -735,11 +737,11 @@ namespace Craft_World.Network
                     {
                         if (borderNorthCount == Settings.RegionSizeXZ - 1)
                         {
-                            in_Region._SE.SolidVertsDirty = true;
+                            in_Region._SE?.SolidVertsDirty = true;
                         }
                     }
 
-                    in_Region._E.SolidVertsDirty = true;
+                    in_Region._E?.SolidVertsDirty = true;
 
                 }
                 else
@@ -750,7 +752,7 @@ namespace Craft_World.Network
                         {
                             if (borderNorthCount == 0)
                             {// north
-                                in_Region._NW.SolidVertsDirty = true;
+                                in_Region._NW?.SolidVertsDirty = true;
                             }
                         }
 
@@ -758,11 +760,11 @@ namespace Craft_World.Network
                         {
                             if (borderNorthCount == Settings.RegionSizeXZ - 1)
                             {// south
-                                in_Region._SW.SolidVertsDirty = true;
+                                in_Region._SW?.SolidVertsDirty = true;
                             }
                         }
 
-                        in_Region._W.SolidVertsDirty = true;
+                        in_Region._W?.SolidVertsDirty = true;
                     }
                 }
             }
@@ -771,12 +773,12 @@ namespace Craft_World.Network
             {
                 if (borderNorthCount == 0)
                 {
-                    in_Region._N.SolidVertsDirty = true;
+                    in_Region._N?.SolidVertsDirty = true;
                 }
 
                 if (borderNorthCount == Settings.RegionSizeXZ - 1)
                 {
-                    in_Region._S.SolidVertsDirty = true;
+                    in_Region._S?.SolidVertsDirty = true;
                 }
             }
         }
@@ -815,12 +817,12 @@ namespace Craft_World.Network
 
                         byte current = in_Region._E.LightingData[localIndex];
                         BlockType myBlockType = in_Region._E.BlockData[localIndex];
-                        BlockType theirBlockType = in_Region._E.BlockData[actualIndex];
+                        BlockType theirBlockType = in_Region.BlockData[actualIndex];
                         if ((theirBlockType & BlockType.SolidPhysical) != BlockType.SolidPhysical)
                         {
                             if ((myBlockType & BlockType.SolidPhysical) != BlockType.SolidPhysical)
                             {
-                                if (current > MinimumLightStep)
+                                if (current - MinimumLightStep > in_Region.LightingData[actualIndex])
                                 {
                                     byte next = (byte)(current - MinimumLightStep);
                                     in_Region.LightingData[actualIndex] = next;
@@ -849,12 +851,12 @@ namespace Craft_World.Network
 
                         byte current = in_Region._W.LightingData[localIndex];
                         BlockType myBlockType = in_Region._W.BlockData[localIndex];
-                        BlockType theirBlockType = in_Region._W.BlockData[actualIndex];
+                        BlockType theirBlockType = in_Region.BlockData[actualIndex];
                         if ((theirBlockType & BlockType.SolidPhysical) != BlockType.SolidPhysical)
                         {
                             if ((myBlockType & BlockType.SolidPhysical) != BlockType.SolidPhysical)
                             {
-                                if (current > MinimumLightStep)
+                                if (current - MinimumLightStep > in_Region.LightingData[actualIndex])
                                 {
                                     byte next = (byte)(current - MinimumLightStep);
                                     in_Region.LightingData[actualIndex] = next;

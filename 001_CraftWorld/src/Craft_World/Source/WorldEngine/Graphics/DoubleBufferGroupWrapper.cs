@@ -62,6 +62,7 @@ namespace Craft_World.WorldEngine
             PrimaryIsRendering = false;
             SecondaryIsRendering = false;
 
+            History.Clear();
             History.Add(ParentRegion.RegionPosition + " - Has been reset");
         }
 
@@ -139,7 +140,7 @@ namespace Craft_World.WorldEngine
                 else //NOT rendering
                 {
                     if (PrimaryBufferGroup != null) { RegionBufferManager.GET.ReturnBufferGroup(PrimaryBufferGroup); }
-                    if (SecondaryBufferGroup != null) { RegionBufferManager.GET.ReturnBufferGroup(SecondaryBufferGroup); }
+                    if (SecondaryBufferGroup != null) { RegionBufferManager.GET.ReturnBufferGroup(SecondaryBufferGroup); SecondaryBufferGroup = null; }
 
                     WhichBufferIsRenderingNext = BufferState.PRIMARY_RENDERING;
                     PrimaryBufferGroup = value;

@@ -1088,7 +1088,7 @@ namespace LanraVan
             DEATHbackgroundAlpha = new Color( 1f, 1f, 1f, 0f );
 
             SpawnPosition = MyExtensions.Read( Vector3.Zero, sr );
-            HasPlacedRessurectionStone = MyExtensions.Read( true, sr );
+            HasPlacedRessurectionStone = MyExtensions.Read( false, sr );
         }
         #endregion
     }

@@ -41,7 +41,7 @@ namespace Craft_World
 
         void LoadGraphicsBuffersForDamageBlocks()
         {
-            int SideCount = (int)EquipmentManager.MaxBreakBlocks;
+            int SideCount = (int)EquipmentManager.MaxBreakBlocks * 6;
             BreakCubeBuffer = new DynamicVertexBuffer(g_Camera2D.Device, VertexPositionTexture.VertexDeclaration, SideCount * 6, BufferUsage.WriteOnly);
             BreakCubeVerts = new VertexPositionTexture[SideCount * 6];
             BreakCubeEffect = new BasicEffect(g_Camera2D.Graphics.GraphicsDevice);
@@ -278,7 +278,7 @@ namespace Craft_World
                     BreakCubeBuffer.Dispose();
                     int Amount = (int)((Faces + 6) * 1.25f);
                     BreakCubeBuffer = new DynamicVertexBuffer(g_Camera2D.Device, VertexPositionTexture.VertexDeclaration, Amount * 6, BufferUsage.WriteOnly);
-                    BreakCubeVerts = new VertexPositionTexture[Amount * 6];
+                    Array.Resize(ref BreakCubeVerts, Amount * 6);
                 }
 
                 RasterizerState rasterState = new RasterizerState();

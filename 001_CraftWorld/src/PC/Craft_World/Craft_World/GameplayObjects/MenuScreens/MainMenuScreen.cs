@@ -240,7 +240,7 @@ namespace GameStateManagement
 
                 Rectangle box = menuEntry.Draw(this, MENUSELECTORPOS, isSelected, in_GameTime);
 
-                if (g_Controller.GET.IsButtonDown(MouseButton.LeftMouse) &&
+                if (IsActive && g_Controller.GET.IsButtonDown(MouseButton.LeftMouse) &&
                     box.Contains(g_Controller.GET.MousePositionOnScreen.ToPoint()))
                     OnSelectEntry(i, PlayerIndex.One);
 

@@ -132,7 +132,7 @@ namespace GameStateManagement
                 }
                 else if (g_Controller.GET.IsGameInputPressed(GameInputType.MENU_LEFT))
                 {
-                    if (selectedEntry - 9 > 0)
+                    if (selectedEntry - 9 >= 0)
                     {
                         selectedEntry -= 9;
                         if (selectedEntry >= MenuEntries.Count)
@@ -199,7 +199,7 @@ namespace GameStateManagement
                     {
                         TimeHeldDown = 0;
                             OnLeftOrRightSelectEntry(selectedEntry, g_EngineConstants.ControllingPlayer, ButtonPressDirection.LEFT);
-                            if (selectedEntry - 9 > 0)
+                            if (selectedEntry - 9 >= 0)
                             {
                                 selectedEntry -= 9;
                                 if (selectedEntry >= MenuEntries.Count)
@@ -344,7 +344,7 @@ namespace GameStateManagement
 
                 Rectangle box = menuEntry.Draw(this, MENUSELECTORPOS, isSelected, in_GameTime);
 
-                if (g_Controller.GET.IsButtonDown(MouseButton.LeftMouse) && box.Contains(g_Controller.GET.MousePositionOnScreen.ToPoint()))
+                if (IsActive && g_Controller.GET.IsButtonDown(MouseButton.LeftMouse) && box.Contains(g_Controller.GET.MousePositionOnScreen.ToPoint()))
                     OnSelectEntry(i, PlayerIndex.One);
 
                 MENUSELECTORPOS.Y += menuEntry.GetHeight();

@@ -118,14 +118,14 @@ namespace Craft_World.Network
                 try
                 {
                     vert = new DynamicVertexBuffer(g_Camera2D.Device, typeof(Craft_World.Vertex.VertexPositionColorTexture), newSize, BufferUsage.WriteOnly);
-                    ind = new DynamicIndexBuffer(g_Camera2D.Device, IndexElementSize.SixteenBits, (ushort)(newSize * BufferMulti), BufferUsage.WriteOnly);
+                    ind = new DynamicIndexBuffer(g_Camera2D.Device, IndexElementSize.SixteenBits, (int)(newSize * BufferMulti), BufferUsage.WriteOnly);
                 }
                 catch (Exception)
                 {
                     CurrentBufferCount--;
                     NewBuffersTaken--;
 
-                    continue;
+                    throw;
                 }
 
                 return new DynamicBufferGroup(ref vert, ref ind);

@@ -219,6 +219,7 @@ namespace LanraVan.States
             {
                 var trackDictionary = new Dictionary<String, String> { { ex.Message, "Crash on loading screen startup" } };
                 mtiks.Instance.postEventAttributes("Crash on loading screen startup", trackDictionary);
+                throw;
             }
         }
 
@@ -585,7 +586,7 @@ namespace LanraVan.States
             this.IsBookGlowing = false;
             this.HasPlayerClickedInventory = true;
             this.HasPlayerClickedInventoryTime = DateTime.Now;
-            if (this.HasShownFinalBookMessage > NumetOShowBeforeGlowingBook)
+            if (this.HasShownFinalBookMessage >= NumetOShowBeforeGlowingBook)
                 this.HUDOpenInventory.OnMouseLeftClick -= GlowingInventory;
         }
         #endregion
