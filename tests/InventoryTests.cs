@@ -107,9 +107,7 @@ namespace CraftWorld.Tests
                     .First(q => !bag.ButtonArray.Cast<MenuButton>().Any(b => b.GetDestRect.Contains(q)));
                 slots[0, 0].SetStack(BlockType.Sand, 5);
                 bag.ButtonArray[0, 0].OnDrag();
-                g_Controller.GET.MouseStates[1] = new MouseState(off.X, off.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
-                g_Controller.GET.MouseStates[0] = new MouseState(off.X, off.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
-                g_Controller.GET.MousePositionOnScreen = off.ToVector2();
+                OptionsTests.SetMouse(off.ToVector2(), ButtonState.Pressed, ButtonState.Released);
                 bag.HandleInput(Step);
                 Assert.Equal(5, slots[0, 0].StackQuantity);
                 Assert.True(inv.MouseInventoryStack.IsStackEmpty());

@@ -37,7 +37,7 @@ namespace CraftWorld.Tests
             in_Game.RunOneFrame();
         }
 
-        static void SetMouse(Vector2 in_At, ButtonState in_Before, ButtonState in_Now)
+        internal static void SetMouse(Vector2 in_At, ButtonState in_Before, ButtonState in_Now)
         {
             Point At = in_At.ToPoint();
             g_Controller.GET.MouseStates[1] = new MouseState(At.X, At.Y, 0, in_Before, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
