@@ -79,6 +79,7 @@ namespace CraftWorld.Tests
 
                     Assert.True(GameHost.RunFramesUntil(game, () => MainMenuScreen.GET.ScreenState == ScreenState.Active
                         && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld), 60));
+                    MainMenuScreen.GET.selectedEntry = 0; // Resume Game, chosen as a player does: an earlier test may have left another entry selected
                     Assert.True(GameHost.PressUntil(game, Keys.Enter, () => g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld || s is GameplayScreen), 30));
                     Assert.True(GameHost.RunFramesUntil(game, () => g_ScreenManager.GET.GetScreens().Any(s => s is GameplayScreen)
                         && !g_ScreenManager.GET.GetScreens().Any(s => s is LoadingScreenCraftWorld) && World.GET.RegionsToRender.Count > 0, 180));
