@@ -142,8 +142,8 @@ namespace DorteRen
                 {
                     if (g_Controller.GET.IsButtonHeld(MouseButton.Left))
                     {
-                        HoldTimeLeftMouse += (float)in_GameTime.ElapsedGameTime.Milliseconds;
-                        if (HoldTimeLeftMouse >= (float)HoldTimeMS)
+                        HoldTimeLeftMouse += in_GameTime.ElapsedGameTime.Milliseconds;
+                        if (HoldTimeLeftMouse >= HoldTimeMS)
                         {
                             OnMouseLeftHold();
                             HoldTimeLeftMouse = 0.0f;
