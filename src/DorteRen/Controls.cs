@@ -287,7 +287,7 @@ namespace DorteRen
             if (OnForegroundRender != null)
                 OnForegroundRender(Title, DestRectangle, GetIsOpen, GetOpenTime, in_GameTime);
         }
-        public virtual void AttatchRendering(ControlRender in_RenderCall, RenderingLayer in_Layer)
+        public virtual void AttachRendering(ControlRender in_RenderCall, RenderingLayer in_Layer)
         {
             switch (in_Layer)
             {

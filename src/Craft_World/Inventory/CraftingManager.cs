@@ -124,9 +124,9 @@ namespace Craft_World.Inventory
             PlayerCraftingWindow = new MenuWindow("Craft", MenuManager.GET.LeftSideWindowPosition,
                 MenuManager.GET.LeftWindowSize,
                 PlayerCraftingSpaceX, PlayerCraftingSpaceY, WindowFocusType.Both);
-            PlayerCraftingWindow.AttatchRendering(MenuRenderer.GET.RenderWindowStoneBackground, null,
+            PlayerCraftingWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneBackground, null,
                 RenderingLayer.Background);
-            PlayerCraftingWindow.AttatchRendering(MenuRenderer.GET.RenderWindowStoneForeground, null,
+            PlayerCraftingWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneForeground, null,
                 RenderingLayer.Second);
 
             PlayerCraftingWindow.SetIsOpen = false;
@@ -194,9 +194,9 @@ namespace Craft_World.Inventory
             };
 
             //Setup Visual aspects
-            in_ResultButton.AttatchRendering(ResultStack.RenderButtonBackplate, RenderingLayer.Background);
-            in_ResultButton.AttatchRendering(ResultStack.RenderInventoryButton, RenderingLayer.First);
-            in_ResultButton.AttatchRendering(ResultStack.RenderStackQuant, RenderingLayer.Second);
+            in_ResultButton.AttachRendering(ResultStack.RenderButtonBackplate, RenderingLayer.Background);
+            in_ResultButton.AttachRendering(ResultStack.RenderInventoryButton, RenderingLayer.First);
+            in_ResultButton.AttachRendering(ResultStack.RenderStackQuant, RenderingLayer.Second);
             in_ResultButton.OnMouseLeftClick = onMouseLeftClick;
             in_ResultButton.OnMouseLeftRelease += onReleaseLeft;
         }

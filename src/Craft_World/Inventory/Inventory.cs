@@ -78,17 +78,17 @@ namespace Craft_World.Inventory
                     {
                         PlayerBelt[currentIndex, 0].SetAsHeldStack();
                     };
-                BeltWindow.ButtonArray[i, 0].AttatchRendering(PlayerBelt[currentIndex, 0].RenderButtonBackplate, RenderingLayer.Background);
-                BeltWindow.ButtonArray[i, 0].AttatchRendering(PlayerBelt[currentIndex, 0].RenderBeltButton, RenderingLayer.Middleground);
-                BeltWindow.ButtonArray[i, 0].AttatchRendering(PlayerBelt[currentIndex, 0].RenderStackQuant, RenderingLayer.Foreground);
+                BeltWindow.ButtonArray[i, 0].AttachRendering(PlayerBelt[currentIndex, 0].RenderButtonBackplate, RenderingLayer.Background);
+                BeltWindow.ButtonArray[i, 0].AttachRendering(PlayerBelt[currentIndex, 0].RenderBeltButton, RenderingLayer.Middleground);
+                BeltWindow.ButtonArray[i, 0].AttachRendering(PlayerBelt[currentIndex, 0].RenderStackQuant, RenderingLayer.Foreground);
             }
 
         }
         private void BuildInventoryMenu()
         {
             InventoryWindow = new MenuWindow("Backpack", MenuManager.GET.RightSideWindowPosition, MenuManager.GET.RightWindowSize, InventoryAreaX, InventoryAreaY, WindowFocusType.Focused);
-            InventoryWindow.AttatchRendering(MenuRenderer.GET.RenderWindowStoneBackground, null, RenderingLayer.Background);
-            InventoryWindow.AttatchRendering(MenuRenderer.GET.RenderWindowStoneForeground, null, RenderingLayer.Foreground);
+            InventoryWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneBackground, null, RenderingLayer.Background);
+            InventoryWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneForeground, null, RenderingLayer.Foreground);
 
             g_Controller.GET.AddInputEvent(() => { return g_Controller.GET.IsKeyDown(Keys.I)
                                                                                 && (PeldezaGame.GameDebug == null
@@ -233,9 +233,9 @@ namespace Craft_World.Inventory
 					in_Window.ButtonArray[tempX, tempY].OnMouseLeftRelease = OnLeftRelease;
 					in_Window.ButtonArray[tempX, tempY].OnMouseLeftHold = OnLeftHold;
 
-                    in_Window.ButtonArray[tempX, tempY].AttatchRendering(in_Inventory[tempX, tempY].RenderButtonBackplate, RenderingLayer.Background);
-					in_Window.ButtonArray[tempX, tempY].AttatchRendering(in_Inventory[tempX, tempY].RenderInventoryButton, RenderingLayer.Middleground);
-					in_Window.ButtonArray[tempX, tempY].AttatchRendering(in_Inventory[tempX, tempY].RenderStackQuant, RenderingLayer.Foreground);
+                    in_Window.ButtonArray[tempX, tempY].AttachRendering(in_Inventory[tempX, tempY].RenderButtonBackplate, RenderingLayer.Background);
+					in_Window.ButtonArray[tempX, tempY].AttachRendering(in_Inventory[tempX, tempY].RenderInventoryButton, RenderingLayer.Middleground);
+					in_Window.ButtonArray[tempX, tempY].AttachRendering(in_Inventory[tempX, tempY].RenderStackQuant, RenderingLayer.Foreground);
 				}
 			}
 			OnClick TopWindowClicked = () =>

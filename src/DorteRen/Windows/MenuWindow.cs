@@ -226,14 +226,14 @@ namespace DorteRen.Windows
             }
         }
 
-        public virtual void AttatchRendering(ControlRender in_WindowRender, ControlRender in_ButtonRender, RenderingLayer in_Layer)
+        public virtual void AttachRendering(ControlRender in_WindowRender, ControlRender in_ButtonRender, RenderingLayer in_Layer)
         {
-            AttatchRendering(in_WindowRender, in_Layer);
+            AttachRendering(in_WindowRender, in_Layer);
             for (int i = 0; i < ArrayBounds.X; i++)
             {
                 for (int j = 0; j < ArrayBounds.Y; j++)
                 {
-                    ButtonArray[i, j].AttatchRendering(in_ButtonRender, in_Layer);
+                    ButtonArray[i, j].AttachRendering(in_ButtonRender, in_Layer);
                 }
             }
         }

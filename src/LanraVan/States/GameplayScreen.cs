@@ -290,8 +290,8 @@ namespace LanraVan.States
                                        1, 2, WindowFocusType.SelfCollapseOnLossOfFocus);
 
             /// Attatch the rendering events to have a descent look
-            PauseWindow.AttatchRendering(MenuRenderer.GET.RenderWindowStoneBackground, RenderingLayer.Background);
-            PauseWindow.AttatchRendering(MenuRenderer.GET.RenderWindowStoneForeground, RenderingLayer.Foreground);
+            PauseWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneBackground, RenderingLayer.Background);
+            PauseWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneForeground, RenderingLayer.Foreground);
 
             /// Add the buttons needed to the menu and define what they do
             #region pause window!
@@ -302,7 +302,7 @@ namespace LanraVan.States
                                                                         PauseWindow.ButtonArray[0, 1].GetDestRect.Height);
             PauseWindow.ButtonArray[0, 1].Title = "Exit";
 
-            PauseWindow.ButtonArray[0, 1].AttatchRendering(RenderQuitToWindowsButton, RenderingLayer.Middleground);
+            PauseWindow.ButtonArray[0, 1].AttachRendering(RenderQuitToWindowsButton, RenderingLayer.Middleground);
             PauseWindow.ButtonArray[0, 1].OnMouseLeftClick += QuitAndSave;
 
             PauseWindow.ButtonArray[0, 0].SetDestRect = new Rectangle(PauseWindow.ButtonArray[0, 0].GetDestRect.X - 64,
@@ -310,7 +310,7 @@ namespace LanraVan.States
                                                                         PauseWindow.ButtonArray[0, 0].GetDestRect.Width + 128,
                                                                         PauseWindow.ButtonArray[0, 0].GetDestRect.Height);
             PauseWindow.ButtonArray[0, 0].Title = "Options";
-            PauseWindow.ButtonArray[0, 0].AttatchRendering(RenderQuitToWindowsButton, RenderingLayer.Middleground);
+            PauseWindow.ButtonArray[0, 0].AttachRendering(RenderQuitToWindowsButton, RenderingLayer.Middleground);
             PauseWindow.ButtonArray[0, 0].OnMouseLeftClick += delegate
             {
                 LoadingScreenCraftWorld.LoadScreen(typeof(OptionsScreen), false);
@@ -330,7 +330,7 @@ namespace LanraVan.States
                 return g_Controller.GET.IsKeyDown(Keys.Escape) || g_Controller.GET.IsButtonDown(Button.MenuRight);
             };
 
-            this.HelpOverlayWindow.AttatchRendering(RenderHelpOverlay, RenderingLayer.Foreground);
+            this.HelpOverlayWindow.AttachRendering(RenderHelpOverlay, RenderingLayer.Foreground);
 
             #endregion
 
@@ -795,8 +795,8 @@ namespace LanraVan.States
             HelpSprite = g_ContentLoader.MenuContent.Load<Texture2D>("Icons\\Icon.Information");
             InventorySprite = g_ContentLoader.MenuContent.Load<Texture2D>("Icons\\Inventory");
             this.InventorySpriteBright = g_ContentLoader.MenuContent.Load<Texture2D>("Icons\\InventoryBright");
-            HUDHelp.AttatchRendering(RenderHelpButton, RenderingLayer.Middleground);
-            HUDOpenInventory.AttatchRendering(RenderInventoryButton, RenderingLayer.Middleground);
+            HUDHelp.AttachRendering(RenderHelpButton, RenderingLayer.Middleground);
+            HUDOpenInventory.AttachRendering(RenderInventoryButton, RenderingLayer.Middleground);
 
             HUDOpenInventory.OnMouseLeftClick = delegate
             {

@@ -44,8 +44,8 @@ namespace Craft_World.Source.Gameplay
 
             Items = new InventoryStack[ChestSpaceX, ChestSpaceY];
             ChestMenu = new MenuWindow("Chest", MenuManager.GET.LeftSideWindowPosition, MenuManager.GET.LeftWindowSize, ChestSpaceX, ChestSpaceY, WindowFocusType.MODAL);
-            ChestMenu.AttatchRendering(MenuRenderer.GET.RenderWindowStoneBackground, null, RenderingLayer.BELOW_PARENT);
-            ChestMenu.AttatchRendering(MenuRenderer.GET.RenderWindowStoneForeground, null, RenderingLayer.PARENT);
+            ChestMenu.AttachRendering(MenuRenderer.GET.RenderWindowStoneBackground, null, RenderingLayer.BELOW_PARENT);
+            ChestMenu.AttachRendering(MenuRenderer.GET.RenderWindowStoneForeground, null, RenderingLayer.PARENT);
 
             Craft_World.Inventory.Inventory.GET.SetupInventoryWindow(ChestMenu, Items, ChestSpaceX, ChestSpaceY);
 
