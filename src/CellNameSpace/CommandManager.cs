@@ -507,7 +507,7 @@ namespace CellNameSpace
                     looking = new Vector3(float.Parse(arguments[3], CultureInfo.InvariantCulture),
                         float.Parse(arguments[4], CultureInfo.InvariantCulture),
                         float.Parse(arguments[5], CultureInfo.InvariantCulture));
-                    ((Camera3D)HazzahGame.GameCamera).Position = position;
+                    HazzahGame.GameCamera.Position = position;
                     HazzahGame.GameCamera.LookAt(looking);
                 }
         }
@@ -707,7 +707,7 @@ namespace CellNameSpace
 
             RenderDebugData(host, "");
             RenderDebugData(host, "RENDERING");
-            RenderDebugData(host, "Camera Position : " + ((Camera3D)HazzahGame.GameCamera).Position.ToLittleString());
+            RenderDebugData(host, "Camera Position : " + HazzahGame.GameCamera.Position.ToLittleString());
 
             RenderDebugData(host, "Framerate: " + HazzahGame.GameDebug.FpsCounter.Fps);
 

@@ -289,8 +289,8 @@ namespace Craft_World
 
                 g_Camera2D.Device.BlendState = BlendState.AlphaBlend;
                 g_Camera2D.Device.SamplerStates[0] = SamplerState.PointClamp;
-                BreakCubeEffect.View = ((Camera3D)NortaLor.Source.HazzahGame.GameCamera).View;
-                BreakCubeEffect.Projection = ((Camera3D)NortaLor.Source.HazzahGame.GameCamera).Projection;
+                BreakCubeEffect.View = NortaLor.Source.HazzahGame.GameCamera.View;
+                BreakCubeEffect.Projection = NortaLor.Source.HazzahGame.GameCamera.Projection;
                 
                 BreakCubeEffect.CurrentTechnique.Passes[0].Apply();
                 BreakCubeBuffer.SetData(BreakCubeVerts, 0, (Faces * 6));

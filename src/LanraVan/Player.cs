@@ -252,10 +252,10 @@ namespace LanraVan
 
             if( EquipmentManager.GET.HeldItemStack == null || (EquipmentManager.GET.HeldItemStack.MyBlockType == BlockType.None
                 && EquipmentManager.GET.HeldItemStack.MyItemType == Craft_World.Inventory.ItemType.Empty) )
-                Hand.Draw( translate * Matrix.CreateTranslation( ((Camera3D)PeldezaGame.GameCamera).Position + hand ),
-                    ((Camera3D)PeldezaGame.GameCamera).View, ((Camera3D)PeldezaGame.GameCamera).Projection );
+                Hand.Draw( translate * Matrix.CreateTranslation( PeldezaGame.GameCamera.Position + hand ),
+                    PeldezaGame.GameCamera.View, PeldezaGame.GameCamera.Projection );
 
-            PlayerHandTip = ((Camera3D)PeldezaGame.GameCamera).Position + hand + handOffset;
+            PlayerHandTip = PeldezaGame.GameCamera.Position + hand + handOffset;
         }
         #endregion
 
@@ -348,7 +348,7 @@ namespace LanraVan
             float delta = (float)in_GameTime.ElapsedGameTime.TotalSeconds;
 
             // Slows the player if they are affected by water.
-            if( World.GET.BlockAtSafe( (int)((Camera3D)PeldezaGame.GameCamera).Position.X, (int)((Camera3D)PeldezaGame.GameCamera).Position.Y, (int)((Camera3D)PeldezaGame.GameCamera).Position.Z )
+            if( World.GET.BlockAtSafe( (int)PeldezaGame.GameCamera.Position.X, (int)PeldezaGame.GameCamera.Position.Y, (int)PeldezaGame.GameCamera.Position.Z )
                 == BlockType.Water )
                 delta *= .5f;
 
@@ -426,7 +426,7 @@ namespace LanraVan
                 float num = (float)Math.Sin(HeadBob * 1.5f) * 0.02f;
 
                 // Creates the illusion that the player is walking by adding a slow, vertical bob to the player.
-                ((Camera3D)PeldezaGame.GameCamera).Position = Position + new Vector3( 0, PlayerHeadHeight + num, 0 );
+                PeldezaGame.GameCamera.Position = Position + new Vector3( 0, PlayerHeadHeight + num, 0 );
             }
             else
             {
@@ -463,11 +463,11 @@ namespace LanraVan
                     MoveCamera( -PeldezaGame.GameCamera.rotationMatrix.Up * 5, in_GameTime );
                 }
 
-                ((Camera3D)PeldezaGame.GameCamera).Position -= PeldezaGame.GameCamera.rotationMatrix.Backward * 5 * in_GameTime.GetElapsedSeconds() * g_Controller.GET.LeftThumbStick().Y;
-                ((Camera3D)PeldezaGame.GameCamera).Position += PeldezaGame.GameCamera.rotationMatrix.Right * 5 * in_GameTime.GetElapsedSeconds() * g_Controller.GET.LeftThumbStick().X;
+                PeldezaGame.GameCamera.Position -= PeldezaGame.GameCamera.rotationMatrix.Backward * 5 * in_GameTime.GetElapsedSeconds() * g_Controller.GET.LeftThumbStick().Y;
+                PeldezaGame.GameCamera.Position += PeldezaGame.GameCamera.rotationMatrix.Right * 5 * in_GameTime.GetElapsedSeconds() * g_Controller.GET.LeftThumbStick().X;
 
-                ((Camera3D)PeldezaGame.GameCamera).Position -= PeldezaGame.GameCamera.rotationMatrix.Backward * 10 * in_GameTime.GetElapsedSeconds() * g_Controller.GET.LeftThumbStick().Y * g_Controller.GET.LeftTrigger();
-                ((Camera3D)PeldezaGame.GameCamera).Position += PeldezaGame.GameCamera.rotationMatrix.Right * 10 * in_GameTime.GetElapsedSeconds() * g_Controller.GET.LeftThumbStick().X * g_Controller.GET.LeftTrigger();
+                PeldezaGame.GameCamera.Position -= PeldezaGame.GameCamera.rotationMatrix.Backward * 10 * in_GameTime.GetElapsedSeconds() * g_Controller.GET.LeftThumbStick().Y * g_Controller.GET.LeftTrigger();
+                PeldezaGame.GameCamera.Position += PeldezaGame.GameCamera.rotationMatrix.Right * 10 * in_GameTime.GetElapsedSeconds() * g_Controller.GET.LeftThumbStick().X * g_Controller.GET.LeftTrigger();
             }
 
             UpdateTargetPoint( in_GameTime );
@@ -499,7 +499,7 @@ namespace LanraVan
                 {
                     if( World.GET.SolidAt( (int)FootPositions[ footPositionNum ].X, (int)FootPositions[ footPositionNum ].Y, (int)FootPositions[ footPositionNum ].Z ) )
                     {
-                        if( World.GET.BlockAtSafe( (int)((Camera3D)PeldezaGame.GameCamera).Position.X, (int)((Camera3D)PeldezaGame.GameCamera).Position.Y, (int)((Camera3D)PeldezaGame.GameCamera).Position.Z ) == BlockType.Water )
+                        if( World.GET.BlockAtSafe( (int)PeldezaGame.GameCamera.Position.X, (int)PeldezaGame.GameCamera.Position.Y, (int)PeldezaGame.GameCamera.Position.Z ) == BlockType.Water )
                         {
                             Velocity.Y = Settings.PlayerJumpSpeed * Settings.PlayerUnderwaterJumpMultiplier;
                         }
@@ -508,7 +508,7 @@ namespace LanraVan
                             Velocity.Y = Settings.PlayerJumpSpeed;
                         }
 
-                        if( World.GET.BlockAtSafe( (int)((Camera3D)PeldezaGame.GameCamera).Position.X, (int)((Camera3D)PeldezaGame.GameCamera).Position.Y, (int)((Camera3D)PeldezaGame.GameCamera).Position.Z ) == BlockType.Water )
+                        if( World.GET.BlockAtSafe( (int)PeldezaGame.GameCamera.Position.X, (int)PeldezaGame.GameCamera.Position.Y, (int)PeldezaGame.GameCamera.Position.Z ) == BlockType.Water )
                         {
                             Velocity.Y *= .7f;
                         }
@@ -537,11 +537,11 @@ namespace LanraVan
         {
             if( g_Controller.GET.IsKeyHeld( Keys.LeftShift ) )
             {
-                ((Camera3D)PeldezaGame.GameCamera).Position += in_Forward * 15 * in_GameTime.GetElapsedSeconds();
+                PeldezaGame.GameCamera.Position += in_Forward * 15 * in_GameTime.GetElapsedSeconds();
             }
             else
             {
-                ((Camera3D)PeldezaGame.GameCamera).Position += in_Forward * 5 * in_GameTime.GetElapsedSeconds();
+                PeldezaGame.GameCamera.Position += in_Forward * 5 * in_GameTime.GetElapsedSeconds();
             }
         }
 
@@ -653,10 +653,10 @@ namespace LanraVan
             Viewport vp = g_Camera2D.Device.Viewport;
 
             Vector3 nearSource = vp.Unproject( new Vector3( g_Controller.GET.WorldTouchScreen.X, g_Controller.GET.WorldTouchScreen.Y, 0f ),
-                ((Camera3D)PeldezaGame.GameCamera).Projection, ((Camera3D)PeldezaGame.GameCamera).View, Matrix.Identity );
+                PeldezaGame.GameCamera.Projection, PeldezaGame.GameCamera.View, Matrix.Identity );
 
             Vector3 farSource = vp.Unproject( new Vector3( g_Controller.GET.WorldTouchScreen.X, g_Controller.GET.WorldTouchScreen.Y, 1f ),
-                ((Camera3D)PeldezaGame.GameCamera).Projection, ((Camera3D)PeldezaGame.GameCamera).View, Matrix.Identity );
+                PeldezaGame.GameCamera.Projection, PeldezaGame.GameCamera.View, Matrix.Identity );
 
             Vector3 direction = Vector3.Normalize( farSource - nearSource );
 
@@ -705,10 +705,10 @@ namespace LanraVan
                 Viewport vp = g_Camera2D.Device.Viewport;
                 
                 Vector3 nearSource = vp.Unproject( new Vector3( g_Controller.GET.WorldTouchScreen.X, g_Controller.GET.WorldTouchScreen.Y, 0f ),
-                    ((Camera3D)PeldezaGame.GameCamera).Projection, ((Camera3D)PeldezaGame.GameCamera).View, Matrix.Identity );
+                    PeldezaGame.GameCamera.Projection, PeldezaGame.GameCamera.View, Matrix.Identity );
                 
                 Vector3 farSource = vp.Unproject( new Vector3( g_Controller.GET.WorldTouchScreen.X, g_Controller.GET.WorldTouchScreen.Y, 1f ),
-                    ((Camera3D)PeldezaGame.GameCamera).Projection, ((Camera3D)PeldezaGame.GameCamera).View, Matrix.Identity );
+                    PeldezaGame.GameCamera.Projection, PeldezaGame.GameCamera.View, Matrix.Identity );
                 
                 Vector3 direction = Vector3.Normalize( farSource - nearSource );
                 
@@ -786,7 +786,7 @@ namespace LanraVan
 
 
 
-            if( World.GET.BlockAtSafe( (int)((Camera3D)PeldezaGame.GameCamera).Position.X, (int)((Camera3D)PeldezaGame.GameCamera).Position.Y, (int)((Camera3D)PeldezaGame.GameCamera).Position.Z )
+            if( World.GET.BlockAtSafe( (int)PeldezaGame.GameCamera.Position.X, (int)PeldezaGame.GameCamera.Position.Y, (int)PeldezaGame.GameCamera.Position.Z )
                 == BlockType.Water )
                 direction *= Settings.PlayerUnderwaterMovementMultiplier;
 

@@ -283,16 +283,16 @@ namespace Craft_World.Inventory
                         if (MouseInventoryStack.MyBlockType != BlockType.Item && MouseInventoryStack.MyBlockType != BlockType.Empty)
                         {
                             DroppedBlockOrItemManager.GET.AddDroppedBlockOrItem(MouseInventoryStack.MyBlockType,
-                                ((Camera3D)PeldezaGame.GameCamera).Position + new Vector3(-((Camera3D)PeldezaGame.GameCamera).View.Forward.X,
-                                ((Camera3D)PeldezaGame.GameCamera).View.Forward.Y, ((Camera3D)PeldezaGame.GameCamera).View.Forward.Z)
+                                PeldezaGame.GameCamera.Position + new Vector3(-PeldezaGame.GameCamera.View.Forward.X,
+                                PeldezaGame.GameCamera.View.Forward.Y, PeldezaGame.GameCamera.View.Forward.Z)
                                 , -2, false, MouseInventoryStack.StackQuantity);
                         }
                         //Drops item as dropped stack
                         if (MouseInventoryStack.MyItemType != ItemType.Block)
                         {
                             DroppedBlockOrItemManager.GET.AddDroppedBlockOrItem(MouseInventoryStack.MyItemType,
-                                ((Camera3D)PeldezaGame.GameCamera).Position + new Vector3(-((Camera3D)PeldezaGame.GameCamera).View.Forward.X,
-                                ((Camera3D)PeldezaGame.GameCamera).View.Forward.Y, ((Camera3D)PeldezaGame.GameCamera).View.Forward.Z)
+                                PeldezaGame.GameCamera.Position + new Vector3(-PeldezaGame.GameCamera.View.Forward.X,
+                                PeldezaGame.GameCamera.View.Forward.Y, PeldezaGame.GameCamera.View.Forward.Z)
                                 , -2, false, MouseInventoryStack.StackQuantity);
                         }
                         MouseInventoryStack.EmptyThisStack();

@@ -266,8 +266,8 @@ namespace Craft_World.WorldEngine
                         Matrix WorldMatrix = Matrix.CreateTranslation(new Vector3(ParentRegion.RegionPosition.X, 0, ParentRegion.RegionPosition.Z));
 
                         MainGame.PhoneBlockEffect.World = WorldMatrix;
-                        MainGame.PhoneBlockEffect.View = ((Craft_World.Cameras.Camera3D)PeldezaGame.GameCamera).View;
-                        MainGame.PhoneBlockEffect.Projection = ((Craft_World.Cameras.Camera3D)PeldezaGame.GameCamera).Projection;
+                        MainGame.PhoneBlockEffect.View = PeldezaGame.GameCamera.View;
+                        MainGame.PhoneBlockEffect.Projection = PeldezaGame.GameCamera.Projection;
                         MainGame.PhoneBlockEffect.CurrentTechnique.Passes[0].Apply();
 
                         MainGame.GET.GraphicsDevice.SetVertexBuffer(TempBuffer.BufferVertices);
@@ -310,8 +310,8 @@ namespace Craft_World.WorldEngine
             Matrix WorldMatrix = Matrix.CreateTranslation(new Vector3(ParentRegion.RegionPosition.X, 0, ParentRegion.RegionPosition.Z));
 
             MainGame.PhoneBlockEffectTranlucent.World = WorldMatrix;
-            MainGame.PhoneBlockEffectTranlucent.View = ((Craft_World.Cameras.Camera3D)PeldezaGame.GameCamera).View;
-            MainGame.PhoneBlockEffectTranlucent.Projection = ((Craft_World.Cameras.Camera3D)PeldezaGame.GameCamera).Projection;
+            MainGame.PhoneBlockEffectTranlucent.View = PeldezaGame.GameCamera.View;
+            MainGame.PhoneBlockEffectTranlucent.Projection = PeldezaGame.GameCamera.Projection;
             MainGame.PhoneBlockEffectTranlucent.CurrentTechnique.Passes[0].Apply();
 
             MainGame.GET.GraphicsDevice.SetVertexBuffer(TempBuffer.BufferVertices);

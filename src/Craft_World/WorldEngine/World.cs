@@ -267,7 +267,7 @@ namespace Craft_World.WorldEngine
             g_Camera2D.Device.SetRenderTarget(GameBackBuffer);
             g_Camera2D.Device.Clear(Color.CornflowerBlue);
 
-            g_PhoneSkyBox.GET.Render(ref ((Camera3D)PeldezaGame.GameCamera).View, ref ((Camera3D)PeldezaGame.GameCamera).SkyBoxProjection,
+            g_PhoneSkyBox.GET.Render(ref PeldezaGame.GameCamera.View, ref PeldezaGame.GameCamera.SkyBoxProjection,
                 in_GameTime, false, CloudTex, Player.GET.Position);
 
            
@@ -336,7 +336,7 @@ namespace Craft_World.WorldEngine
             RenderRegionsSolid(in_GameTime);
             RenderRegionObjects();
 
-            g_LineManager.GET.Render(((Camera3D)PeldezaGame.GameCamera).View, ((Camera3D)PeldezaGame.GameCamera).Projection);
+            g_LineManager.GET.Render(PeldezaGame.GameCamera.View, PeldezaGame.GameCamera.Projection);
 
             g_Camera2D.Device.BlendState = BlendState.AlphaBlend;
             g_Camera2D.Device.DepthStencilState = DepthStencilState.DepthRead;
@@ -345,11 +345,11 @@ namespace Craft_World.WorldEngine
             {
                 RegionsToRenderThisFrame[i].SimpleDrawWater();
             }
-            Vector3 CameraPosition = ((Camera3D)PeldezaGame.GameCamera).Position;
-            Vector3 CameraForward = ((Camera3D)PeldezaGame.GameCamera).rotationMatrix.Forward;
-            UniversalParticleManager.GET.Render(in_GameTime, ref ((Camera3D)PeldezaGame.GameCamera).View, ref ((Camera3D)PeldezaGame.GameCamera).Projection, ref CameraPosition, ref CameraForward);
+            Vector3 CameraPosition = PeldezaGame.GameCamera.Position;
+            Vector3 CameraForward = PeldezaGame.GameCamera.rotationMatrix.Forward;
+            UniversalParticleManager.GET.Render(in_GameTime, ref PeldezaGame.GameCamera.View, ref PeldezaGame.GameCamera.Projection, ref CameraPosition, ref CameraForward);
             EquipmentManager.GET.Draw(in_GameTime);
-            if (BlockAtSafe((int)((Camera3D)PeldezaGame.GameCamera).Position.X, (int)((Camera3D)PeldezaGame.GameCamera).Position.Y, (int)((Camera3D)PeldezaGame.GameCamera).Position.Z) == BlockType.Water)
+            if (BlockAtSafe((int)PeldezaGame.GameCamera.Position.X, (int)PeldezaGame.GameCamera.Position.Y, (int)PeldezaGame.GameCamera.Position.Z) == BlockType.Water)
             {
                 ShaderFunctions.RenderSpriteWithoutShader(g_EngineConstants.FullScreen, g_ContentLoader.GET.WhiteTexture, new Color(1, 21, 81, 150));
             }
@@ -387,8 +387,8 @@ namespace Craft_World.WorldEngine
                                   Matrix.CreateTranslation(Player.GET.SpawnPosition + new Vector3(.5f, -1.8f, .5f));
                         
                         BE.World = v;
-                        BE.View = ((Camera3D)PeldezaGame.GameCamera).View;
-                        BE.Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+                        BE.View = PeldezaGame.GameCamera.View;
+                        BE.Projection = PeldezaGame.GameCamera.Projection;
                         BE.EnableDefaultLighting();
                         BE.EnvironmentMapAmount = 0.5f;
                         BE.FresnelFactor = 1f;
@@ -419,8 +419,8 @@ namespace Craft_World.WorldEngine
                         EnvironmentMapEffect BE = (EnvironmentMapEffect)effect;
                         BE.World = world;
                  
-                        BE.View = ((Camera3D)PeldezaGame.GameCamera).View;
-                        BE.Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+                        BE.View = PeldezaGame.GameCamera.View;
+                        BE.Projection = PeldezaGame.GameCamera.Projection;
                         BE.EnableDefaultLighting();
                         BE.EnvironmentMapAmount = 0.5f;
                         BE.FresnelFactor = 1f;
@@ -448,10 +448,10 @@ namespace Craft_World.WorldEngine
             }
             for (int i = 0; i < RegionsToRenderThisFrame.Count; ++i)
             {
-                if (((Camera3D)PeldezaGame.GameCamera)._frustum != null)
+                if (PeldezaGame.GameCamera._frustum != null)
                 {
                     ContainmentType ct =
-                        ((Camera3D)PeldezaGame.GameCamera)._frustum.Contains(RegionsToRenderThisFrame[i].ParentRegion.RegionBoundingBox);
+                        PeldezaGame.GameCamera._frustum.Contains(RegionsToRenderThisFrame[i].ParentRegion.RegionBoundingBox);
                     if (ct == ContainmentType.Contains || ct == ContainmentType.Intersects)
                     {
                         RegionsToRenderThisFrame[i].SimpleDraw();
@@ -496,7 +496,7 @@ namespace Craft_World.WorldEngine
                 basicEffect.TextureEnabled = true;
                 basicEffect.World = worldr;
                 basicEffect.View = Matrix.Identity;
-                basicEffect.Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+                basicEffect.Projection = PeldezaGame.GameCamera.Projection;
 
                 spriteBatch.Begin(SpriteSortMode.Deferred, null, null, DepthStencilState.DepthRead, RasterizerState.CullNone, basicEffect);
                 // 3d text insert here
@@ -524,13 +524,13 @@ namespace Craft_World.WorldEngine
                                 string TextToWrite2 = string.Format("Type :{0}", r.BlockData[index + y]);
 
                                 // Should transform into screen matrix
-                                Vector3 screenPos = Vector3.Transform(pos, ((Camera3D)PeldezaGame.GameCamera).View * worldr);
+                                Vector3 screenPos = Vector3.Transform(pos, PeldezaGame.GameCamera.View * worldr);
                                 Vector2 origin = g_ContentLoader.GET.DebugFont.MeasureString(TextToWrite) / 2;
                                 spriteBatch.DrawString(g_ContentLoader.GET.DebugFont, TextToWrite,
                                     new Vector2(screenPos.X, screenPos.Y),
                                     Color.White, 0, origin, .005f, SpriteEffects.None, screenPos.Z);
 
-                                Vector3 screenPos2 = Vector3.Transform(pos2, ((Camera3D)PeldezaGame.GameCamera).View * worldr);
+                                Vector3 screenPos2 = Vector3.Transform(pos2, PeldezaGame.GameCamera.View * worldr);
                                 Vector2 origin2 = g_ContentLoader.GET.DebugFont.MeasureString(TextToWrite2) / 2;
                                 spriteBatch.DrawString(g_ContentLoader.GET.DebugFont, TextToWrite2,
                                     new Vector2(screenPos2.X, screenPos2.Y),
@@ -545,7 +545,7 @@ namespace Craft_World.WorldEngine
 
                     string TextToWrite3 = string.Format("{0}", i);
 
-                    Vector3 screenPos3 = Vector3.Transform(pos3, ((Camera3D)PeldezaGame.GameCamera).View * worldr);
+                    Vector3 screenPos3 = Vector3.Transform(pos3, PeldezaGame.GameCamera.View * worldr);
                     Vector2 origin3 = g_ContentLoader.GET.DebugFont.MeasureString(TextToWrite3) / 2;
 
                     spriteBatch.DrawString(g_ContentLoader.GET.DebugFont, TextToWrite3,
@@ -578,8 +578,8 @@ namespace Craft_World.WorldEngine
                             Matrix.CreateTranslation(TextPosition);
 
             basicEffect.World = worldr;
-            basicEffect.View = ((Camera3D)PeldezaGame.GameCamera).View;
-            basicEffect.Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+            basicEffect.View = PeldezaGame.GameCamera.View;
+            basicEffect.Projection = PeldezaGame.GameCamera.Projection;
 
             Vector2 origin = new Vector2(-30, 0);
 

@@ -185,7 +185,7 @@ namespace LanraVan.States
             World.GET.StartThreads();
             GameManager.GET.LoadMap();
 
-            ((Camera3D)PeldezaGame.GameCamera).Initialize((float)Settings.FarPlane);
+            PeldezaGame.GameCamera.Initialize((float)Settings.FarPlane);
 
             Mouse.SetPosition(g_EngineConstants.BBWidthDiv2, g_EngineConstants.BBHeightDiv2);
 
@@ -438,8 +438,8 @@ namespace LanraVan.States
 
             FirstPersonCameraController.GET.Update(in_GameTime);
 
-            ((Camera3D)PeldezaGame.GameCamera).CurrentFarPlane = Settings.FarPlane;
-            ((Camera3D)PeldezaGame.GameCamera).Update(in_GameTime);
+            PeldezaGame.GameCamera.CurrentFarPlane = Settings.FarPlane;
+            PeldezaGame.GameCamera.Update(in_GameTime);
 
             #endregion
 
@@ -712,7 +712,7 @@ namespace LanraVan.States
                 RenderDebugData(TextSize, "Currently Placing : " + EquipmentManager.GET.HeldBlockType);
                 RenderDebugData(SpaceingSize, "");
                 RenderDebugData(HeadingSize, "OTHER DEBUG");
-                RenderDebugData(TextSize, "Camera Position : " + ((Camera3D)PeldezaGame.GameCamera).Position.ToLittleString());
+                RenderDebugData(TextSize, "Camera Position : " + PeldezaGame.GameCamera.Position.ToLittleString());
                 RenderDebugData(TextSize, "Day Time: " + SkyDome.GET.GetDayTime);
                 RenderDebugData(TextSize, "Region Count : " + World.GET.RegionsInMemory.Count);
             }
@@ -941,19 +941,19 @@ namespace LanraVan.States
             }
 
             if (_oCellScale
-            > .25f && ((Camera3D)PeldezaGame.GameCamera)._frustum != null)
+            > .25f && PeldezaGame.GameCamera._frustum != null)
             {
 
                 float scale = 4.5f / _oCellScale;
-                Vector2 v2 = new Vector2(-((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[3].X + Player.GET.Position.X, -((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[3].Z + Player.GET.Position.Z) / scale;
-                Vector2 v22 = new Vector2(-((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[2].X + Player.GET.Position.X, -((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[2].Z + Player.GET.Position.Z) / scale;
-                Vector2 v23 = new Vector2(-((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[7].X + Player.GET.Position.X, -((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[7].Z + Player.GET.Position.Z) / scale;
-                Vector2 v24 = new Vector2(-((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[6].X + Player.GET.Position.X, -((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[6].Z + Player.GET.Position.Z) / scale;
+                Vector2 v2 = new Vector2(-PeldezaGame.GameCamera._frustum.cornerArray[3].X + Player.GET.Position.X, -PeldezaGame.GameCamera._frustum.cornerArray[3].Z + Player.GET.Position.Z) / scale;
+                Vector2 v22 = new Vector2(-PeldezaGame.GameCamera._frustum.cornerArray[2].X + Player.GET.Position.X, -PeldezaGame.GameCamera._frustum.cornerArray[2].Z + Player.GET.Position.Z) / scale;
+                Vector2 v23 = new Vector2(-PeldezaGame.GameCamera._frustum.cornerArray[7].X + Player.GET.Position.X, -PeldezaGame.GameCamera._frustum.cornerArray[7].Z + Player.GET.Position.Z) / scale;
+                Vector2 v24 = new Vector2(-PeldezaGame.GameCamera._frustum.cornerArray[6].X + Player.GET.Position.X, -PeldezaGame.GameCamera._frustum.cornerArray[6].Z + Player.GET.Position.Z) / scale;
 
-                Vector2 v25 = new Vector2(-((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[1].X + Player.GET.Position.X, -((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[1].Z + Player.GET.Position.Z) / scale;
-                Vector2 v26 = new Vector2(-((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[0].X + Player.GET.Position.X, -((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[0].Z + Player.GET.Position.Z) / scale;
-                Vector2 v27 = new Vector2(-((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[5].X + Player.GET.Position.X, -((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[5].Z + Player.GET.Position.Z) / scale;
-                Vector2 v28 = new Vector2(-((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[4].X + Player.GET.Position.X, -((Camera3D)PeldezaGame.GameCamera)._frustum.cornerArray[4].Z + Player.GET.Position.Z) / scale;
+                Vector2 v25 = new Vector2(-PeldezaGame.GameCamera._frustum.cornerArray[1].X + Player.GET.Position.X, -PeldezaGame.GameCamera._frustum.cornerArray[1].Z + Player.GET.Position.Z) / scale;
+                Vector2 v26 = new Vector2(-PeldezaGame.GameCamera._frustum.cornerArray[0].X + Player.GET.Position.X, -PeldezaGame.GameCamera._frustum.cornerArray[0].Z + Player.GET.Position.Z) / scale;
+                Vector2 v27 = new Vector2(-PeldezaGame.GameCamera._frustum.cornerArray[5].X + Player.GET.Position.X, -PeldezaGame.GameCamera._frustum.cornerArray[5].Z + Player.GET.Position.Z) / scale;
+                Vector2 v28 = new Vector2(-PeldezaGame.GameCamera._frustum.cornerArray[4].X + Player.GET.Position.X, -PeldezaGame.GameCamera._frustum.cornerArray[4].Z + Player.GET.Position.Z) / scale;
 
                 //the offset to export whole numbers for the transitions to rooms
                 Vector2 realPos = new Vector2(Player.GET.Position.X, Player.GET.Position.Z);

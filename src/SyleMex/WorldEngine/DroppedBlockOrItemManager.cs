@@ -165,8 +165,8 @@ namespace SyleMex.WorldEngine
 			g_Camera2D.Device.RasterizerState = RasterizerState.CullNone;
 
 			DroppedBlockEffect.World = Matrix.Identity;
-			DroppedBlockEffect.View =	((Camera3D)PeldezaGame.GameCamera).View;
-			DroppedBlockEffect.Projection =	((Camera3D)PeldezaGame.GameCamera).Projection;
+			DroppedBlockEffect.View =	PeldezaGame.GameCamera.View;
+			DroppedBlockEffect.Projection =	PeldezaGame.GameCamera.Projection;
 			DroppedBlockEffect.Texture = World.GET.BlockTexture; 
 			DroppedBlockEffect.AlphaFunction = CompareFunction.Greater;
 			DroppedBlockEffect.VertexColorEnabled = true;
@@ -409,7 +409,7 @@ namespace SyleMex.WorldEngine
 		private static void SetVelocityAndTime(Vector3 in_Position, float FlickSpeedMulti, bool PickUpInstantly, DroppedBlockOrItem RetreivedItem)
 		{
             RetreivedItem.Vecocity = PeldezaMath.Rand.GetRandomVector3(-0.005f, 0.005f);
-            RetreivedItem.Vecocity -= (in_Position - ((Camera3D)PeldezaGame.GameCamera).Position);
+            RetreivedItem.Vecocity -= (in_Position - PeldezaGame.GameCamera.Position);
 
             if (RetreivedItem.Vecocity.Y > 0)
                 RetreivedItem.Vecocity.Y *= 0.03f;

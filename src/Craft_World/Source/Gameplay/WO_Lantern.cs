@@ -46,9 +46,9 @@ namespace Craft_World.Source.Gameplay
             UniversalParticleManager.GET.AddParticle("PsFlames", ParticlePos);
             UniversalParticleManager.GET.AddParticle("PsSmoke", ParticlePos + new Vector3(0, 0.1f, 0));
 
-            ((BasicEffect)MyModel.Meshes[0].Effects[0]).View = ((Craft_World.Cameras.Camera3D)NortaLor.Source.PeldezaGame.GameCamera).View;
+            ((BasicEffect)MyModel.Meshes[0].Effects[0]).View = NortaLor.Source.PeldezaGame.GameCamera.View;
             ((BasicEffect)MyModel.Meshes[0].Effects[0]).World = Matrix.CreateRotationY(MathHelper.Pi * TempRotation) * Matrix.CreateTranslation(FinalPos);
-            ((BasicEffect)MyModel.Meshes[0].Effects[0]).Projection = ((Craft_World.Cameras.Camera3D)NortaLor.Source.PeldezaGame.GameCamera).Projection;
+            ((BasicEffect)MyModel.Meshes[0].Effects[0]).Projection = NortaLor.Source.PeldezaGame.GameCamera.Projection;
             MyModel.Meshes[0].Draw();
         }
 

@@ -76,8 +76,8 @@ namespace Craft_World.Source.Gameplay
 				((BasicEffect)MyModel.Meshes[0].Effects[0]).World = Matrix.CreateRotationY(MathHelper.PiOver2 + MathHelper.Pi) * Matrix.CreateTranslation(new Vector3(0.5f, .5f, 0.46f) + Position);
 			}
 
-			((BasicEffect)MyModel.Meshes[0].Effects[0]).View = ((Camera3D)PeldezaGame.GameCamera).View;
-			((BasicEffect)MyModel.Meshes[0].Effects[0]).Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+			((BasicEffect)MyModel.Meshes[0].Effects[0]).View = PeldezaGame.GameCamera.View;
+			((BasicEffect)MyModel.Meshes[0].Effects[0]).Projection = PeldezaGame.GameCamera.Projection;
 
 			MyModel.Meshes[0].Draw();
 		}

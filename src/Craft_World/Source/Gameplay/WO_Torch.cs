@@ -64,9 +64,9 @@ namespace Craft_World.Source.Gameplay
 			Vector3 TransformedRelativeTranslation = this.Position + new Vector3(0.5f, (0.35f + 0.3f), 0.5f) + Vector3.Transform(new Vector3(0.25f, 0.0f, 0.0f), Matrix.CreateRotationY(MathHelper.Pi * Offset));
 			UniversalParticleManager.GET.AddParticle("PsFlames", TransformedRelativeTranslation);
 			UniversalParticleManager.GET.AddParticle("PsSmoke", TransformedRelativeTranslation + new Vector3(0.0f, 0.1f, 0.0f));
-			((BasicEffect)MyModel.Meshes[0].Effects[0]).View = ((Camera3D)PeldezaGame.GameCamera).View;
+			((BasicEffect)MyModel.Meshes[0].Effects[0]).View = PeldezaGame.GameCamera.View;
 			((BasicEffect)MyModel.Meshes[0].Effects[0]).World = Matrix.CreateRotationY(MathHelper.Pi * Offset) * Matrix.CreateTranslation(Position + Vector3.Transform(new Vector3(0.5f, 0.0f, 0.0f), Matrix.CreateRotationY(MathHelper.Pi * Offset)));
-			((BasicEffect)MyModel.Meshes[0].Effects[0]).Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+			((BasicEffect)MyModel.Meshes[0].Effects[0]).Projection = PeldezaGame.GameCamera.Projection;
 			MyModel.Meshes[0].Draw();
 		}
 

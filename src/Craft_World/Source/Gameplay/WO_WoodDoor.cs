@@ -58,8 +58,8 @@ namespace Craft_World.Source.Gameplay
 
             BasicEffect Effect = (BasicEffect)MyModel.Meshes[0].Effects[0];
             Effect.World = Matrix.CreateRotationY(Rotation) * Matrix.CreateTranslation(Position + new Vector3(0.5f, 0f, 0.5f));
-            Effect.View = ((Camera3D)PeldezaGame.GameCamera).View;
-            Effect.Projection = ((Camera3D)PeldezaGame.GameCamera).Projection;
+            Effect.View = PeldezaGame.GameCamera.View;
+            Effect.Projection = PeldezaGame.GameCamera.Projection;
             MyModel.Meshes[0].Draw();
         }
 
