@@ -41,7 +41,7 @@ namespace Craft_World
 
         void LoadGraphicsBuffersForDamageBlocks()
         {
-            int SideCount = (int)EquipmentManager.MaxBreakBlocks * 6;
+            int SideCount = EquipmentManager.MaxBreakBlocks * 6;
             BreakCubeBuffer = new DynamicVertexBuffer(g_Camera2D.Device, VertexPositionTexture.VertexDeclaration, SideCount * 6, BufferUsage.WriteOnly);
             BreakCubeVerts = new VertexPositionTexture[SideCount * 6];
             BreakCubeEffect = new BasicEffect(g_Camera2D.Graphics.GraphicsDevice);

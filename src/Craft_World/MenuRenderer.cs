@@ -318,9 +318,9 @@ namespace Craft_World
 
         public void RenderWindowStoneForeground( String in_WindowTitle, Rectangle in_Bounds, bool in_HasFocus, float in_FocusTime, GameTime in_GameTime )
         {
-            Vector2 centre = new Vector2( (float)in_Bounds.X, (float)in_Bounds.Y );
-            centre.X += (float)in_Bounds.Width / 2f;
-            centre.Y += (float)in_Bounds.Height / 14f;
+            Vector2 centre = new Vector2( in_Bounds.X, in_Bounds.Y );
+            centre.X += in_Bounds.Width / 2f;
+            centre.Y += in_Bounds.Height / 14f;
 
             g_Camera2D.RenderTextCentered( in_WindowTitle, centre, MenuEntryBase.GetScreenScaleVS800by480() * 0.75f , Color.White );
         }

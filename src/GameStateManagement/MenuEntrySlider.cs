@@ -85,7 +85,7 @@ namespace GameStateManagement
                     SliderRect.Inflate((int)(20 * GetScreenScaleVS800by480().X), GetHeight() / 2);
 
                     int AdjWidth = SliderRect.Center.X - MainRect.Left;
-                    float Percentage = (float)AdjWidth / (float)MainRect.Width;
+                    float Percentage = (float)AdjWidth / MainRect.Width;
 
                     if (Percentage > 1.0)
                     {

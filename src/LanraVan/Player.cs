@@ -556,7 +556,7 @@ namespace LanraVan
             {
                 BlockHelper.DiggingBlockData.IsTargetBlockSame(this.targetPointInt, lookingAt);
 
-                Vector3 pos = new Vector3( (float)(int)targetPoint.X, (float)(int)targetPoint.Y, (float)(int)targetPoint.Z );
+                Vector3 pos = new Vector3( (int)targetPoint.X, (int)targetPoint.Y, (int)targetPoint.Z );
 
                 DamageBlock block;
 
@@ -713,7 +713,7 @@ namespace LanraVan
                 Vector3 direction = Vector3.Normalize( farSource - nearSource );
                 
                 targetPoint = nearSource + direction * VR;
-                targetPointInt = new Vector3( (float)(int)targetPoint.X, (float)(int)targetPoint.Y, (float)(int)targetPoint.Z );
+                targetPointInt = new Vector3( (int)targetPoint.X, (int)targetPoint.Y, (int)targetPoint.Z );
                 
                 if( g_Controller.GET.IsKeyDown( Keys.L ) )
                     BallManager.GET.AddDebugBall( new Vector3( targetPoint.X, targetPoint.Y, targetPoint.Z ), Color.White.ToVector3(), Vector3.One, PeldezaMath.Rand.Next( 100, 100000 ) );

@@ -52,7 +52,7 @@ namespace Craft_World.Inventory
                     break;
                 }
 
-                if (((ItemType)b).ToString() == TempStringName)
+                if (IT.ToString() == TempStringName)
                 {
                     ResultItem = IT;
                     ResultBlock = BlockType.None;
@@ -70,7 +70,7 @@ namespace Craft_World.Inventory
                     break;
                 }
 
-                if (((BlockType)b).ToString() == TempStringName)
+                if (IT.ToString() == TempStringName)
                 {
                     ResultBlock = IT;
 
@@ -121,7 +121,7 @@ namespace Craft_World.Inventory
                             throw new Exception("Material type of " + MT + " unknown. Check for out of date craft template, typo in name or out of date building code in cafting manager.");
                         }
 
-                        if (LineOfString[x] == ((MaterialType)b).ToString()[0])
+                        if (LineOfString[x] == MT.ToString()[0])
                         {
                             MaterialTemplate[x, y] = MT;
                             break;

@@ -469,7 +469,7 @@ namespace Craft_World.Inventory
             if (StackQuantity != 0)
             {
                 RENDERING_2D.g_Camera2D.RenderText(StackQuantity.ToString(),
-                    new Vector2(in_Bounds.X + ((float)in_Bounds.Width * 0.75f), in_Bounds.Y + ((float)in_Bounds.Height * 0.7f)), 0.5f, Color.White);
+                    new Vector2(in_Bounds.X + (in_Bounds.Width * 0.75f), in_Bounds.Y + (in_Bounds.Height * 0.7f)), 0.5f, Color.White);
             }
         }
 
@@ -529,7 +529,7 @@ namespace Craft_World.Inventory
 
                     if (GetDegradation > 0)
                     {
-                        healthBar.Width = (int)((float)(in_Bounds.Width) * GetDegradation);
+                        healthBar.Width = (int)(in_Bounds.Width * GetDegradation);
 
                         RENDERING_2D.g_Camera2D.RenderSpriteRect(MenuRenderer.GET.HealthBarSprite, healthBar,
                             new Color(0,255,0,255), 0f);
@@ -607,7 +607,7 @@ namespace Craft_World.Inventory
 
                     if (GetDegradation > 0)
                     {
-                        healthBar.Width = (int)((float)(in_Bounds.Width) * GetDegradation);
+                        healthBar.Width = (int)(in_Bounds.Width * GetDegradation);
 
                         RENDERING_2D.g_Camera2D.RenderSpriteRect(MenuRenderer.GET.HealthBarSprite, healthBar,
                             Color.Green, 0f);
@@ -663,7 +663,7 @@ namespace Craft_World.Inventory
 
                     if (GetDegradation > 0)
                     {
-                        healthBar.Width = (int)((float)(in_Bounds.Width) * GetDegradation );
+                        healthBar.Width = (int)(in_Bounds.Width * GetDegradation );
 
                         RENDERING_2D.g_Camera2D.RenderSpriteRect(MenuRenderer.GET.HealthBarSprite, healthBar,
                             Color.Green, 0f);

@@ -15,7 +15,7 @@ namespace Craft_World.Vertex
 
 		public override string ToString()
 		{
-			return "X: " + (float)Math.Round((double)this.Position.X, 1) + "Y: " + (float)Math.Round((double)this.Position.Y, 1) + "Z: " + (float)Math.Round((double)this.Position.Z, 1);
+			return "X: " + (float)Math.Round(this.Position.X, 1) + "Y: " + (float)Math.Round(this.Position.Y, 1) + "Z: " + (float)Math.Round(this.Position.Z, 1);
 		}
 
 		public VertexPositionTexture(ref Vector3 in_Position, ref Vector2 in_TextureCoordinate)

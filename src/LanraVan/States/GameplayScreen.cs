@@ -185,7 +185,7 @@ namespace LanraVan.States
             World.GET.StartThreads();
             GameManager.GET.LoadMap();
 
-            PeldezaGame.GameCamera.Initialize((float)Settings.FarPlane);
+            PeldezaGame.GameCamera.Initialize(Settings.FarPlane);
 
             Mouse.SetPosition(g_EngineConstants.BBWidthDiv2, g_EngineConstants.BBHeightDiv2);
 
@@ -473,16 +473,16 @@ namespace LanraVan.States
                     this.ResetSeconds = TimeInSecondsSinceStart + this.ResetSeconds;
                     FirstPersonCameraController.GET.ROTATIONSPEED = 0;
                 }
-                float blackAlpha = (float)Math.Sin((float)this.TimeInSecondsSinceStart / 1.5f + 1.3);
+                float blackAlpha = (float)Math.Sin(this.TimeInSecondsSinceStart / 1.5f + 1.3);
                 blackAlpha = Math.Abs(blackAlpha);
                 blackAlpha *= 1.3f;  // slightly too fast movement
                 PeldezaMath.CapValue(ref blackAlpha);
 
-                float CamUpDown = (float)Math.Sin((float)this.TimeInSecondsSinceStart / 4 + 1.3);
+                float CamUpDown = (float)Math.Sin(this.TimeInSecondsSinceStart / 4 + 1.3);
                 CamUpDown = Math.Abs(CamUpDown);
                 PeldezaMath.CapValue(ref CamUpDown);
 
-                float CamLeftRight = (float)Math.Sin((float)this.TimeInSecondsSinceStart / 3 + 1.3);
+                float CamLeftRight = (float)Math.Sin(this.TimeInSecondsSinceStart / 3 + 1.3);
                 CamLeftRight = Math.Abs(CamLeftRight);
                 PeldezaMath.CapValue(ref CamLeftRight);
 
@@ -898,7 +898,7 @@ namespace LanraVan.States
             Color blackColor = new Color(50, 0, 0, (int)_oOverlayAlpha);
             Color purpleColor = new Color(75, 0, 75, (int)_oOverlayAlpha);
             Color blueColor = new Color(0, 0, 50, (int)_oOverlayAlpha);
-            Color transparentColor = new Color(100, 100, 100, (int)(_oOverlayAlpha / 2));
+            Color transparentColor = new Color(100, 100, 100, _oOverlayAlpha / 2);
        
 
 

@@ -163,7 +163,7 @@ namespace Craftworld.Peldeza.generators
 
                 TemperatureMap[x, z] = (calcTemperatureAtGlobalPosition(gX, gZ));
                 HumidityMap[x, z] = (calcHumidityAtGlobalPosition(gX, gZ));
-                NoiseMap[x, z] = (float)_pGen5.fBmHumidity((double)-gX * .04, 0, (double)gZ * .04);
+                NoiseMap[x, z] = (float)_pGen5.fBmHumidity(-gX * .04, 0, gZ * .04);
             }
 
             if (x % SAMPLE_RATE_3D_HOR == 0)
@@ -201,7 +201,7 @@ namespace Craftworld.Peldeza.generators
                         int localZ1 = (z / SAMPLE_RATE_3D_HOR) * SAMPLE_RATE_3D_HOR;
                         int localZ2 = SAMPLE_RATE_3D_HOR + localZ1;
 
-                        DensityMap[x, y, z] = (float)MathHelperFast.triLerp((int)x, (int)y, (int)z, DensityMap[localX1, localY1, localZ1], DensityMap[localX1, localY2, localZ1], DensityMap[localX1, localY1, localZ2], DensityMap[localX1, localY2, localZ2], DensityMap[localX2, localY1, localZ1], DensityMap[localX2, localY2, localZ1], DensityMap[localX2, localY1, localZ2], DensityMap[localX2, localY2, localZ2], localX1, localX2, localY1, localY2, localZ1, localZ2);
+                        DensityMap[x, y, z] = (float)MathHelperFast.triLerp(x, y, z, DensityMap[localX1, localY1, localZ1], DensityMap[localX1, localY2, localZ1], DensityMap[localX1, localY1, localZ2], DensityMap[localX1, localY2, localZ2], DensityMap[localX2, localY1, localZ1], DensityMap[localX2, localY2, localZ1], DensityMap[localX2, localY1, localZ2], DensityMap[localX2, localY2, localZ2], localX1, localX2, localY1, localY2, localZ1, localZ2);
                     }
                 }
             }

@@ -59,9 +59,9 @@ namespace Craftworld.Peldeza.noise
         // These are the lattice points used by the algorithm and will always result in 0.
         public virtual double noise(double x, double y, double z)
         {
-            int fx = (int) utilities.MathHelperFast.fastFloor(x) & 255;
-            int fy = (int) utilities.MathHelperFast.fastFloor(y) & 255;
-            int fz = (int) utilities.MathHelperFast.fastFloor(z) & 255;
+            int fx = utilities.MathHelperFast.fastFloor(x) & 255;
+            int fy = utilities.MathHelperFast.fastFloor(y) & 255;
+            int fz = utilities.MathHelperFast.fastFloor(z) & 255;
 
             x -= utilities.MathHelperFast.fastFloor(x);
             y -= utilities.MathHelperFast.fastFloor(y);
@@ -86,13 +86,13 @@ namespace Craftworld.Peldeza.noise
 
         public virtual double noiseVect(Vector3 in_Pos)
         {
-            int fx = (int) utilities.MathHelperFast.fastFloor(in_Pos.X) & 255;
-            int fy = (int) utilities.MathHelperFast.fastFloor(in_Pos.Y) & 255;
-            int fz = (int) utilities.MathHelperFast.fastFloor(in_Pos.Z) & 255;
+            int fx = utilities.MathHelperFast.fastFloor(in_Pos.X) & 255;
+            int fy = utilities.MathHelperFast.fastFloor(in_Pos.Y) & 255;
+            int fz = utilities.MathHelperFast.fastFloor(in_Pos.Z) & 255;
 
-            in_Pos.X = in_Pos.X - (float) utilities.MathHelperFast.fastFloor(in_Pos.X);
-            in_Pos.Y = in_Pos.Y - (float) utilities.MathHelperFast.fastFloor(in_Pos.Y);
-            in_Pos.Z = in_Pos.Z - (float) utilities.MathHelperFast.fastFloor(in_Pos.Z);
+            in_Pos.X = in_Pos.X - utilities.MathHelperFast.fastFloor(in_Pos.X);
+            in_Pos.Y = in_Pos.Y - utilities.MathHelperFast.fastFloor(in_Pos.Y);
+            in_Pos.Z = in_Pos.Z - utilities.MathHelperFast.fastFloor(in_Pos.Z);
 
             Vector3 return_Vect = in_Pos * in_Pos * in_Pos * ((in_Pos * ((in_Pos * six) - neg15)) + ten);
 
@@ -131,7 +131,7 @@ namespace Craftworld.Peldeza.noise
 
         private static double fade(double t)
         {
-            return ((double) (t*t*t*(t*(t*6.0 - 15.0) + 10.0)));
+            return t*t*t*(t*(t*6.0 - 15.0) + 10.0);
         }
 
         private static void fadeVectcrap(ref Vector3 in_t, out double u, out double v, out double w)
