@@ -42,8 +42,7 @@ namespace CellNameSpace
 
                 for (int i = 0; i < arguments.Count; ++i)
                 {
-                    object result = System.Enum.Parse(typeof(BlockType), arguments[i].ToLowerInvariant(), true);
-                    Inventory.GET.AddBlockToInventoryStack(true, true, (BlockType)result);
+                    Inventory.GET.AddBlockToInventoryStack(true, true, (BlockType)System.Enum.Parse(typeof(BlockType), arguments[i].ToLowerInvariant(), true));
                 }
             }
             else if (arguments.Count == 2)
@@ -70,8 +69,7 @@ namespace CellNameSpace
 
                 for (int i = 0; i < arguments.Count; ++i)
                 {
-                    object result = System.Enum.Parse(typeof(ItemType), arguments[i].ToLowerInvariant(), true);
-                    Inventory.GET.AddItemToNewInventoryStack(true, true, (ItemType)result);
+                    Inventory.GET.AddItemToNewInventoryStack(true, true, (ItemType)System.Enum.Parse(typeof(ItemType), arguments[i].ToLowerInvariant(), true));
                 }
             }
             else if (arguments.Count == 2)
@@ -654,8 +652,7 @@ namespace CellNameSpace
                 DebugCommandUI.HistoryAddOn = false;
                 while (!reader.EndOfStream)
                 {
-                    string tLine = reader.ReadLine();
-                    HazzahGame.GameDebug.DebugCommandUI.ExecuteCommand(tLine, false);
+                    HazzahGame.GameDebug.DebugCommandUI.ExecuteCommand(reader.ReadLine(), false);
                 }
             }
             DebugCommandUI.HistoryAddOn = true;

@@ -383,8 +383,7 @@ namespace Craft_World
 
             HeldItemStack = in_InventoryStack;
 
-            WorldObjectBase NewStack = null;
-            NewStack = ConvertStackToObject(in_InventoryStack);
+            WorldObjectBase NewStack = ConvertStackToObject(in_InventoryStack);
             if (NewStack != null)
             {
                 NewStack.LoadFromFile();
@@ -404,8 +403,7 @@ namespace Craft_World
             WorldObjectBase NewStack = null;
             if (in_InventoryStack != null)
             {
-                ItemType CurrentItem = in_InventoryStack.MyItemType;
-                switch (CurrentItem)
+                switch (in_InventoryStack.MyItemType)
                 {
                     case ItemType.Torch:
                         NewStack = new WO_Torch(in_InventoryStack.GetID);

@@ -267,9 +267,8 @@ namespace GameStateManagement
                 MyValue = !MyValue;
                 GameAudioManager.PlaySound(SoundEffects.SelectSound, 0.4f, PeldezaMath.Rand.NextFloat(-0.5f, 0.5f));
             }
-            string tempMyValue = MyValue ? "Yes" : "No";
             g_Camera2D.RenderSpriteRect(g_ContentLoader.GET.DefaultTextButton, SpaceUp, new Color(255, 255, 255, 255));
-            g_Camera2D.RenderTextCenteredVertical(tempMyValue, SpaceUp.GetCenterLeft().ToVector2() + new Vector2(20, 3) * GetScreenScaleVS800by480(), 1.25f * GetScreenScaleVS800by480().X, Color.White);
+            g_Camera2D.RenderTextCenteredVertical(MyValue ? "Yes" : "No", SpaceUp.GetCenterLeft().ToVector2() + new Vector2(20, 3) * GetScreenScaleVS800by480(), 1.25f * GetScreenScaleVS800by480().X, Color.White);
 
             return Rectangle.Empty;
         }

@@ -824,8 +824,7 @@ namespace Craft_World.Network
                             {
                                 if (current - MinimumLightStep > in_Region.LightingData[actualIndex])
                                 {
-                                    byte next = (byte)(current - MinimumLightStep);
-                                    in_Region.LightingData[actualIndex] = next;
+                                    in_Region.LightingData[actualIndex] = (byte)(current - MinimumLightStep);
                                     EnqueBlock(new Point3D(theirWest + in_Region.RegionPosition.X, y, z + in_Region.RegionPosition.Z));
                                 }
                             }
@@ -858,8 +857,7 @@ namespace Craft_World.Network
                             {
                                 if (current - MinimumLightStep > in_Region.LightingData[actualIndex])
                                 {
-                                    byte next = (byte)(current - MinimumLightStep);
-                                    in_Region.LightingData[actualIndex] = next;
+                                    in_Region.LightingData[actualIndex] = (byte)(current - MinimumLightStep);
                                     EnqueBlock(new Point3D(theirEast + in_Region.RegionPosition.X, y, z + in_Region.RegionPosition.Z));
                                 }
                             }

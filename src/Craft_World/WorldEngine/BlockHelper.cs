@@ -6,9 +6,8 @@ namespace Craft_World.WorldEngine
 		public static FullBlockData DiggingBlockData;
 		public static int GetHealth (BlockType type)
 		{
-			BlockType blockType = type;
 			int result;
-			switch (blockType)
+			switch (type)
 			{
 				#region Case
 				case BlockType.Leaves:
@@ -111,8 +110,7 @@ namespace Craft_World.WorldEngine
 			}
 			else
 			{
-				BlockType blockType = type;
-				switch (blockType)
+				switch (type)
 				{
 					#region Case
 					case BlockType.Water:
@@ -152,9 +150,8 @@ namespace Craft_World.WorldEngine
 		}
 		public static bool IsPokeable (BlockType type)
 		{
-			BlockType blockType = type;
 			bool result;
-			switch (blockType)
+			switch (type)
 			{
 				#region Case
 				case BlockType.Explosive:
@@ -193,9 +190,8 @@ namespace Craft_World.WorldEngine
 		}
 		public static bool IsCanAttachTo (this BlockType type)
 		{
-			BlockType blockType = type;
 			bool result;
-			switch (blockType)
+			switch (type)
 			{
 				#region Case
 				case BlockType.None:
@@ -269,9 +265,8 @@ namespace Craft_World.WorldEngine
 		}
 		public static BlockTexture GetTexture (BlockType blockType, BlockFaceDirection faceDir, BlockType blockAbove = BlockType.None)
 		{
-			BlockType blockType2 = blockType;
 			BlockTexture result;
-			switch (blockType2)
+			switch (blockType)
 			{
 				#region Case
 				case BlockType.Brick:
@@ -285,8 +280,7 @@ namespace Craft_World.WorldEngine
 				break;
 				case BlockType.Grass:
 				{
-					BlockFaceDirection blockFaceDirection = faceDir;
-					switch (blockFaceDirection)
+					switch (faceDir)
 					{
 						case BlockFaceDirection.XDecreasing:
 						case BlockFaceDirection.XIncreasing:
@@ -326,8 +320,7 @@ namespace Craft_World.WorldEngine
 				break;
 				case BlockType.Wood:
 				{
-					BlockFaceDirection blockFaceDirection = faceDir;
-					switch (blockFaceDirection)
+					switch (faceDir)
 					{
 						case BlockFaceDirection.XDecreasing:
 						case BlockFaceDirection.XIncreasing:
@@ -398,8 +391,7 @@ namespace Craft_World.WorldEngine
 				break;
 				case BlockType.Chest:
 				{
-					BlockFaceDirection blockFaceDirection = faceDir;
-					switch (blockFaceDirection)
+					switch (faceDir)
 					{
 						case BlockFaceDirection.XDecreasing:
 						case BlockFaceDirection.XIncreasing:
@@ -421,8 +413,7 @@ namespace Craft_World.WorldEngine
 				break;
 				case BlockType.WorkBench:
 				{
-					BlockFaceDirection blockFaceDirection = faceDir;
-					switch (blockFaceDirection)
+					switch (faceDir)
 					{
 						case BlockFaceDirection.XDecreasing:
 						case BlockFaceDirection.XIncreasing:
@@ -451,9 +442,8 @@ namespace Craft_World.WorldEngine
 		}
 		public static BlockTexture GetTexture (ItemType itemType)
 		{
-			ItemType itemType2 = itemType;
 			BlockTexture result;
-			switch (itemType2)
+			switch (itemType)
 			{
 				#region Case
 				case ItemType.WoodPick:

@@ -1866,9 +1866,8 @@ namespace Craft_World.WorldEngine
             float value2 = Vector2.DistanceSquared(other.RegionPosition.ToVector2(), CurrentPos);
 
             float difference = value1 - value2;
-            int sign = (int)(difference);
 
-            return sign;
+            return (int)(difference);
         }
 
         public override string ToString()

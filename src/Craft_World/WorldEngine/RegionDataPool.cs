@@ -41,13 +41,11 @@ namespace Craft_World.WorldEngine
 
         public RegionData GetARegionData()
         {
-            RegionData rData;
             if ( DataQueue.Count == 0 )
             {
                 DataQueue.Enqueue( ( new RegionData( RegionDataUsage.None ) ) );
             }
-            rData = DataQueue.Dequeue();
-            return rData;
+            return DataQueue.Dequeue();
         }
 
         public void ReturnARegionData( ref RegionData DataToReturn )

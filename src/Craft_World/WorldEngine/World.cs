@@ -1420,8 +1420,7 @@ namespace Craft_World.WorldEngine
 
                 isoFile.Dispose();
 
-                Point P = new Point(r.RegionPosition.X, r.RegionPosition.Z);
-                AddToSaveCache(P, SizeOnDiskInBytes);
+                AddToSaveCache(new Point(r.RegionPosition.X, r.RegionPosition.Z), SizeOnDiskInBytes);
               
 
                 RegionDataPool.GET.ReturnARegionDataThreadSafe(ref r);

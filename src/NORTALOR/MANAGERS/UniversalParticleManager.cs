@@ -94,8 +94,7 @@ namespace NORTALOR.MANAGERS
 		{
 			for (float i = ParticleUpdateSpeed; i > 0; i--)
 			{
-				var rand = PeldezaMath.Rand.NextDouble();
-				CreateParticle(Name, in_Position, (float)rand);
+				CreateParticle(Name, in_Position, (float)PeldezaMath.Rand.NextDouble());
 			}
 		}
 
@@ -103,8 +102,7 @@ namespace NORTALOR.MANAGERS
 		{
 			for (float i = ParticleUpdateSpeed * Amount; i > 0; i--)
 			{
-				var rand = PeldezaMath.Rand.NextDouble();
-				CreateParticle(Name, in_Position, (float)rand);
+				CreateParticle(Name, in_Position, (float)PeldezaMath.Rand.NextDouble());
 			}
 		}
 

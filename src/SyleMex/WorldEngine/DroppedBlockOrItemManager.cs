@@ -435,8 +435,7 @@ namespace SyleMex.WorldEngine
 		{
 			if (DroppedListPool.Count == 0)
 				return null;
-			DroppedBlockOrItem RetreivedItem = DroppedListPool.Dequeue();
-			return RetreivedItem;
+			return DroppedListPool.Dequeue();
 		}
 	}
 }

@@ -435,9 +435,7 @@ namespace Craftworld.Peldeza.generators
 
         public virtual double calcLakeIntensity(double x, double z)
         {
-            double Hori = ChunkGenerator._pGen2.fBm(x * 0.002, 0, 0.002 * z, 2, 2.1836171, 0.7631);
-
-            return Hori;
+            return ChunkGenerator._pGen2.fBm(x * 0.002, 0, 0.002 * z, 2, 2.1836171, 0.7631);
         }
 
         public virtual float calcTemperatureAtGlobalPosition(double x, double z)
