@@ -116,12 +116,12 @@ namespace LanraVan
         private float PlayerBrightness = 1f;
 
         //Checks.
-        private readonly Vector3[] PlayerCheckPositions = new Vector3[4];
+        private readonly Vector3[] PlayerCheckPositions = new Vector3[HeadFootCheckCount];
 
-        private readonly Vector3[] FootPositions = new Vector3[4];
-        private readonly Vector3[] HeadPositions = new Vector3[4];
+        private readonly Vector3[] FootPositions = new Vector3[HeadFootCheckCount];
+        private readonly Vector3[] HeadPositions = new Vector3[HeadFootCheckCount];
 
-        private readonly bool[] temp = new bool[4];
+        private readonly bool[] temp = new bool[HeadFootCheckCount];
 
         // Settings
         private const bool PlayerBallDebug = false;
@@ -832,7 +832,7 @@ namespace LanraVan
         private void ApplyGravity( float Delta )
         {
             bool feetPlanted = true;
-            for( int i = 0; i < 4; i++ )
+            for( int i = 0; i < HeadFootCheckCount; i++ )
             {
                 temp[ i ] = World.GET.SolidAt( (int)FootPositions[ i ].X, (int)FootPositions[ i ].Y, (int)FootPositions[ i ].Z );
                 if( !temp[ i ] )
@@ -845,7 +845,7 @@ namespace LanraVan
                 Velocity.Y += Settings.PlayerGravity*Delta;
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < HeadFootCheckCount; i++)
             {
                 // Check the players footing.
                 if (World.GET.SolidAt((int)FootPositions[i].X, (int)FootPositions[i].Y, (int)FootPositions[i].Z))
@@ -921,16 +921,16 @@ namespace LanraVan
             FootPositions[0] = Position + new Vector3(0f, -1.6f, 0f) + PlayerCheckPositions[0];
             HeadPositions[0] = Position + PlayerCheckPositions[0];
 
-            PlayerCheckPositions[1] = new Vector3(-0.2f, 0.1f, -0.2f);
+            PlayerCheckPositions[1] = new Vector3(-PlayerWidth, 0.1f, -PlayerWidth);
             FootPositions[1] = Position + new Vector3(0f, -1.6f, 0f) + PlayerCheckPositions[1];
             HeadPositions[1] = Position + PlayerCheckPositions[1];
 
 
-            PlayerCheckPositions[2] = new Vector3(-0.2f, 0.1f, PlayerWidth);
+            PlayerCheckPositions[2] = new Vector3(-PlayerWidth, 0.1f, PlayerWidth);
             FootPositions[2] = Position + new Vector3(0f, -1.6f, 0f) + PlayerCheckPositions[2];
             HeadPositions[2] = Position + PlayerCheckPositions[2];
 
-            PlayerCheckPositions[3] = new Vector3(PlayerWidth, 0.1f, -0.2f);
+            PlayerCheckPositions[3] = new Vector3(PlayerWidth, 0.1f, -PlayerWidth);
             FootPositions[3] = Position + new Vector3(0f, -1.6f, 0f) + PlayerCheckPositions[3];
             HeadPositions[3] = Position + PlayerCheckPositions[3];
         }
@@ -951,18 +951,18 @@ namespace LanraVan
 
             if (TryMove(UpperPoint, LowerPoint, nextPlayerPos, testVector))
             {
-                UpperPoint = nextPlayerPos + new Vector3(-0.2f, 0.1f, -0.2f);
-                LowerPoint = nextPlayerPos + new Vector3(-0.2f, -1.1f, -0.2f);
+                UpperPoint = nextPlayerPos + new Vector3(-PlayerWidth, 0.1f, -PlayerWidth);
+                LowerPoint = nextPlayerPos + new Vector3(-PlayerWidth, -1.1f, -PlayerWidth);
 
                 if (TryMove(UpperPoint, LowerPoint, nextPlayerPos, testVector))
                 {
-                    UpperPoint = nextPlayerPos + new Vector3(PlayerWidth, 0.1f, -0.2f);
-                    LowerPoint = nextPlayerPos + new Vector3(PlayerWidth, -1.1f, -0.2f);
+                    UpperPoint = nextPlayerPos + new Vector3(PlayerWidth, 0.1f, -PlayerWidth);
+                    LowerPoint = nextPlayerPos + new Vector3(PlayerWidth, -1.1f, -PlayerWidth);
 
                     if (TryMove(UpperPoint, LowerPoint, nextPlayerPos, testVector))
                     {
-                        UpperPoint = nextPlayerPos + new Vector3(-0.2f, 0.1f, PlayerWidth);
-                        LowerPoint = nextPlayerPos + new Vector3(-0.2f, -1.1f, PlayerWidth);
+                        UpperPoint = nextPlayerPos + new Vector3(-PlayerWidth, 0.1f, PlayerWidth);
+                        LowerPoint = nextPlayerPos + new Vector3(-PlayerWidth, -1.1f, PlayerWidth);
 
                         if (TryMove(UpperPoint, LowerPoint, nextPlayerPos, testVector))
                         {

@@ -179,7 +179,7 @@ namespace Craft_World.Inventory
 
                 QuantTaken = ResultStack.StackQuantity;
                 //Take Item/s from result stack
-                Inventory.GET.MouseInventoryStack.AddToStack(ref ResultStack, 99);
+                Inventory.GET.MouseInventoryStack.AddToStack(ref ResultStack, InventoryStack.MaxStackSize);
                 Inventory.GET.OriginInventoryStack = ResultStack;
                 DestroyCraftingMaterials(in_CraftingStacks, in_AreaX, in_AreaY);
             };
@@ -247,7 +247,7 @@ namespace Craft_World.Inventory
 
         public int CountCraftingQuantity(InventoryStack[,] in_CraftingStacks, int in_AreaX, int in_AreaY)
         {
-            int ret = 99;
+            int ret = InventoryStack.MaxStackSize;
             for (int j = 0; j < in_AreaY; j++)
             for (int i = 0; i < in_AreaX; i++)
                 if (in_CraftingStacks[i, j].MyItemType != ItemType.Empty &&

@@ -481,7 +481,7 @@ namespace Craft_World.Inventory
             for (int x = 0; x < InventoryBeltSize; x++)
             {
                 if (PlayerBelt[x, 0].IsStackEmpty() == false && PlayerBelt[x, 0].GetDegradation <= 0
-                    && Math.Abs(PlayerBelt[x, 0].GetDegradation - (-999)) > 0.000001                    )
+                    && Math.Abs(PlayerBelt[x, 0].GetDegradation - WorldObjectBase.NonDegradingHP) > 0.000001                    )
                 {
                     PlayerBelt[x, 0].EmptyThisStack();
                 }
@@ -514,7 +514,7 @@ namespace Craft_World.Inventory
             {
                 for (int x = 0; x < InventoryBeltSize; x++)
                 {
-                    if (PlayerBelt[x, 0].MyBlockType == in_MyBlockType && PlayerBelt[x, 0].StackQuantity < 99)
+                    if (PlayerBelt[x, 0].MyBlockType == in_MyBlockType && PlayerBelt[x, 0].StackQuantity < InventoryStack.MaxStackSize)
                     {
                         PlayerBelt[x, 0].AddToStack(1);
                         return true;
@@ -531,7 +531,7 @@ namespace Craft_World.Inventory
                 {
                     for (int y = 0; y < InventoryAreaY; y++)
                     {
-                        if (PlayerInventory[x, y].MyBlockType == in_MyBlockType && PlayerInventory[x, y].StackQuantity < 99)
+                        if (PlayerInventory[x, y].MyBlockType == in_MyBlockType && PlayerInventory[x, y].StackQuantity < InventoryStack.MaxStackSize)
                         {
                             PlayerInventory[x, y].AddToStack(1);
                             return true;
@@ -623,7 +623,7 @@ namespace Craft_World.Inventory
             {
                 for (int x = 0; x < InventoryBeltSize; x++)
                 {
-                    if (PlayerBelt[x, 0].MyItemType == in_ItemType && PlayerBelt[x, 0].StackQuantity < 99)
+                    if (PlayerBelt[x, 0].MyItemType == in_ItemType && PlayerBelt[x, 0].StackQuantity < InventoryStack.MaxStackSize)
                     {
                         if (PlayerBelt[x, 0].AddToStack(1) == 0)
                         {
@@ -638,7 +638,7 @@ namespace Craft_World.Inventory
                 {
                     for (int y = 0; y < InventoryAreaY; y++)
                     {
-                        if (PlayerInventory[x, y].MyItemType == in_ItemType && PlayerInventory[x, y].StackQuantity < 99)
+                        if (PlayerInventory[x, y].MyItemType == in_ItemType && PlayerInventory[x, y].StackQuantity < InventoryStack.MaxStackSize)
                         {
                             if (PlayerInventory[x, y].AddToStack(1) == 0)
                             {

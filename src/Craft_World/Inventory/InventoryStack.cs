@@ -27,7 +27,7 @@ namespace Craft_World.Inventory
 
         public int DefaultID = -1;
 
-        private float Degradation = -999;
+        private float Degradation = WorldObjectBase.NonDegradingHP;
         private long ItemID = -1;
         
         public BLOCKORITEM BlockOrItem
@@ -79,7 +79,7 @@ namespace Craft_World.Inventory
                 {
                     return Degradation;
                 }
-                return -999; 
+                return WorldObjectBase.NonDegradingHP; 
             }
         }
 
@@ -137,7 +137,7 @@ namespace Craft_World.Inventory
             MyItemType = ItemType.Empty;
             MyBlockType = BlockType.None;
             StackQuantity = 0;
-            SetDegradation = -999;
+            SetDegradation = WorldObjectBase.NonDegradingHP;
             SetID = Inventory.GET.GetNewID();
 
             if (EquipmentManager.GET.HeldItemStack == this)
@@ -516,7 +516,7 @@ namespace Craft_World.Inventory
         {
             if (MyItemType != ItemType.Block)
             {
-                if (System.Math.Abs(GetDegradation - -999f) > 0.001f)
+                if (System.Math.Abs(GetDegradation - WorldObjectBase.NonDegradingHP) > 0.001f)
                 {
                     Rectangle healthBar = new Rectangle(
                         in_Bounds.X,
@@ -594,7 +594,7 @@ namespace Craft_World.Inventory
 
             if (MyItemType != ItemType.Block)
             {
-                if (System.Math.Abs(GetDegradation - -999f) > 0.00001f)
+                if (System.Math.Abs(GetDegradation - WorldObjectBase.NonDegradingHP) > 0.00001f)
                 {
                     Rectangle healthBar = new Rectangle(
                         in_Bounds.X,
@@ -650,7 +650,7 @@ namespace Craft_World.Inventory
 
             if (MyItemType != ItemType.Block)
             {
-                if (System.Math.Abs(GetDegradation - -999f) > 0.00001f)
+                if (System.Math.Abs(GetDegradation - WorldObjectBase.NonDegradingHP) > 0.00001f)
                 {
                     Rectangle healthBar = new Rectangle(
                         in_Bounds.X,

@@ -70,7 +70,7 @@ namespace Craft_World.WorldEngine
 		public static bool IsLightSolidBlock (BlockType type)
 		{
 			bool result;
-			if (((byte)type & 1) == 1)
+			if ((type & BlockType.SolidPhysical) == BlockType.SolidPhysical)
 			{
 				result = true;
 			}

@@ -359,7 +359,7 @@ namespace Craft_World.WorldEngine
 
                         BlockType blockType = BlockData[index];
 
-                        if ((byte)blockType >= 100 || (byte)blockType == 0)
+                        if (blockType >= BlockType.Item || blockType == BlockType.None)
                         {
                             //we're OOB, do nothing
                         }
@@ -379,7 +379,7 @@ namespace Craft_World.WorldEngine
                                 {
                                     BuildBlockVertices(ref RawVerticesTRANSLUCENT, ref RawIndicesTRANSLUCENT, BufferType.Translucent, blockType, anchorPosition);
                                 }
-                                else if ((byte)blockType >= 10 && (byte)blockType <= 30)
+                                else if (blockType >= BlockType.Grass1 && blockType <= BlockType.Mushroom)
                                 {
                                     BuildFaceVertices(ref RawVertices, ref RawIndices, anchorPosition.ToVector3(), BlockHelper.GetTexture(blockType, BlockFaceDirection.XIncreasing));
                                 }

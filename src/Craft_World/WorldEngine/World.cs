@@ -820,7 +820,7 @@ namespace Craft_World.WorldEngine
                 {
                     PeldezaGame.GameAudioManager.PlaySound(SoundEffects.BlockBreak, 0.6f);
 
-                    BlockType b = r.BlockAt(x % 16, y % Settings.RegionSizeY, z % 16);
+                    BlockType b = r.BlockAt(x % Settings.RegionSizeXZ, y % Settings.RegionSizeY, z % Settings.RegionSizeXZ);
                     DroppedBlockOrItemManager.GET.AddDroppedBlockOrItem(b, fullPos.ToVector3() + new Vector3(0f), 1.0f, true, 1);
                         
                     switch(b)

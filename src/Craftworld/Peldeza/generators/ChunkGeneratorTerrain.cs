@@ -209,7 +209,7 @@ namespace Craftworld.Peldeza.generators
 
         private void Step3(Chunk c, ref float[, ,] DensityMap, ref float[,] HumidityMap, ref float[,] TemperatureMap, ref float[,] NoiseMap, int x)
         {
-            int mult = x * 2048;
+            int mult = x * Chunk.MultiSize;
             for (int z = 0; z < Chunk.chunkDimensionZ; ++z)
             {
                 double temp = TemperatureMap[x, z];
@@ -371,25 +371,25 @@ namespace Craftworld.Peldeza.generators
                 {
                     for (int z = 0; z < Chunk.chunkDimensionZ; ++z)
                     {
-                        if (x % 8 != 0 || y % 4 != 0 || z % 8 != 0)
+                        if (x % SAMPLE_RATE_3D_HOR != 0 || y % SAMPLE_RATE_3D_VERT != 0 || z % SAMPLE_RATE_3D_HOR != 0)
                         {
-                            int localX1 = (x / 8) * 8;
+                            int localX1 = (x / SAMPLE_RATE_3D_HOR) * SAMPLE_RATE_3D_HOR;
 
-                            int localY1 = (y / 4) * 4;
+                            int localY1 = (y / SAMPLE_RATE_3D_VERT) * SAMPLE_RATE_3D_VERT;
 
-                            int localZ1 = (z / 8) * 8;
+                            int localZ1 = (z / SAMPLE_RATE_3D_HOR) * SAMPLE_RATE_3D_HOR;
 
                             densityMap[x][y][z] = MathHelperFast.triLerp(x, y, z, densityMap[localX1][localY1][localZ1],
-                                                            densityMap[localX1][4 + localY1][localZ1],
-                                                            densityMap[localX1][localY1][localZ1 + 8],
-                                                            densityMap[localX1][localY1 + 4][localZ1 + 8],
+                                                            densityMap[localX1][SAMPLE_RATE_3D_VERT + localY1][localZ1],
+                                                            densityMap[localX1][localY1][localZ1 + SAMPLE_RATE_3D_HOR],
+                                                            densityMap[localX1][localY1 + SAMPLE_RATE_3D_VERT][localZ1 + SAMPLE_RATE_3D_HOR],
 
-                                                            densityMap[8 + localX1][localY1][localZ1],
-                                                            densityMap[8 + localX1][localY1 + 4][localZ1],
-                                                            densityMap[8 + localX1][localY1][localZ1 + 8],
-                                                            densityMap[8 + localX1][localY1 + 4][localZ1 + 8],
+                                                            densityMap[SAMPLE_RATE_3D_HOR + localX1][localY1][localZ1],
+                                                            densityMap[SAMPLE_RATE_3D_HOR + localX1][localY1 + SAMPLE_RATE_3D_VERT][localZ1],
+                                                            densityMap[SAMPLE_RATE_3D_HOR + localX1][localY1][localZ1 + SAMPLE_RATE_3D_HOR],
+                                                            densityMap[SAMPLE_RATE_3D_HOR + localX1][localY1 + SAMPLE_RATE_3D_VERT][localZ1 + SAMPLE_RATE_3D_HOR],
 
-                                                            localX1, 8 + localX1, localY1, 4 + localY1, localZ1, localZ1 + 8);
+                                                            localX1, SAMPLE_RATE_3D_HOR + localX1, localY1, SAMPLE_RATE_3D_VERT + localY1, localZ1, localZ1 + SAMPLE_RATE_3D_HOR);
                         }
                     }
                 }
