@@ -916,13 +916,13 @@ namespace CellNameSpace
             {
                 LanraVan.States.GameplayScreen._oFontScale = float.Parse(arguments[0], CultureInfo.InvariantCulture);
             }
-            Vector2 tempractor = new Vector2(0, 0);
+            Vector2 offset = new Vector2(0, 0);
             if (arguments.Count == 2)
             {
-                tempractor.X = float.Parse(arguments[0], CultureInfo.InvariantCulture);
-                tempractor.Y = float.Parse(arguments[1], CultureInfo.InvariantCulture);
+                offset.X = float.Parse(arguments[0], CultureInfo.InvariantCulture);
+                offset.Y = float.Parse(arguments[1], CultureInfo.InvariantCulture);
 
-                host.Echo(string.Format("Overlay moved by X:" + tempractor.X + " Y:" + tempractor.Y));
+                host.Echo(string.Format("Overlay moved by X:" + offset.X + " Y:" + offset.Y));
             }
             else if (arguments.Count == 0)
             {
@@ -935,7 +935,7 @@ namespace CellNameSpace
                 return;
             }
 
-            LanraVan.States.GameplayScreen._oPositionOffset = tempractor;
+            LanraVan.States.GameplayScreen._oPositionOffset = offset;
 
         }
         public static void SetOverlayCellScale(IDebugCommandHost host, string command, IList<string> arguments)

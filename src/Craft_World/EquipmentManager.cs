@@ -468,9 +468,9 @@ namespace Craft_World
 
                 if (CurrentState.LeftButton == ButtonState.Released)
                 {
-                    float SPF = (1f / in_GameTime.GetElapsedSeconds());
+                    float FPS = (1f / in_GameTime.GetElapsedSeconds());
 
-                    int Frac = (int)SPF / 24;
+                    int Frac = (int)FPS / 24;
                     int DesiredClicks = 5 + Frac;
                     NORTALOR.MATH.HazzahMath.CapValue(ref DesiredClicks, 4, 27);
                     if (g_Controller.GET.MouseStates.Count > DesiredClicks + 2)

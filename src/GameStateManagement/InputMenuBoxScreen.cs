@@ -92,11 +92,11 @@ namespace GameStateManagement
             Vector2 textSize = g_ContentLoader.GET.DefaultFont.MeasureString(message);
             Vector2 textPosition = (viewportSize - textSize) / 2;
 
-            Rectangle RedOutOfNoRedRect = new Rectangle((int)textPosition.X - 90, (int)textPosition.Y - 128,
+            Rectangle BackgroundRect = new Rectangle((int)textPosition.X - 90, (int)textPosition.Y - 128,
                                                         (int)textSize.X + 180, (int)textSize.Y+256);
 
             Color c = new Color(255, 255, 255, (int)TransitionAlpha);
-            g_Camera2D.SpriteBatch.Draw(gradientTexture, RedOutOfNoRedRect, c);
+            g_Camera2D.SpriteBatch.Draw(gradientTexture, BackgroundRect, c);
             g_Camera2D.RenderTextCentered(message, new Vector2(g_Camera2D.ScreenWidthDiv2, g_Camera2D.ScreenHeightDiv2 * 0.9f), CalculatedScale, Color.White);
             if (CurrentTag != null)
             {

@@ -72,19 +72,19 @@ namespace GameStateManagement
                 }
             }
 
-            MenuEntryBase OnlineMenuEntry = new MenuEntryBase("Single Player");
+            MenuEntryBase SinglePlayerMenuEntry = new MenuEntryBase("Single Player");
             MenuEntryBase AboutMenuEntry = new MenuEntryBase("Coming Soon");
             MenuEntryBase OptionsMenuEntry = new MenuEntryBase("Options");
             MenuEntryBase BuyEntry = new MenuEntryBase("Buy");
 
             // Hook up menu event handlers.
-            OnlineMenuEntry.Selected += EnterWorld;
+            SinglePlayerMenuEntry.Selected += EnterWorld;
             AboutMenuEntry.Selected += About;
             OptionsMenuEntry.Selected += Options;
             BuyEntry.Selected += delegate { Guide.ShowMarketplace(PlayerIndex.One); };
 
             //Add to entries
-            MenuEntries.Add(OnlineMenuEntry);
+            MenuEntries.Add(SinglePlayerMenuEntry);
             MenuEntries.Add(AboutMenuEntry);
             MenuEntries.Add(OptionsMenuEntry);
             if (Craft_World.WorldEngine.Settings.IsTrialMode)

@@ -264,10 +264,10 @@ namespace GameStateManagement
         /// </summary>
         /// <param name="entryIndex">The index of the menu item</param>
         protected virtual void OnLeftOrRightSelectEntry(int entryIndex,
-                                             PlayerIndex playerIndex, ButtonPressDirection Right)
+                                             PlayerIndex playerIndex, ButtonPressDirection Direction)
         {
             if (MenuEntries.Count > 0)
-                MenuEntries[selectedEntry].OnLeftOrRightSelectEntry(playerIndex, Right);
+                MenuEntries[selectedEntry].OnLeftOrRightSelectEntry(playerIndex, Direction);
         }
 
         /// <summary>

@@ -221,13 +221,13 @@ namespace GameStateManagement
 
             if (drawBlackNextFrame)
             {
-                var displayMode = g_Camera2D.Device.Viewport;
+                var viewport = g_Camera2D.Device.Viewport;
 
                 if (!g_Camera2D.SpritebatchEnabled)
                 {
                     g_Camera2D.SpriteBatch.Begin();
                 }
-                g_Camera2D.SpriteBatch.Draw(blankTexture, new Rectangle(0, 0, displayMode.Width, displayMode.Height), new Color(0, 0, 0, 255));
+                g_Camera2D.SpriteBatch.Draw(blankTexture, new Rectangle(0, 0, viewport.Width, viewport.Height), new Color(0, 0, 0, 255));
 
                 g_Camera2D.SpriteBatch.End();
                 

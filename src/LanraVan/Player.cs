@@ -111,7 +111,7 @@ namespace LanraVan
         #region Jumping
 
         //Private mem.
-        private System.DateTime LastTimeYWasTapped = DateTime.Now;
+        private System.DateTime LastTimeAWasTapped = DateTime.Now;
 
         private float PlayerBrightness = 1f;
 
@@ -121,7 +121,7 @@ namespace LanraVan
         private readonly Vector3[] FootPositions = new Vector3[HeadFootCheckCount];
         private readonly Vector3[] HeadPositions = new Vector3[HeadFootCheckCount];
 
-        private readonly bool[] temp = new bool[HeadFootCheckCount];
+        private readonly bool[] FootOnSolid = new bool[HeadFootCheckCount];
 
         // Settings
         private const bool PlayerBallDebug = false;
@@ -130,7 +130,7 @@ namespace LanraVan
         private const float PlayerWidth = .2f;
         private const float PlayerHeight = 1.5f;
 
-        private float xValue;
+        private float TouchDistance;
 
         #endregion Jumping
         private bool EnableSlideing;
@@ -423,10 +423,10 @@ namespace LanraVan
 
                 UpdatePosition( in_GameTime );
 
-                float num = (float)Math.Sin(HeadBob * 1.5f) * 0.02f;
+                float bob = (float)Math.Sin(HeadBob * 1.5f) * 0.02f;
 
                 // Creates the illusion that the player is walking by adding a slow, vertical bob to the player.
-                PeldezaGame.GameCamera.Position = Position + new Vector3( 0, PlayerHeadHeight + num, 0 );
+                PeldezaGame.GameCamera.Position = Position + new Vector3( 0, PlayerHeadHeight + bob, 0 );
             }
             else
             {
@@ -484,12 +484,12 @@ namespace LanraVan
             // Checks for a double tap.
             if( g_Controller.GET.IsButtonDown( Button.A ) )
             {
-                int difference = (int)(DateTime.Now - LastTimeYWasTapped).TotalMilliseconds;
+                int difference = (int)(DateTime.Now - LastTimeAWasTapped).TotalMilliseconds;
 
                 if( difference < MillisecondsPerJump )
                     PlayerJustTryedToJump = true;
 
-                LastTimeYWasTapped = DateTime.Now;
+                LastTimeAWasTapped = DateTime.Now;
             }
 
             // Checks if the jump is allowed, if it is, Jump!
@@ -578,11 +578,11 @@ namespace LanraVan
                 }
                 else
                 {
-                    float h1 = BlockHelper.DiggingBlockData.Health;
-                    h1 -= in_Damage;
-                    float h2 = BlockHelper.DiggingBlockData.MaxHealth;
+                    float healthLeft = BlockHelper.DiggingBlockData.Health;
+                    healthLeft -= in_Damage;
+                    float maxHealth = BlockHelper.DiggingBlockData.MaxHealth;
 
-                    if( h1 < h2 )
+                    if( healthLeft < maxHealth )
                     {
                         block = new DamageBlock();
 
@@ -662,7 +662,7 @@ namespace LanraVan
 
             if( lookingAt != BlockType.None && lookingAt.IsCanAttachTo() )
             {
-                for( float Value = xValue; Value > 0.9f; Value -= 0.05f )
+                for( float Value = TouchDistance; Value > 0.9f; Value -= 0.05f )
                 {
                     targetPointPlace = nearSource + (direction * Value);
 
@@ -726,7 +726,7 @@ namespace LanraVan
                     g_LineManager.AddBox( targetPointInt + Vector3.One / 2f, new Vector3( 1.09f + ( (float)Math.Sin(in_GameTime.TotalGameTime.TotalSeconds * 2) * .014f ) ), color );
 
                     isTouchingABlock = true;
-                    xValue = VR;
+                    TouchDistance = VR;
                     return;
                 }
             }
@@ -767,9 +767,9 @@ namespace LanraVan
             {
                 TimeTillWalkSound -= in_GameTime.GetElapsedSeconds();
 
-                float num = (float)Math.Sin( HeadBob * 1.6 );
+                float stepWave = (float)Math.Sin( HeadBob * 1.6 );
 
-                if( num > .9f && TimeTillWalkSound <= 0 )
+                if( stepWave > .9f && TimeTillWalkSound <= 0 )
                 {
                     LeftOrRightStep = !LeftOrRightStep;
 
@@ -792,10 +792,10 @@ namespace LanraVan
 
             direction *= Settings.PlayerMoveSpeed * (float)in_GameTime.ElapsedGameTime.TotalSeconds;
 
-            Vector3 test = Vector3.Transform( direction, Matrix.CreateRotationY( PeldezaGame.GameCamera.LeftRightRotation ) );
+            Vector3 worldDirection = Vector3.Transform( direction, Matrix.CreateRotationY( PeldezaGame.GameCamera.LeftRightRotation ) );
 
-            Velocity.X += test.X;
-            Velocity.Z += test.Z;
+            Velocity.X += worldDirection.X;
+            Velocity.Z += worldDirection.Z;
 
             if (g_Controller.GET.IsKeyHeld( Keys.LeftShift ) )
             {
@@ -834,8 +834,8 @@ namespace LanraVan
             bool feetPlanted = true;
             for( int i = 0; i < HeadFootCheckCount; i++ )
             {
-                temp[ i ] = World.GET.SolidAt( (int)FootPositions[ i ].X, (int)FootPositions[ i ].Y, (int)FootPositions[ i ].Z );
-                if( !temp[ i ] )
+                FootOnSolid[ i ] = World.GET.SolidAt( (int)FootPositions[ i ].X, (int)FootPositions[ i ].Y, (int)FootPositions[ i ].Z );
+                if( !FootOnSolid[ i ] )
                     feetPlanted = false;
             }
 

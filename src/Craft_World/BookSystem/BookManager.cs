@@ -118,12 +118,12 @@ namespace Craft_World.BookSystem
                                             renderizee.Add(new TextRenderItem());
                                             renderizee[renderizee.Count - 1].PageNumber = CurPageNumber;
                                             //First char is number signifying how many lines of empty space this takes up, every line is 16 pixels high.
-                                            int result = 0;
-                                            int.TryParse(line[1].ToString(), out result);
-                                            if (result == 0)
-                                                result = 1;
+                                            int pictureLines = 0;
+                                            int.TryParse(line[1].ToString(), out pictureLines);
+                                            if (pictureLines == 0)
+                                                pictureLines = 1;
 
-                                            renderizee[renderizee.Count - 1].StretchPictureOverLines = result;
+                                            renderizee[renderizee.Count - 1].StretchPictureOverLines = pictureLines;
                                             StringRemoveChar(ref line, 2, 0);
 
                                             if (line[0] == '@')
@@ -132,17 +132,17 @@ namespace Craft_World.BookSystem
                                                 StringRemoveChar(ref line, 1, 0);
                                             }
 
-                                            var result2 = new List<char>();
+                                            var pictureName = new List<char>();
                                             for (int t = 0; t < line.Length; t++)
                                             {
                                                 if (line[t] == '^') //when we found our second closing token.. we break.
                                                 {
                                                     break;
                                                 }
-                                                result2.Add(line[t]);
+                                                pictureName.Add(line[t]);
                                             }
-                                            StringRemoveChar(ref line, result2.Count + 1, 0);
-                                            renderizee[renderizee.Count - 1].PictureName = new string(result2.ToArray());
+                                            StringRemoveChar(ref line, pictureName.Count + 1, 0);
+                                            renderizee[renderizee.Count - 1].PictureName = new string(pictureName.ToArray());
                                         }
                                     }
                                     continue;

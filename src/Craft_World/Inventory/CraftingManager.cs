@@ -136,7 +136,7 @@ namespace Craft_World.Inventory
 
             //Setup conditional input
 
-            OnDoIfInput not20X = () =>
+            OnDoIfInput checkCraftingOnRelease = () =>
             {
                 if (!MenuManager.GET.IsMouseWithinAnyButtonOnAnyWindow())
                 {
@@ -145,7 +145,7 @@ namespace Craft_World.Inventory
                 CheckPersonalCrafting();
             };
             g_Controller.GET.AddInputEvent(
-                () => g_Controller.GET.IsButtonReleased(MouseButton.Left) && PlayerCraftingWindow.GetIsOpen, not20X);
+                () => g_Controller.GET.IsButtonReleased(MouseButton.Left) && PlayerCraftingWindow.GetIsOpen, checkCraftingOnRelease);
             PlayerCraftingWindow.OnMouseLeftRelease += CheckPersonalCrafting;
 
             //Set both buttons up

@@ -264,11 +264,11 @@ namespace Craft_World.Inventory
 			};
 			in_Window.OnMouseLeftRelease = TopWindowClicked;
 
-            OnTryInput tr =
+            OnTryInput leftReleased =
              new OnTryInput(
                  delegate() { return g_Controller.GET.IsButtonReleased(MouseButton.Left); });
 
-            OnDoIfInput si =
+            OnDoIfInput dropMouseStack =
                 new OnDoIfInput(() =>
                                                     {
                         if (MenuManager.GET.IsMouseWithinAnyWindow())
@@ -297,7 +297,7 @@ namespace Craft_World.Inventory
                         }
                         MouseInventoryStack.EmptyThisStack();
                     });
-            g_Controller.GET.AddInputEvent(tr, si
+            g_Controller.GET.AddInputEvent(leftReleased, dropMouseStack
                 );
         }
 

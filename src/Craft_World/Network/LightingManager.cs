@@ -300,8 +300,8 @@ namespace Craft_World.Network
                             {
                                 if (!in_Region._W.IsBlockSolidAtLocalPosition(Settings.RegionSizeXZ - 1, i, j))
                                 {
-                                    byte nextBlock = in_Region._W.LightingData[(Settings.RegionSizeXZ - 1) * Region.MultiSize + j * Settings.RegionSizeY + i];
-                                    if (current > nextBlock)
+                                    byte nextLight = in_Region._W.LightingData[(Settings.RegionSizeXZ - 1) * Region.MultiSize + j * Settings.RegionSizeY + i];
+                                    if (current > nextLight)
                                     {
                                         if (in_Region._W.LightingFunctionCount < GetRegionIAmLightingRecursionSafetyLimit)
                                             GetRegionIamLighting(in_Region._W, in_QueueToAddTo);
@@ -331,8 +331,8 @@ namespace Craft_World.Network
                             {
                                 if (!in_Region._N.IsBlockSolidAtLocalPosition(j, i, 0))
                                 {
-                                    byte nextBlock = in_Region._N.LightingData[j * Region.MultiSize + i];
-                                    if (current > nextBlock)
+                                    byte nextLight = in_Region._N.LightingData[j * Region.MultiSize + i];
+                                    if (current > nextLight)
                                     {
                                         if (in_Region._N.LightingFunctionCount < GetRegionIAmLightingRecursionSafetyLimit)
                                             GetRegionIamLighting(in_Region._N, in_QueueToAddTo);
@@ -362,8 +362,8 @@ namespace Craft_World.Network
                             {
                                 if (!in_Region._S.IsBlockSolidAtLocalPosition(j, i, Settings.RegionSizeXZ - 1))
                                 {
-                                    byte nextBlock = in_Region._S.LightingData[j * Region.MultiSize + (Settings.RegionSizeXZ - 1) * Settings.RegionSizeY + i];
-                                    if (current > nextBlock)
+                                    byte nextLight = in_Region._S.LightingData[j * Region.MultiSize + (Settings.RegionSizeXZ - 1) * Settings.RegionSizeY + i];
+                                    if (current > nextLight)
                                     {
                                         if (in_Region._S.LightingFunctionCount < GetRegionIAmLightingRecursionSafetyLimit)
                                             GetRegionIamLighting(in_Region._S, in_QueueToAddTo);
@@ -405,8 +405,8 @@ namespace Craft_World.Network
                             {
                                 if (!in_RegionToCheck.IsBlockSolidAtLocalPosition(TheirArea, y, z))
                                 {
-                                    byte nextBlock = in_RegionToCheck.LightAt(TheirArea, y, z);
-                                    if (current > nextBlock)
+                                    byte nextLight = in_RegionToCheck.LightAt(TheirArea, y, z);
+                                    if (current > nextLight)
                                     {
                                         answer = true;
                                     }
@@ -443,8 +443,8 @@ namespace Craft_World.Network
                             {
                                 if (!in_RegionToCheck.IsBlockSolidAtLocalPosition(x, y, TheirArea))
                                 {
-                                    byte nextBlock = in_RegionToCheck.LightAt(x, y, TheirArea);
-                                    if (current > nextBlock)
+                                    byte nextLight = in_RegionToCheck.LightAt(x, y, TheirArea);
+                                    if (current > nextLight)
                                     {
                                         answer = true;
                                     }
@@ -594,22 +594,22 @@ namespace Craft_World.Network
             {
                 Point3D pos = DigLightsToProcess.Dequeue();
 
-                RegionPoint staticPos = new RegionPoint(pos.x, pos.z);
-                staticPos /= Settings.RegionSizeXZ;
-                staticPos *= Settings.RegionSizeXZ;
+                RegionPoint regionPos = new RegionPoint(pos.x, pos.z);
+                regionPos /= Settings.RegionSizeXZ;
+                regionPos *= Settings.RegionSizeXZ;
 
-                Region r = World.GET.RegionsInMemory[staticPos.X, staticPos.Z];
+                Region r = World.GET.RegionsInMemory[regionPos.X, regionPos.Z];
 
                 if (r != null)
                 {
-                    Point3D dynamicPos = new Point3D(pos.x % Settings.RegionSizeXZ, pos.y, pos.z % Settings.RegionSizeXZ);
+                    Point3D localPos = new Point3D(pos.x % Settings.RegionSizeXZ, pos.y, pos.z % Settings.RegionSizeXZ);
 
-                    int index = dynamicPos.x * Region.MultiSize + dynamicPos.z * Settings.RegionSizeY + dynamicPos.y;
+                    int index = localPos.x * Region.MultiSize + localPos.z * Settings.RegionSizeY + localPos.y;
                     if (r.LightingData[index] <= MinimumLightStep)
                         continue;
                     byte lightValue = (byte)(r.LightingData[index] - MinimumLightStep);
 
-                    LightingCheckBlockDown(dynamicPos.x, dynamicPos.y, dynamicPos.z, r, index, lightValue);
+                    LightingCheckBlockDown(localPos.x, localPos.y, localPos.z, r, index, lightValue);
                 }
             }
             #endregion
@@ -930,18 +930,18 @@ namespace Craft_World.Network
             {
                 Point3D pos = BlocksToProcess.Dequeue();
 
-                RegionPoint staticPos = new RegionPoint(pos.x, pos.z);
-                staticPos /= Settings.RegionSizeXZ;
-                staticPos *= Settings.RegionSizeXZ;
+                RegionPoint regionPos = new RegionPoint(pos.x, pos.z);
+                regionPos /= Settings.RegionSizeXZ;
+                regionPos *= Settings.RegionSizeXZ;
 
-                Region r = World.GET.RegionsInMemory[staticPos.X, staticPos.Z];
+                Region r = World.GET.RegionsInMemory[regionPos.X, regionPos.Z];
 
                 if(r != null)
                 {
 
-                    Point3D dynamicPos = new Point3D(pos.x % Settings.RegionSizeXZ, pos.y, pos.z % Settings.RegionSizeXZ);
+                    Point3D localPos = new Point3D(pos.x % Settings.RegionSizeXZ, pos.y, pos.z % Settings.RegionSizeXZ);
 
-                    int index = dynamicPos.x * Region.MultiSize + dynamicPos.z * Settings.RegionSizeY + dynamicPos.y;
+                    int index = localPos.x * Region.MultiSize + localPos.z * Settings.RegionSizeY + localPos.y;
                     if (r.LightingData[index] <= MinimumLightStep)
                         continue;
                     byte lightValue = (byte)(r.LightingData[index] - MinimumLightStep);

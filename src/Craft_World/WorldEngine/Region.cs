@@ -58,7 +58,7 @@ namespace Craft_World.WorldEngine
                 throw new Exception("No region to ovewrite, be sure to overwrite with one you wish to edit " +
                                     "before calling this function.");
             }
-            byte typeFlag = br.ReadByte();
+            byte saveVersion = br.ReadByte();
 
             //need this, or there will be Wiggidy and SamuraiJack Ocean.
             for (int i = 0, a = 256 * Settings.RegionSizeY; i < a; i++)
@@ -70,15 +70,15 @@ namespace Craft_World.WorldEngine
             {
                 for (int z = 0; z < Settings.RegionSizeXZ; z++)
                 {
-                    byte xml = br.ReadByte();
-                    int xl = xml * 2;
+                    byte runCount = br.ReadByte();
+                    int runBytes = runCount * 2;
                     int yStartVal = 0;
 
-                    ByteArray = br.ReadBytes(xl);
+                    ByteArray = br.ReadBytes(runBytes);
                     //this is calced up here for out of context speed boost.
                     int xb = x * MultiSize + z * Settings.RegionSizeY;
 
-                    for (int i = 0; i < xl; i += 2)
+                    for (int i = 0; i < runBytes; i += 2)
                     {
                         BlockType b = (BlockType)ByteArray[i];
                         int y_stop_val = ByteArray[i + 1];
@@ -96,16 +96,16 @@ namespace Craft_World.WorldEngine
             {
                 long id = br.ReadInt64();
 
-                ItemType index = (ItemType)(byte)br.ReadInt32();
-                string className = "WO_" + index;
+                ItemType itemType = (ItemType)(byte)br.ReadInt32();
+                string className = "WO_" + itemType;
                 Type t = Type.GetType("Craft_World.Source.Gameplay." + className);
-                WorldObjectBase obj = (WorldObjectBase)Activator.CreateInstance(t);
-                obj.LoadFromFile(id);
-                in_RegionToLoad.RegionObjects.Add(obj);
+                WorldObjectBase worldObject = (WorldObjectBase)Activator.CreateInstance(t);
+                worldObject.LoadFromFile(id);
+                in_RegionToLoad.RegionObjects.Add(worldObject);
             }
 
 
-            if (typeFlag == 1)
+            if (saveVersion == 1)
             {
                 in_RegionToLoad.CurrentUnsavedEditCount++;
             }
@@ -971,14 +971,14 @@ namespace Craft_World.WorldEngine
                     in_IndexArray.Add(BI3);
                     break;
                 case BlockFaceDirection.YDecreasing:
-                    int index1 = (localX * MultiSize) + (localZ * Settings.RegionSizeY) + localY - 1;
-                    if (index1 < 0)
+                    int belowIndex = (localX * MultiSize) + (localZ * Settings.RegionSizeY) + localY - 1;
+                    if (belowIndex < 0)
                     {
                         BlockBright = 50;
                     }
                     else
                     {
-                        BlockBright = LightingData[index1];
+                        BlockBright = LightingData[belowIndex];
                     }
                     BlockBright = (byte)Math.Max(0, BlockBright - 39);
                     byte quartLightBlockBrightTL3 = (byte)(BlockBright * aoTL);
@@ -1950,8 +1950,8 @@ namespace Craft_World.WorldEngine
             DataToSave[0] = SaveFileVersion;
             bw.Write(DataToSave, 0, 1);
 
-            int highestBlock = 1;
-            int shouldGo = Settings.RegionSizeY - 1;
+            int runLength = 1;
+            int topY = Settings.RegionSizeY - 1;
 
             for (int x = 0; x < Settings.RegionSizeXZ; x++)
             {
@@ -1959,28 +1959,28 @@ namespace Craft_World.WorldEngine
                 {
                     int index = 0;
                     int xz = x * MultiSize + z * Settings.RegionSizeY;
-                    for (int y = 0; y < shouldGo; y++)
+                    for (int y = 0; y < topY; y++)
                     {
                         int xyz = xz + y;
                         if (in_RegionToSave.BlockData[xyz + 1] != in_RegionToSave.BlockData[xyz])
                         {
                             DataToSave[index] = (byte)in_RegionToSave.BlockData[xyz];
-                            DataToSave[index + 1] = (byte)highestBlock;
+                            DataToSave[index + 1] = (byte)runLength;
                             index += 2;
-                            highestBlock = 1;
+                            runLength = 1;
                         }
                         else
                         {
-                            highestBlock++;
+                            runLength++;
                         }
                     }
-                    DataToSave[index] = (byte)in_RegionToSave.BlockData[xz + shouldGo];
-                    DataToSave[index + 1] = (byte)highestBlock;
+                    DataToSave[index] = (byte)in_RegionToSave.BlockData[xz + topY];
+                    DataToSave[index + 1] = (byte)runLength;
                     index += 2;
                     ArrayHack[0] = (byte)(index / 2);
                     bw.Write(ArrayHack, 0, 1);
                     bw.Write(DataToSave, 0, index);
-                    highestBlock = 1;
+                    runLength = 1;
                 }
             }
             bw.Write(in_RegionToSave.ContainedObjectIDs.Length);

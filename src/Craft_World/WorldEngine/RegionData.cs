@@ -39,7 +39,7 @@ namespace Craft_World.WorldEngine
                 }
             }
         }
-        public void CopyInData(ref BlockType[] DataToFill, ref RegionPoint in_RegionPosition, long[] in_ContainedObjectIDs, int[] in_ContainedObjectsTypes)
+        public void CopyInData(ref BlockType[] DataToCopy, ref RegionPoint in_RegionPosition, long[] in_ContainedObjectIDs, int[] in_ContainedObjectsTypes)
         {
             ContainedObjectIDs = in_ContainedObjectIDs;
             ContainedObjectsTypes = in_ContainedObjectsTypes;
@@ -52,7 +52,7 @@ namespace Craft_World.WorldEngine
                     for (int Y = 0; Y < Settings.RegionSizeY; Y++)
                     {
                         int k = MultiXZ + Y;
-                        BlockData[k] = DataToFill[k];
+                        BlockData[k] = DataToCopy[k];
                     }
                 }
             }

@@ -828,9 +828,9 @@ namespace Craft_World.WorldEngine
                         case BlockType.Grass:
                         case BlockType.Dirt:
                             {
-                                int DownBlock = (int)BlockAtSafe(x, y + 1, z);
+                                int BlockAbove = (int)BlockAtSafe(x, y + 1, z);
 
-                                if (DownBlock >= 10 && DownBlock <= 30)
+                                if (BlockAbove >= 10 && BlockAbove <= 30)
                                 {
                                     r.RemoveBlock(x % Settings.RegionSizeXZ, (y + 1) % Settings.RegionSizeY, z % Settings.RegionSizeXZ);
                                 }
@@ -1112,15 +1112,15 @@ namespace Craft_World.WorldEngine
 
         public void StartThreads()
         {
-            int num = Settings.MemoryMapRegionCount;
+            int RegionCount = Settings.MemoryMapRegionCount;
 
-            SaveQueue = new Queue<RegionData>(num);
-            PreLoadQueue = new List<Region>(num);
-            LoadQueue = new Queue<Region>(num);
-            PreLightList = new List<Region>(num);
-            LightQueue = new Queue<Region>(num);
-            BuildQueue = new Queue<Region>(num);
-            PlaceRegionQueue = new Queue<Region>(num);
+            SaveQueue = new Queue<RegionData>(RegionCount);
+            PreLoadQueue = new List<Region>(RegionCount);
+            LoadQueue = new Queue<Region>(RegionCount);
+            PreLightList = new List<Region>(RegionCount);
+            LightQueue = new Queue<Region>(RegionCount);
+            BuildQueue = new Queue<Region>(RegionCount);
+            PlaceRegionQueue = new Queue<Region>(RegionCount);
             WorldRemoveQueue = new Queue<Region>();
             SunburnRemoveQueue = new Queue<Region>();
             SunburnAddQueue = new Queue<Region>();
@@ -1360,7 +1360,7 @@ namespace Craft_World.WorldEngine
 
             if (in_RegionToSave.CurrentUnsavedEditCount > 0)
             {
-                RegionData ReguionData = RegionDataPool.GET.GetARegionDataThreadSafe();
+                RegionData DataToSave = RegionDataPool.GET.GetARegionDataThreadSafe();
 
                 List<Int64> IDList = new List<long>();
                 List<int> TypeOfBlockList = new List<int>();
@@ -1370,9 +1370,9 @@ namespace Craft_World.WorldEngine
                     TypeOfBlockList.Add(((int)in_RegionToSave.RegionObjects[i].TypeOfItem));
                 }
 
-                ReguionData.CopyInData(ref in_RegionToSave.BlockData, ref in_RegionToSave.RegionPosition, IDList.ToArray(), TypeOfBlockList.ToArray());
-                ReguionData.StripID = CurrentID;
-                AddRegionToSave(ref ReguionData);
+                DataToSave.CopyInData(ref in_RegionToSave.BlockData, ref in_RegionToSave.RegionPosition, IDList.ToArray(), TypeOfBlockList.ToArray());
+                DataToSave.StripID = CurrentID;
+                AddRegionToSave(ref DataToSave);
 
                 return true;
             }
@@ -1779,19 +1779,19 @@ namespace Craft_World.WorldEngine
             {
                 if (PreLightList[0].HasAllNeigboursGenerated())
                 {
-                    Region obj = PreLightList[0];
+                    Region Next = PreLightList[0];
                     PreLightList.RemoveAt(0);
-                    if (LightQueue.Contains(obj))
+                    if (LightQueue.Contains(Next))
                         throw new Exception("Region added to light que twice");
-                    obj.BufferGroup.History.Add(obj.RegionPosition + " - Region, proceeded to lighting from prelight");
-                    LightQueue.Enqueue(obj);
+                    Next.BufferGroup.History.Add(Next.RegionPosition + " - Region, proceeded to lighting from prelight");
+                    LightQueue.Enqueue(Next);
                 }
                 else
                 {
-                    Region obj = PreLightList[0];
+                    Region Next = PreLightList[0];
                     PreLightList.RemoveAt(0);
-                    ShouldRequeue.Enqueue(obj);
-                    obj.BufferGroup.History.Add(obj.RegionPosition + " - Region, back in prelight list");
+                    ShouldRequeue.Enqueue(Next);
+                    Next.BufferGroup.History.Add(Next.RegionPosition + " - Region, back in prelight list");
                 }
             }
 

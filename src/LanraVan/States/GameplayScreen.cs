@@ -123,7 +123,7 @@ namespace LanraVan.States
 
 
         public float TimeInSecondsSinceStart, LastTimeInSecondsSinceStart;
-        private const int NumetOShowBeforeGlowingBook = 250;
+        private const int NumToShowBeforeGlowingBook = 250;
         private bool HasBookGlowed;
         private bool IsBookGlowing;
 
@@ -566,7 +566,7 @@ namespace LanraVan.States
                         0);
                 }
 
-                if (this.HasShownFinalBookMessage < NumetOShowBeforeGlowingBook && this.HasPlayerClickedInventory && IsBookGlowing == false && HasBookGlowed)
+                if (this.HasShownFinalBookMessage < NumToShowBeforeGlowingBook && this.HasPlayerClickedInventory && IsBookGlowing == false && HasBookGlowed)
                 {
                     if ((-(float)(this.HasPlayerClickedInventoryTime - DateTime.Now).TotalSeconds) > 5)
                         this.HasPlayerClickedInventory = false;
@@ -586,7 +586,7 @@ namespace LanraVan.States
             this.IsBookGlowing = false;
             this.HasPlayerClickedInventory = true;
             this.HasPlayerClickedInventoryTime = DateTime.Now;
-            if (this.HasShownFinalBookMessage >= NumetOShowBeforeGlowingBook)
+            if (this.HasShownFinalBookMessage >= NumToShowBeforeGlowingBook)
                 this.HUDOpenInventory.OnMouseLeftClick -= GlowingInventory;
         }
         #endregion
@@ -627,7 +627,7 @@ namespace LanraVan.States
 
             PhotoCameraManager.GET.Render(in_GameTime);
 
-            if ((this.HasShownFinalBookMessage < NumetOShowBeforeGlowingBook || IsBookGlowing || HasBookGlowed == false) && this.IsNewGame)
+            if ((this.HasShownFinalBookMessage < NumToShowBeforeGlowingBook || IsBookGlowing || HasBookGlowed == false) && this.IsNewGame)
             {
                 UpdateAndRenderStartSecuance(in_GameTime);
             }
@@ -649,7 +649,7 @@ namespace LanraVan.States
         private void DebugOverlayRendering(GameTime in_GameTime)
         {
 
-            float headingSpace = 0;
+            float garbageCount = 0;
             float heading1Size = 1.2f;
             float heading2Size = 0.7f;
             float textSize = 0.8f;
@@ -660,11 +660,11 @@ namespace LanraVan.States
             tempFont = g_ContentLoader.GET.DefaultFont;
             g_ContentLoader.GET.DefaultFont = g_ContentLoader.GET.DebugFont;
 
-            headingSpace = this.RenderGCDebug(in_GameTime);
+            garbageCount = this.RenderGCDebug(in_GameTime);
 
             this.RenderDebugPhysics(in_GameTime, textSize, heading2Size, heading1Size);
 
-            this.RenderGeneralDebug(heading2Size, headingSpace, heading1Size, textSize);
+            this.RenderGeneralDebug(heading2Size, garbageCount, heading1Size, textSize);
 
 
             g_ContentLoader.GET.DefaultFont = tempFont;
@@ -1002,9 +1002,9 @@ namespace LanraVan.States
         {
             int RegX = in_Region.RegionPosition.X / Settings.RegionSizeXZ;
             int RegZ = in_Region.RegionPosition.Z / Settings.RegionSizeXZ;
-            int PlayerRedX = (int)(Player.GET.Position.X / Settings.RegionSizeXZ);
-            int PlayerRedZ = (int)(Player.GET.Position.Z / Settings.RegionSizeXZ);
-            Point RelativeLocation = new Point(RegX - PlayerRedX, RegZ - PlayerRedZ);
+            int PlayerRegX = (int)(Player.GET.Position.X / Settings.RegionSizeXZ);
+            int PlayerRegZ = (int)(Player.GET.Position.Z / Settings.RegionSizeXZ);
+            Point RelativeLocation = new Point(RegX - PlayerRegX, RegZ - PlayerRegZ);
 
             Rectangle RegionRectangle = new Rectangle((int)(Location.X - (RelativeLocation.X * (innerCellSize.X + innerCellSize.X / 16))) - innerCellSize.X / 2 + in_Offset.X, (int)(Location.Y - (RelativeLocation.Y * (innerCellSize.Y + innerCellSize.Y / 16))) - innerCellSize.Y / 2 + in_Offset.Y, (int)(innerCellSize.X * in_ScaleMulti), (int)(innerCellSize.Y * in_ScaleMulti));
 

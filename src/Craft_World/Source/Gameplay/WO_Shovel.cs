@@ -84,15 +84,15 @@ namespace Craft_World.Source.Gameplay
 
         private void Dig( GameTime in_GameTime )
         {
-            BlockType temp = LanraVan.Player.GET.BlockAtLook();
+            BlockType lookedAt = LanraVan.Player.GET.BlockAtLook();
 
-            if (temp == BlockType.None)
+            if (lookedAt == BlockType.None)
             {
                 return;
             }
 
-            if (CraftingManager.ConvertItemToMaterial( temp ) == Inventory.MaterialType.D ||
-                CraftingManager.ConvertItemToMaterial( temp ) == Inventory.MaterialType.S)
+            if (CraftingManager.ConvertItemToMaterial( lookedAt ) == Inventory.MaterialType.D ||
+                CraftingManager.ConvertItemToMaterial( lookedAt ) == Inventory.MaterialType.S)
             {
                 LanraVan.Player.GET.DigBlock( DiggingDamage * BonusDamageMulti, in_GameTime );
             }
@@ -101,9 +101,9 @@ namespace Craft_World.Source.Gameplay
                 LanraVan.Player.GET.DigBlock( DiggingDamage * PenaltyDamageMulti, in_GameTime );
             }
 
-            if ( temp != BlockType.None )
+            if ( lookedAt != BlockType.None )
             {
-                DegradationHP -= BaseDegradationPerUse * BlockHelper.MaterialToToolDamageFactor(temp);
+                DegradationHP -= BaseDegradationPerUse * BlockHelper.MaterialToToolDamageFactor(lookedAt);
             }
         }
 

@@ -218,15 +218,15 @@ namespace Craftworld.Peldeza.generators
                 int firstBlockHeight = -1;
 
 
-                int Step1 = mult + z * Chunk.chunkDimensionY;
+                int Column = mult + z * Chunk.chunkDimensionY;
                 for (int y = Chunk.chunkDimensionY - 1; y >= 0; --y)
                 {
                     if (y == 0)
                     {
-                        c._blocks[Step1 + y] = 1;
+                        c._blocks[Column + y] = 1;
                         break;
                     }
-                    else if (y <= 54 && y > 0) c._blocks[Step1 + y] = 70;
+                    else if (y <= 54 && y > 0) c._blocks[Column + y] = 70;
 
                     double dens = DensityMap[x, y, z];
 
@@ -245,12 +245,12 @@ namespace Craftworld.Peldeza.generators
                     if (dens >= 5 && dens < 35)
                     {
                         if (firstBlockHeight == -1) firstBlockHeight = y;
-                        GenerateOuterLayer(Step1, y, firstBlockHeight, c, temp, humidity, Noise, dens);
+                        GenerateOuterLayer(Column, y, firstBlockHeight, c, temp, humidity, Noise, dens);
                     }
                     else if (dens >= 35)
                     {
                         if (firstBlockHeight == -1) firstBlockHeight = y;
-                        GenerateInnerLayer(Step1, y, c, temp, Noise, humidity);
+                        GenerateInnerLayer(Column, y, c, temp, Noise, humidity);
                     }
                     else firstBlockHeight = -1;
                 }

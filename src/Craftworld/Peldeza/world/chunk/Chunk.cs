@@ -62,7 +62,7 @@ namespace Craftworld.Peldeza.world.chunk
             return _blocks[x * MultiSize + z * CHUNK_DIMENSION_Y + y];
         }
 
-        public virtual void setBlockk(int x, int y, int z, Byte type)
+        public virtual void setBlock(int x, int y, int z, Byte type)
         {
             _blocks[x * MultiSize + z * CHUNK_DIMENSION_Y + y] = type;
         }
