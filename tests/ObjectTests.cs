@@ -103,11 +103,11 @@ namespace CraftWorld.Tests
                 GameHost.EnterWorld(game);
                 Point3D at = Surface(Cell(0));
                 Put(game, at, BlockType.ResurrectionStone);
-                Assert.True(Player.GET.HasPlacedRessurectionStone);
+                Assert.True(Player.GET.HasPlacedResurrectionStone);
                 Assert.Equal(at.ToVector3() + Vector3.Up * 2, Player.GET.SpawnPosition);
 
                 Region r = Put(game, at, BlockType.None);
-                Assert.False(Player.GET.HasPlacedRessurectionStone);
+                Assert.False(Player.GET.HasPlacedResurrectionStone);
                 Assert.Equal(Player.GET.GetDefaultSpawnPosition, Player.GET.SpawnPosition);
                 Assert.DoesNotContain(r.RegionObjects, o => o is WO_ResurrectionStone);
                 GameHost.LeaveWorld(game);

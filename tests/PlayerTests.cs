@@ -182,7 +182,7 @@ namespace CraftWorld.Tests
         static void AtNoHealthThePlayerDiesAndRespawnsWithFullHealth(MainGame in_Game)
         {
             // a resurrection stone's spawn on the floor (the default spawn's height over the world's random ground may cost a fall)
-            Player.GET.HasPlacedRessurectionStone = true;
+            Player.GET.HasPlacedResurrectionStone = true;
             Player.GET.SpawnPosition = new Vector3(X0 + 4, FloorY + 1, Z0 + 4);
             Vector3 spawn = Player.GET.SpawnPosition + new Vector3(.5f);
             Player.GET.GameplayStats.Health = 0;
@@ -194,7 +194,7 @@ namespace CraftWorld.Tests
             Assert.True(GameHost.RunFramesUntil(in_Game, () => !Player.GET.HasPlayerDiedInTheLast10Seconds, 30));
             Assert.Equal(0, Player.GET.DEATHbackgroundAlpha.A);
             Assert.Equal(Player.GET.GameplayStats.MaxHealth, Player.GET.GameplayStats.Health);
-            Player.GET.HasPlacedRessurectionStone = false;
+            Player.GET.HasPlacedResurrectionStone = false;
         }
     }
 }

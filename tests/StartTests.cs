@@ -78,7 +78,7 @@ namespace CraftWorld.Tests
             {
                 UserSettings saved = Settings.GameSettings;
                 saved.FXVolume = 0.25f;
-                saved.LookXSensativity = 0.75f;
+                saved.LookXSensitivity = 0.75f;
                 saved.InvertY = true;
                 saved.PhoneQuality = PhoneQualitySettings.Low;
                 saved.LastSelectedWorld = 3;
@@ -89,7 +89,7 @@ namespace CraftWorld.Tests
 
                 UserSettings loaded = Settings.GameSettings;
                 Assert.Equal(0.25f, loaded.FXVolume);
-                Assert.Equal(0.75f, loaded.LookXSensativity);
+                Assert.Equal(0.75f, loaded.LookXSensitivity);
                 Assert.True(loaded.InvertY);
                 Assert.Equal(PhoneQualitySettings.Low, loaded.PhoneQuality);
                 Assert.Equal(3, loaded.LastSelectedWorld);

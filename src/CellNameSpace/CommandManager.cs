@@ -261,7 +261,7 @@ namespace CellNameSpace
             else
                 host.Echo(string.Format("Expected format of [float]"));
         }
-        public static void SetPhyiscsSpeed(IDebugCommandHost host, string command, IList<string> arguments)
+        public static void SetPhysicsSpeed(IDebugCommandHost host, string command, IList<string> arguments)
         {
             if (arguments.Count == 1)
             {

@@ -534,7 +534,7 @@ namespace Craft_World
                         BlockHelper.DiggingBlockData.Kill();
                 }
 
-                float Distance = Vector3.Distance(LanraVan.Player.GET.Position, BlockHelper.DiggingBlockData.Postion);
+                float Distance = Vector3.Distance(LanraVan.Player.GET.Position, BlockHelper.DiggingBlockData.Position);
                 if (Distance > 5.5f)
                 {
                     BlockHelper.DiggingBlockData.Kill();

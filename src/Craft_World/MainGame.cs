@@ -23,7 +23,7 @@ namespace Craft_World
 
         // The block shaders every region draws with: solid (alpha tested) and translucent (water).
         public static AlphaTestEffect PhoneBlockEffect;
-        public static BasicEffect PhoneBlockEffectTranlucent;
+        public static BasicEffect PhoneBlockEffectTranslucent;
 
         // The in-game console (PeldezaGame.GameDebug), opened with the backquote key.
         public bool DebugSystemOn = true;
@@ -66,7 +66,7 @@ namespace Craft_World
             g_ContentLoader.GET.LoadContent();
 
             PhoneBlockEffect = new AlphaTestEffect(GraphicsDevice);
-            PhoneBlockEffectTranlucent = new BasicEffect(GraphicsDevice);
+            PhoneBlockEffectTranslucent = new BasicEffect(GraphicsDevice);
 
             PeldezaGame.GameCamera = new Camera3D();
             PeldezaGame.GameAudioManager = new GameAudioManager(Content.RootDirectory);

@@ -60,7 +60,7 @@ namespace Craft_World
         private Texture2D IconError;
         private Texture2D IconInfo;
         public Texture2D IconWarning;
-        private Texture2D IconQueuestion;
+        private Texture2D IconQuestion;
 
         #endregion
 

@@ -422,8 +422,8 @@ namespace GameStateManagement
                             ExitScreen();
                             g_ScreenManager.GET.AddScreen(ScreenToStartAfterLoading);
 
-                            World.GET.ShowAveradgePerlinTime(false);
-                            World.GET.ShowAveradgeVertBuild(false);
+                            World.GET.ShowAveragePerlinTime(false);
+                            World.GET.ShowAverageVertBuild(false);
                         }
                         else if( WorldSelectScreen.ShowRegionLoading == false )
                         {

@@ -64,8 +64,8 @@ namespace GameStateManagement
 
            MusicVolumeSlider.MyValue = Craft_World.WorldEngine.Settings.GameSettings.MusicVolume;
            AudioVolumeSlider.MyValue = Craft_World.WorldEngine.Settings.GameSettings.FXVolume;
-           LookSlider.MyValue = Craft_World.WorldEngine.Settings.GameSettings.LookYSensativity;
-           LookLRSlider.MyValue = Craft_World.WorldEngine.Settings.GameSettings.LookXSensativity;
+           LookSlider.MyValue = Craft_World.WorldEngine.Settings.GameSettings.LookYSensitivity;
+           LookLRSlider.MyValue = Craft_World.WorldEngine.Settings.GameSettings.LookXSensitivity;
            Entry3ToggleQuality.MyValue = (int)Craft_World.WorldEngine.Settings.GameSettings.PhoneQuality;
            ToggleInvertLook.MyValue = Craft_World.WorldEngine.Settings.GameSettings.InvertY;
            EnableVibration.MyValue = Craft_World.WorldEngine.Settings.GameSettings.EnableVibration;
@@ -94,24 +94,24 @@ namespace GameStateManagement
 
            LookSlider.OnUpdate += delegate()
            {
-               return Craft_World.WorldEngine.Settings.GameSettings.LookYSensativity;
+               return Craft_World.WorldEngine.Settings.GameSettings.LookYSensitivity;
            };
 
            LookSlider.OnChange += delegate(float in_F)
            {
-                       Craft_World.WorldEngine.Settings.GameSettings.LookYSensativity = in_F;
+                       Craft_World.WorldEngine.Settings.GameSettings.LookYSensitivity = in_F;
            };
 
 
 
            LookLRSlider.OnUpdate += delegate()
            {
-               return Craft_World.WorldEngine.Settings.GameSettings.LookXSensativity;
+               return Craft_World.WorldEngine.Settings.GameSettings.LookXSensitivity;
            };
 
            LookLRSlider.OnChange += delegate(float in_F)
            {
-               Craft_World.WorldEngine.Settings.GameSettings.LookXSensativity = in_F;
+               Craft_World.WorldEngine.Settings.GameSettings.LookXSensitivity = in_F;
            };
 
 

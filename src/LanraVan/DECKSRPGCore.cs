@@ -14,12 +14,12 @@ namespace LanraVan
         public int EXP;
 
         public int Charisma; // How well liked is the player
-        public int ChrismaXP;
+        public int CharismaXP;
         public int Knowledge;
         public int KnowledgeXP;
         public int Stamina;//How much stamina does the player have.
         public int StaminaXP;
-        public int AvailiblePoints;
+        public int AvailablePoints;
 
         public DECKSRPGCore()
         {

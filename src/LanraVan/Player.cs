@@ -61,7 +61,7 @@ namespace LanraVan
         public Vector3 OldPos;
 
         public Vector3 SpawnPosition;
-        public bool HasPlacedRessurectionStone;
+        public bool HasPlacedResurrectionStone;
 
         public PlayerStats GameplayStats;
 
@@ -87,7 +87,7 @@ namespace LanraVan
 
         #endregion
         public bool PushblockMode;
-        private bool PlayerJustTryedToJump;
+        private bool PlayerJustTriedToJump;
         public bool isTouchingABlock;
 
         private float TimeTillWalkSound, TimeTillDigSound;
@@ -133,7 +133,7 @@ namespace LanraVan
         private float TouchDistance;
 
         #endregion Jumping
-        private bool EnableSlideing;
+        private bool EnableSliding;
 
         public Player()
         {
@@ -289,7 +289,7 @@ namespace LanraVan
             } );
             #endregion
 
-            if( HasPlacedRessurectionStone )
+            if( HasPlacedResurrectionStone )
             {
                 MainGame.GET.GameTimers.Create( 1.9f, false, ( in_Timer ) =>
                 {
@@ -479,7 +479,7 @@ namespace LanraVan
             if (MenuManager.GET.AnyWindowHasOpen(WindowFocusType.Full, WindowFocusType.Modal))
                 return;
 
-            PlayerJustTryedToJump = false;
+            PlayerJustTriedToJump = false;
 
             // Checks for a double tap.
             if( g_Controller.GET.IsButtonDown( Button.A ) )
@@ -487,13 +487,13 @@ namespace LanraVan
                 int difference = (int)(DateTime.Now - LastTimeAWasTapped).TotalMilliseconds;
 
                 if( difference < MillisecondsPerJump )
-                    PlayerJustTryedToJump = true;
+                    PlayerJustTriedToJump = true;
 
                 LastTimeAWasTapped = DateTime.Now;
             }
 
             // Checks if the jump is allowed, if it is, Jump!
-            if (PlayerJustTryedToJump)
+            if (PlayerJustTriedToJump)
             {
                 for( int footPositionNum = 0; footPositionNum < HeadFootCheckCount; footPositionNum++ )
                 {
@@ -817,15 +817,15 @@ namespace LanraVan
             // We're going to attempt to separate the movement vectors so that if one cannot move (e.g. it hits a white block),
             // the other can still move (like CraftWorld).
 
-            EnableSlideing = true;
+            EnableSliding = true;
             TryToMoveTo( new Vector3( 0, 0, velVec.Z ), in_GameTime );
             if( TryToMoveTo( new Vector3( velVec.X, 0, 0 ), in_GameTime ) )
             {
-                EnableSlideing = false;
+                EnableSliding = false;
                 return;
             }
 
-            EnableSlideing = false;
+            EnableSliding = false;
         }
 
         // Applies collision to the player. Also adds screen shake etc.
@@ -982,7 +982,7 @@ namespace LanraVan
 
         private bool TryMove(Vector3 UpperPoint, Vector3 LowerPoint, Vector3 NewPlayerPos, Vector3 MoveAmount)
         {
-            if (this.EnableSlideing)
+            if (this.EnableSliding)
             {
                 if( MoveAmount.X == 0 )
                     UpperPoint.X = LowerPoint.X = Position.X;
@@ -1001,7 +1001,7 @@ namespace LanraVan
                 {
                     return true;
                 }
-                if (EnableSlideing)
+                if (EnableSliding)
                 {
                     BlockPos = new Vector3((int)LowerPoint.X, (int)LowerPoint.Y, (int)LowerPoint.Z) + new Vector3(0.5f, 0.5f, 0.5f);
                     OldDis = Vector3.DistanceSquared(BlockPos, Position);
@@ -1039,7 +1039,7 @@ namespace LanraVan
             GameplayStats.Save( sw );
 
             MyExtensions.WriteLine( SpawnPosition, sw );
-            MyExtensions.WriteLine( HasPlacedRessurectionStone, sw );
+            MyExtensions.WriteLine( HasPlacedResurrectionStone, sw );
         }
 
         public Vector3 GetDefaultSpawnPosition
@@ -1088,7 +1088,7 @@ namespace LanraVan
             DEATHbackgroundAlpha = new Color( 1f, 1f, 1f, 0f );
 
             SpawnPosition = MyExtensions.Read( Vector3.Zero, sr );
-            HasPlacedRessurectionStone = MyExtensions.Read( false, sr );
+            HasPlacedResurrectionStone = MyExtensions.Read( false, sr );
         }
         #endregion
     }

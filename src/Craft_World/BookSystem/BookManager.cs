@@ -170,9 +170,9 @@ namespace Craft_World.BookSystem
 
         #region Logic Helpers
 
-        public void StringRemoveChar(ref string in_ToRemoveFrom, int in_CharsToRemove, int in_StartPostion)
+        public void StringRemoveChar(ref string in_ToRemoveFrom, int in_CharsToRemove, int in_StartPosition)
         {
-            if (in_CharsToRemove + in_StartPostion > in_ToRemoveFrom.Length)
+            if (in_CharsToRemove + in_StartPosition > in_ToRemoveFrom.Length)
             {
                 return;
             }
@@ -193,7 +193,7 @@ namespace Craft_World.BookSystem
             //we reach '0'.. therefore removing all the required chars by removal.
             for (int i = 0; i < in_CharsToRemove; in_CharsToRemove--)
             {
-                temp.RemoveAt(in_StartPostion);
+                temp.RemoveAt(in_StartPosition);
             }
 
             //Update the given string by converting the List<char> back into a string.

@@ -61,14 +61,14 @@ namespace Craft_World.Controllers
 			if (Player.GET == null || !Player.GET.isDebug)
 			{
 				if (g_Controller.GET.RightThumbStick().X > 0)
-                    PeldezaGame.GameCamera.LeftRightRotation -= g_Controller.GET.RightThumbStick().X * g_Controller.GET.RightThumbStick().X * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookXSensativity;
+                    PeldezaGame.GameCamera.LeftRightRotation -= g_Controller.GET.RightThumbStick().X * g_Controller.GET.RightThumbStick().X * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookXSensitivity;
 				else
-                    PeldezaGame.GameCamera.LeftRightRotation += g_Controller.GET.RightThumbStick().X * g_Controller.GET.RightThumbStick().X * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookXSensativity;
+                    PeldezaGame.GameCamera.LeftRightRotation += g_Controller.GET.RightThumbStick().X * g_Controller.GET.RightThumbStick().X * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookXSensitivity;
 
 				if (g_Controller.GET.RightThumbStick().Y > 0)
-                    PeldezaGame.GameCamera.UpDownRotation += g_Controller.GET.RightThumbStick().Y * g_Controller.GET.RightThumbStick().Y * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookYSensativity;
+                    PeldezaGame.GameCamera.UpDownRotation += g_Controller.GET.RightThumbStick().Y * g_Controller.GET.RightThumbStick().Y * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookYSensitivity;
 				else
-                    PeldezaGame.GameCamera.UpDownRotation -= g_Controller.GET.RightThumbStick().Y * g_Controller.GET.RightThumbStick().Y * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookYSensativity;
+                    PeldezaGame.GameCamera.UpDownRotation -= g_Controller.GET.RightThumbStick().Y * g_Controller.GET.RightThumbStick().Y * 3 * in_GameTime.GetElapsedSeconds() * ROTATIONSPEED * Settings.GameSettings.LookYSensitivity;
 
                 PeldezaGame.GameCamera.UpDownRotation = PeldezaMath.CapValue(PeldezaGame.GameCamera.UpDownRotation, -MathHelper.PiOver2, MathHelper.PiOver2);
 			}

@@ -38,7 +38,7 @@ namespace Craft_World.Inventory
         public static CraftingManager GET = new CraftingManager();
         public List<CraftingTemplate> CraftingTemplates;
 
-        public CraftingTemplate LastSuccesfulCraftingTemplate;
+        public CraftingTemplate LastSuccessfulCraftingTemplate;
         private MenuButton PlayerCraftResultButton;
         public InventoryStack[,] PlayerCraftingStacks;
         public MenuWindow PlayerCraftingWindow;
@@ -203,7 +203,7 @@ namespace Craft_World.Inventory
 
         public void AcceptCraftedStack(int in_AcceptedQuantity)
         {
-            in_AcceptedQuantity /= LastSuccesfulCraftingTemplate.Yield;
+            in_AcceptedQuantity /= LastSuccessfulCraftingTemplate.Yield;
 
             //Destroy Recorded items
             for (int i = 0; i < BackupStackArea.X; i++)
@@ -214,12 +214,12 @@ namespace Craft_World.Inventory
 
         public void RestoreCraftingMaterials()
         {
-            if (LastSuccesfulCraftingTemplate == null)
+            if (LastSuccessfulCraftingTemplate == null)
             {
                 return;
             }
             InventoryStack[,] stacks = null;
-            switch (LastSuccesfulCraftingTemplate.RequiredArea)
+            switch (LastSuccessfulCraftingTemplate.RequiredArea)
             {
                 case CraftingAreas.Personal:
                     stacks = PlayerCraftingStacks;
@@ -307,7 +307,7 @@ namespace Craft_World.Inventory
                 CompareCreationToTemplate(construct, CraftingTemplates[i], out resultItem, out resultBlock);
                 if (resultItem != ItemType.Empty)
                 {
-                    LastSuccesfulCraftingTemplate = CraftingTemplates[i];
+                    LastSuccessfulCraftingTemplate = CraftingTemplates[i];
                     in_Quantity = CountCraftingQuantity(in_InventoryStacks, in_AreaX, in_AreaY);
                     in_Quantity *= CraftingTemplates[i].Yield;
                     in_CraftType = resultItem;
@@ -524,7 +524,7 @@ namespace Craft_World.Inventory
             MenuManager.GET.GameWindows.Remove(PlayerCraftingWindow);
             PlayerCraftingWindow = null;
             PlayerCraftResultButton = null;
-            LastSuccesfulCraftingTemplate = null;
+            LastSuccessfulCraftingTemplate = null;
 
             GC.Collect();
         }

@@ -328,7 +328,7 @@ namespace Craft_World.Inventory
 
             if (CurrentState.ScrollWheelValue > PrevState.ScrollWheelValue)
             {
-                if (GameSettings.ScrollWheenBackwards)
+                if (GameSettings.ScrollWheelBackwards)
                 {
                     HeldIndex += 1;
                 }
@@ -340,7 +340,7 @@ namespace Craft_World.Inventory
             }
             if (CurrentState.ScrollWheelValue < PrevState.ScrollWheelValue)
             {
-                if (GameSettings.ScrollWheenBackwards)
+                if (GameSettings.ScrollWheelBackwards)
                 {
                     HeldIndex -= 1;
                 }

@@ -442,7 +442,7 @@ namespace Craft_World.Inventory
         public void SwapStacks(ref InventoryStack in_Stack)
         {
             int overwriteQuant = in_Stack.StackQuantity;
-            float overwriteDegredation = in_Stack.GetDegradation;
+            float overwriteDegradation = in_Stack.GetDegradation;
             BlockType overwriteBlock = in_Stack.MyBlockType;
             ItemType overwriteType = in_Stack.MyItemType;
             long overwriteID = in_Stack.GetID;
@@ -450,7 +450,7 @@ namespace Craft_World.Inventory
             OverwriteStack(ref in_Stack);
 
             StackQuantity = overwriteQuant;
-            SetDegradation = overwriteDegredation;
+            SetDegradation = overwriteDegradation;
             MyBlockType = overwriteBlock;
             MyItemType = overwriteType;
             SetID = overwriteID;
@@ -509,10 +509,10 @@ namespace Craft_World.Inventory
                 throw e;
             }
 
-            RenderDegredationBar(in_Bounds);
+            RenderDegradationBar(in_Bounds);
         }
 
-        void RenderDegredationBar(Rectangle in_Bounds)
+        void RenderDegradationBar(Rectangle in_Bounds)
         {
             if (MyItemType != ItemType.Block)
             {
@@ -678,7 +678,7 @@ namespace Craft_World.Inventory
             }
 
 
-            RenderDegredationBar(in_Bounds);
+            RenderDegradationBar(in_Bounds);
 
             string stackText = "";
 

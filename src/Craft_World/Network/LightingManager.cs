@@ -25,7 +25,7 @@ namespace Craft_World.Network
         #region Members
         public static LightingManager LM_PipeLine;
         public static LightingManager LM_BlockPlace;
-        private bool[, ,] DaylightPropogationArray;
+        private bool[, ,] DaylightPropagationArray;
 
         public Queue<Point3D> BlocksToProcess;
         public Queue<Region> RegionsToDump = new Queue<Region>(8);
@@ -54,8 +54,8 @@ namespace Craft_World.Network
             LM_PipeLine = new LightingManager();
             LM_BlockPlace = new LightingManager();
 
-            LM_PipeLine.DaylightPropogationArray = new bool[Settings.RegionSizeXZ, Settings.RegionSizeY, Settings.RegionSizeXZ];
-            LM_BlockPlace.DaylightPropogationArray = new bool[Settings.RegionSizeXZ, Settings.RegionSizeY, Settings.RegionSizeXZ];
+            LM_PipeLine.DaylightPropagationArray = new bool[Settings.RegionSizeXZ, Settings.RegionSizeY, Settings.RegionSizeXZ];
+            LM_BlockPlace.DaylightPropagationArray = new bool[Settings.RegionSizeXZ, Settings.RegionSizeY, Settings.RegionSizeXZ];
 
             LM_PipeLine.DigLightsToProcess = new Queue<Point3D>();
             LM_BlockPlace.DigLightsToProcess = new Queue<Point3D>();
@@ -113,13 +113,13 @@ namespace Craft_World.Network
                 }
             }
         }
-        public void GeneratePropogationDownlighting(Region in_RegionToLight, bool in_CheckNeighbours)
+        public void GeneratePropagationDownlighting(Region in_RegionToLight, bool in_CheckNeighbours)
         {
             #region phase a
             for (int x = 0; x < Settings.RegionSizeXZ; x++)
                 for (int z = 0; z < Settings.RegionSizeXZ; z++)
                     for (int y = 0; y < Settings.RegionSizeY; y++)
-                        DaylightPropogationArray[x, y, z] = false;
+                        DaylightPropagationArray[x, y, z] = false;
 
             for (int x = 0; x < Settings.RegionSizeXZ; x++)
             {
@@ -137,7 +137,7 @@ namespace Craft_World.Network
                         }
 
                         in_RegionToLight.LightingData[index] = DAYLIGHT;
-                        DaylightPropogationArray[x, y, z] = true;
+                        DaylightPropagationArray[x, y, z] = true;
                     }
                 }
             }
@@ -153,43 +153,43 @@ namespace Craft_World.Network
                     {
                         int i = localIndex + y;
 
-                        if (!DaylightPropogationArray[x, y, z])
+                        if (!DaylightPropagationArray[x, y, z])
                         {
                             if ((in_RegionToLight.BlockData[i] & BlockType.SolidPhysical) != BlockType.SolidPhysical)
                             {
                                 if (x + 1 < Settings.RegionSizeXZ)
                                 {
-                                    if (DaylightPropogationArray[x + 1, y, z] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
+                                    if (DaylightPropagationArray[x + 1, y, z] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
                                     {
                                         in_RegionToLight.LightingData[i] = ADJACENT_TO_DAYLIGHT;
-                                        EnqueBlock(new Point3D(x + in_RegionToLight.RegionPosition.X, y, z + in_RegionToLight.RegionPosition.Z));
+                                        EnqueueBlock(new Point3D(x + in_RegionToLight.RegionPosition.X, y, z + in_RegionToLight.RegionPosition.Z));
                                     }
                                 }
 
                                 if (x - 1 >= 0)
                                 {
-                                    if (DaylightPropogationArray[x - 1, y, z] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
+                                    if (DaylightPropagationArray[x - 1, y, z] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
                                     {
                                         in_RegionToLight.LightingData[i] = ADJACENT_TO_DAYLIGHT;
-                                        EnqueBlock(new Point3D(x + in_RegionToLight.RegionPosition.X, y, z + in_RegionToLight.RegionPosition.Z));
+                                        EnqueueBlock(new Point3D(x + in_RegionToLight.RegionPosition.X, y, z + in_RegionToLight.RegionPosition.Z));
                                     }
                                 }
 
                                 if (z + 1 < Settings.RegionSizeXZ)
                                 {
-                                    if (DaylightPropogationArray[x, y, z + 1] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
+                                    if (DaylightPropagationArray[x, y, z + 1] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
                                     {
                                         in_RegionToLight.LightingData[i] = ADJACENT_TO_DAYLIGHT;
-                                        EnqueBlock(new Point3D(x + in_RegionToLight.RegionPosition.X, y, z + in_RegionToLight.RegionPosition.Z));
+                                        EnqueueBlock(new Point3D(x + in_RegionToLight.RegionPosition.X, y, z + in_RegionToLight.RegionPosition.Z));
                                     }
                                 }
 
                                 if (z - 1 >= 0)
                                 {
-                                    if (DaylightPropogationArray[x, y, z - 1] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
+                                    if (DaylightPropagationArray[x, y, z - 1] && in_RegionToLight.LightingData[i] < ADJACENT_TO_DAYLIGHT)
                                     {
                                         in_RegionToLight.LightingData[i] = ADJACENT_TO_DAYLIGHT;
-                                        EnqueBlock(new Point3D(x + in_RegionToLight.RegionPosition.X, y, z + in_RegionToLight.RegionPosition.Z));
+                                        EnqueueBlock(new Point3D(x + in_RegionToLight.RegionPosition.X, y, z + in_RegionToLight.RegionPosition.Z));
                                     }
                                 }
                             }
@@ -203,13 +203,13 @@ namespace Craft_World.Network
                                 {
                                     if (in_RegionToLight._E != null)
                                     {
-                                        if (DaylightPropogationArray[x, y, z])
+                                        if (DaylightPropagationArray[x, y, z])
                                         {
                                             int eastIndex = z * Settings.RegionSizeY + y;
                                             if (in_RegionToLight._E.LightingData[eastIndex] < ADJACENT_TO_DAYLIGHT)
                                             {
                                                 in_RegionToLight._E.LightingData[eastIndex] = ADJACENT_TO_DAYLIGHT;
-                                                EnqueBlock(new Point3D(in_RegionToLight._E.RegionPosition.X, y, z + in_RegionToLight._E.RegionPosition.Z));
+                                                EnqueueBlock(new Point3D(in_RegionToLight._E.RegionPosition.X, y, z + in_RegionToLight._E.RegionPosition.Z));
                                             }
                                         }
                                     }
@@ -219,13 +219,13 @@ namespace Craft_World.Network
                                     {
                                         if (in_RegionToLight._W != null)
                                         {
-                                            if (DaylightPropogationArray[x, y, z])
+                                            if (DaylightPropagationArray[x, y, z])
                                             {
                                                 int westIndex = (Settings.RegionSizeXZ - 1) * Region.MultiSize + z * Settings.RegionSizeY + y;
                                                 if (in_RegionToLight._W.LightingData[westIndex] < ADJACENT_TO_DAYLIGHT)
                                                 {
                                                     in_RegionToLight._W.LightingData[westIndex] = ADJACENT_TO_DAYLIGHT;
-                                                    EnqueBlock(new Point3D(Settings.RegionSizeXZ - 1 + in_RegionToLight._W.RegionPosition.X, y, z + in_RegionToLight._W.RegionPosition.Z));
+                                                    EnqueueBlock(new Point3D(Settings.RegionSizeXZ - 1 + in_RegionToLight._W.RegionPosition.X, y, z + in_RegionToLight._W.RegionPosition.Z));
                                                 }
                                             }
                                         }
@@ -237,13 +237,13 @@ namespace Craft_World.Network
                                 {
                                     if (in_RegionToLight._N != null)
                                     {
-                                        if (DaylightPropogationArray[x, y, z])
+                                        if (DaylightPropagationArray[x, y, z])
                                         {
                                             int northIndex = x * Region.MultiSize + y;
                                             if (in_RegionToLight._N.LightingData[northIndex] < ADJACENT_TO_DAYLIGHT)
                                             {
                                                 in_RegionToLight._N.LightingData[northIndex] = ADJACENT_TO_DAYLIGHT;
-                                                EnqueBlock(new Point3D(x + in_RegionToLight._N.RegionPosition.X, y, in_RegionToLight._N.RegionPosition.Z));
+                                                EnqueueBlock(new Point3D(x + in_RegionToLight._N.RegionPosition.X, y, in_RegionToLight._N.RegionPosition.Z));
                                             }
                                         }
                                     }
@@ -254,13 +254,13 @@ namespace Craft_World.Network
                                     {
                                         if (in_RegionToLight._S != null)
                                         {
-                                            if (DaylightPropogationArray[x, y, 0])
+                                            if (DaylightPropagationArray[x, y, 0])
                                             {
                                                 int southIndex = x * Region.MultiSize + (Settings.RegionSizeXZ - 1) * Settings.RegionSizeY + y;
                                                 if (in_RegionToLight._S.LightingData[southIndex] < ADJACENT_TO_DAYLIGHT)
                                                 {
                                                     in_RegionToLight._S.LightingData[southIndex] = ADJACENT_TO_DAYLIGHT;
-                                                    EnqueBlock(new Point3D(x + in_RegionToLight._S.RegionPosition.X, y, Settings.RegionSizeXZ - 1 + in_RegionToLight._S.RegionPosition.Z));
+                                                    EnqueueBlock(new Point3D(x + in_RegionToLight._S.RegionPosition.X, y, Settings.RegionSizeXZ - 1 + in_RegionToLight._S.RegionPosition.Z));
                                                 }
                                             }
                                         }
@@ -530,7 +530,7 @@ namespace Craft_World.Network
             {
                 Region r = RegionsToLight.Dequeue();
 
-                GeneratePropogationDownlighting(r, true);
+                GeneratePropagationDownlighting(r, true);
 
                 #region Add any light souces...
                 for (int i = 0; i < r.RegionObjects.Count; i++)
@@ -538,7 +538,7 @@ namespace Craft_World.Network
                     if (r.RegionObjects[i].TypeOfBlock == BlockType.Torch || r.RegionObjects[i].TypeOfBlock == BlockType.Lantern)
                     {
                         Point3D p = new Point3D((int)r.RegionObjects[i].Position.X, (int)r.RegionObjects[i].Position.Y, (int)r.RegionObjects[i].Position.Z);
-                        EnqueBlock(p);
+                        EnqueueBlock(p);
 
                         r.LightingData[(p.x % Settings.RegionSizeXZ) * Region.MultiSize + (p.z % Settings.RegionSizeXZ) * Settings.RegionSizeY + p.y] = TORCHLIGHT;
                     }
@@ -568,7 +568,7 @@ namespace Craft_World.Network
 
         #region Block Place Stuff
 
-        public void PropergateDigLighting(Region in_Region, Point3D in_DigLocation)
+        public void PropagateDigLighting(Region in_Region, Point3D in_DigLocation)
         {
             #region Phase A
             in_Region.LightingFunctionCount = 0; // we reset this so we can light again...
@@ -615,7 +615,7 @@ namespace Craft_World.Network
             #endregion
 
             #region Phase B
-            RebuildRegionGraphicsImmidiate(in_Region);
+            RebuildRegionGraphicsImmediate(in_Region);
             #endregion
 
             GetDirtyBorderRegions(in_Region, in_DigLocation);
@@ -629,28 +629,28 @@ namespace Craft_World.Network
             {
                 if (in_Region._N.SolidVertsDirty)
                 {
-                    RebuildRegionGraphicsImmidiate(in_Region._N);
+                    RebuildRegionGraphicsImmediate(in_Region._N);
                 }
             }
             if (in_Region._S != null)
             {
                 if (in_Region._S.SolidVertsDirty)
                 {
-                    RebuildRegionGraphicsImmidiate(in_Region._S);
+                    RebuildRegionGraphicsImmediate(in_Region._S);
                 }
             }
             if (in_Region._E != null)
             {
                 if (in_Region._E.SolidVertsDirty)
                 {
-                    RebuildRegionGraphicsImmidiate(in_Region._E);
+                    RebuildRegionGraphicsImmediate(in_Region._E);
                 }
             }
             if (in_Region._W != null)
             {
                 if (in_Region._W.SolidVertsDirty)
                 {
-                    RebuildRegionGraphicsImmidiate(in_Region._W);
+                    RebuildRegionGraphicsImmediate(in_Region._W);
                 }
             }
 
@@ -658,7 +658,7 @@ namespace Craft_World.Network
             {
                 if (in_Region._NE.SolidVertsDirty)
                 {
-                    RebuildRegionGraphicsImmidiate(in_Region._NE);
+                    RebuildRegionGraphicsImmediate(in_Region._NE);
                 }
             }
 
@@ -666,7 +666,7 @@ namespace Craft_World.Network
             {
                 if (in_Region._NW.SolidVertsDirty)
                 {
-                    RebuildRegionGraphicsImmidiate(in_Region._NW);
+                    RebuildRegionGraphicsImmediate(in_Region._NW);
                 }
             }
 
@@ -674,7 +674,7 @@ namespace Craft_World.Network
             {
                 if (in_Region._SE.SolidVertsDirty)
                 {
-                    RebuildRegionGraphicsImmidiate(in_Region._SE);
+                    RebuildRegionGraphicsImmediate(in_Region._SE);
                 }
             }
 
@@ -682,7 +682,7 @@ namespace Craft_World.Network
             {
                 if (in_Region._SW.SolidVertsDirty)
                 {
-                    RebuildRegionGraphicsImmidiate(in_Region._SW);
+                    RebuildRegionGraphicsImmediate(in_Region._SW);
                 }
             }
         }
@@ -692,18 +692,18 @@ namespace Craft_World.Network
             Point3D gatheredVal = new Point3D(in_DigLocation.x % Settings.RegionSizeXZ, in_DigLocation.y, in_DigLocation.z % Settings.RegionSizeXZ);
             int deltaX = gatheredVal.x;
             int deltaZ = gatheredVal.z;
-            int borderWestlCount = deltaX;
+            int borderWestCount = deltaX;
             int borderNorthCount = deltaZ;
 
             if (deltaX == 0)
             {
-                borderWestlCount = Settings.RegionSizeXZ - 1;
+                borderWestCount = Settings.RegionSizeXZ - 1;
             }
             else
             {
                 if (deltaX == Settings.RegionSizeXZ - 1)
                 {
-                    borderWestlCount = 0;
+                    borderWestCount = 0;
                 }
             }
 
@@ -719,10 +719,10 @@ namespace Craft_World.Network
                 }
             }
 
-            if (borderWestlCount != deltaX)
+            if (borderWestCount != deltaX)
             {
 
-                if (borderWestlCount == 0)
+                if (borderWestCount == 0)
                 {// Dig was on the east boarder
 
                     if (borderNorthCount != deltaZ)
@@ -746,7 +746,7 @@ namespace Craft_World.Network
                 }
                 else
                 {
-                    if (borderWestlCount == Settings.RegionSizeXZ - 1)
+                    if (borderWestCount == Settings.RegionSizeXZ - 1)
                     {// Dig was on the west boarder
                         if (borderNorthCount != deltaZ)
                         {
@@ -783,7 +783,7 @@ namespace Craft_World.Network
             }
         }
 
-        private static void RebuildRegionGraphicsImmidiate(Region in_Region)
+        private static void RebuildRegionGraphicsImmediate(Region in_Region)
         {
             if (in_Region.BufferGroup.GetIsRendering == false)
             {
@@ -825,7 +825,7 @@ namespace Craft_World.Network
                                 if (current - MinimumLightStep > in_Region.LightingData[actualIndex])
                                 {
                                     in_Region.LightingData[actualIndex] = (byte)(current - MinimumLightStep);
-                                    EnqueBlock(new Point3D(theirWest + in_Region.RegionPosition.X, y, z + in_Region.RegionPosition.Z));
+                                    EnqueueBlock(new Point3D(theirWest + in_Region.RegionPosition.X, y, z + in_Region.RegionPosition.Z));
                                 }
                             }
                         }
@@ -858,7 +858,7 @@ namespace Craft_World.Network
                                 if (current - MinimumLightStep > in_Region.LightingData[actualIndex])
                                 {
                                     in_Region.LightingData[actualIndex] = (byte)(current - MinimumLightStep);
-                                    EnqueBlock(new Point3D(theirEast + in_Region.RegionPosition.X, y, z + in_Region.RegionPosition.Z));
+                                    EnqueueBlock(new Point3D(theirEast + in_Region.RegionPosition.X, y, z + in_Region.RegionPosition.Z));
                                 }
                             }
                         }
@@ -867,7 +867,7 @@ namespace Craft_World.Network
             }
             #endregion
         }
-        public void EnqueBlock(Point3D in_GlobalPosition)
+        public void EnqueueBlock(Point3D in_GlobalPosition)
         {
             BlocksToProcess.Enqueue(in_GlobalPosition);
         }
@@ -917,14 +917,14 @@ namespace Craft_World.Network
 
                         if (n.LightingData[index] < light)
                             n.LightingData[index] = light;
-                        EnqueBlock(p);
+                        EnqueueBlock(p);
                     }
                 }
             }
 
-            PropogateCollectedLightSources();
+            PropagateCollectedLightSources();
         }
-        public void PropogateCollectedLightSources()
+        public void PropagateCollectedLightSources()
         {
             while (BlocksToProcess.Count > 0)
             {
@@ -976,7 +976,7 @@ namespace Craft_World.Network
             if (in_NextLightStep > r.LightingData[local])
             {
                 r.LightingData[local] = in_NextLightStep;
-                EnqueBlock(in_GlobalPosition);
+                EnqueueBlock(in_GlobalPosition);
                 r.SolidVertsDirty = true;
             }
         }
@@ -999,7 +999,7 @@ namespace Craft_World.Network
                 if (in_NextLightStep > blockLightValue)
                 {
                     in_CurrentRegion._W.LightingData[local] = in_NextLightStep;
-                    EnqueBlock(new Point3D(newX + in_CurrentRegion._W.RegionPosition.X, Rely, Relz + in_CurrentRegion._W.RegionPosition.Z));
+                    EnqueueBlock(new Point3D(newX + in_CurrentRegion._W.RegionPosition.X, Rely, Relz + in_CurrentRegion._W.RegionPosition.Z));
                     in_CurrentRegion.SolidVertsDirty = true;
                 }
             }
@@ -1017,7 +1017,7 @@ namespace Craft_World.Network
                 if (in_NextLightStep > blockLightValue)
                 {
                     in_CurrentRegion.LightingData[local] = in_NextLightStep;
-                    EnqueBlock(new Point3D(newX + in_CurrentRegion.RegionPosition.X, Rely, Relz + in_CurrentRegion.RegionPosition.Z));
+                    EnqueueBlock(new Point3D(newX + in_CurrentRegion.RegionPosition.X, Rely, Relz + in_CurrentRegion.RegionPosition.Z));
                     in_CurrentRegion.SolidVertsDirty = true;
                 }
             }
@@ -1042,7 +1042,7 @@ namespace Craft_World.Network
             if (in_NextLightStep > blockLightValue)
             {
                 in_CurrentRegion.LightingData[local] = in_NextLightStep;
-                EnqueBlock(new Point3D(Relx + in_CurrentRegion.RegionPosition.X, newY, Relz + in_CurrentRegion.RegionPosition.Z));
+                EnqueueBlock(new Point3D(Relx + in_CurrentRegion.RegionPosition.X, newY, Relz + in_CurrentRegion.RegionPosition.Z));
                 in_CurrentRegion.SolidVertsDirty = true;
             }
         }

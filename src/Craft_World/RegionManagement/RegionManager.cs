@@ -42,7 +42,7 @@ namespace Craft_World.RegionManagement
 
             value.AsyncProcessStage = ProcessStage.JustUsed;
 
-            value.DetatchFromNeighbours();
+            value.DetachFromNeighbours();
             value.ResetPhysics();
             value.AllocatedForRemoval = false;
             RegionPool.Enqueue(value);

@@ -295,24 +295,24 @@ namespace Craft_World.WorldEngine
 
             if (ParentRegion.MyBufferGroupTRANSLUCENT == null || ParentRegion.MyBufferGroupTRANSLUCENT.UsedPrimitiveCount <= 0) { return; }
 
-            MainGame.PhoneBlockEffectTranlucent.Texture = World.GET.BlockTexture;
+            MainGame.PhoneBlockEffectTranslucent.Texture = World.GET.BlockTexture;
 
-            MainGame.PhoneBlockEffectTranlucent.VertexColorEnabled = true;
-            MainGame.PhoneBlockEffectTranlucent.DiffuseColor = new Vector3(1, 1, 1);
-            MainGame.PhoneBlockEffectTranlucent.Alpha = 1.0f;
-            MainGame.PhoneBlockEffectTranlucent.TextureEnabled = true;
+            MainGame.PhoneBlockEffectTranslucent.VertexColorEnabled = true;
+            MainGame.PhoneBlockEffectTranslucent.DiffuseColor = new Vector3(1, 1, 1);
+            MainGame.PhoneBlockEffectTranslucent.Alpha = 1.0f;
+            MainGame.PhoneBlockEffectTranslucent.TextureEnabled = true;
 
-            MainGame.PhoneBlockEffectTranlucent.FogEnabled = true;
-            MainGame.PhoneBlockEffectTranlucent.FogStart = 30;
-            MainGame.PhoneBlockEffectTranlucent.FogEnd = 70;
-            MainGame.PhoneBlockEffectTranlucent.FogColor = Color.CornflowerBlue.ToVector3();
+            MainGame.PhoneBlockEffectTranslucent.FogEnabled = true;
+            MainGame.PhoneBlockEffectTranslucent.FogStart = 30;
+            MainGame.PhoneBlockEffectTranslucent.FogEnd = 70;
+            MainGame.PhoneBlockEffectTranslucent.FogColor = Color.CornflowerBlue.ToVector3();
 
             Matrix WorldMatrix = Matrix.CreateTranslation(new Vector3(ParentRegion.RegionPosition.X, 0, ParentRegion.RegionPosition.Z));
 
-            MainGame.PhoneBlockEffectTranlucent.World = WorldMatrix;
-            MainGame.PhoneBlockEffectTranlucent.View = PeldezaGame.GameCamera.View;
-            MainGame.PhoneBlockEffectTranlucent.Projection = PeldezaGame.GameCamera.Projection;
-            MainGame.PhoneBlockEffectTranlucent.CurrentTechnique.Passes[0].Apply();
+            MainGame.PhoneBlockEffectTranslucent.World = WorldMatrix;
+            MainGame.PhoneBlockEffectTranslucent.View = PeldezaGame.GameCamera.View;
+            MainGame.PhoneBlockEffectTranslucent.Projection = PeldezaGame.GameCamera.Projection;
+            MainGame.PhoneBlockEffectTranslucent.CurrentTechnique.Passes[0].Apply();
 
             MainGame.GET.GraphicsDevice.SetVertexBuffer(TempBuffer.BufferVertices);
             MainGame.GET.GraphicsDevice.Indices = TempBuffer.BufferIndices;

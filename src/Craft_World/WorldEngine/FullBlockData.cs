@@ -7,14 +7,14 @@ namespace Craft_World.WorldEngine
         public float Health;
         public float MaxHealth;
         public BlockType MyType;
-        public Vector3 Postion;
+        public Vector3 Position;
 
         public FullBlockData(float in_Health, float in_MaxHealth, BlockType in_Type, Vector3 in_Position)
         {
             this.Health = in_Health;
             this.MaxHealth = in_MaxHealth;
             this.MyType = in_Type;
-            this.Postion = in_Position;
+            this.Position = in_Position;
         }
 
         public void Kill()
@@ -22,12 +22,12 @@ namespace Craft_World.WorldEngine
             this.MaxHealth = 0;
             this.Health = 0;
             this.MyType = BlockType.None;
-            this.Postion = Vector3.Zero;
+            this.Position = Vector3.Zero;
         }
 
         public bool IsTargetBlockSame(Vector3 in_Position, BlockType in_Type)
         {
-            if ((in_Type != this.MyType) || (this.Postion != in_Position))
+            if ((in_Type != this.MyType) || (this.Position != in_Position))
             {
                 this = new FullBlockData(BlockHelper.GetHealth(in_Type), BlockHelper.GetHealth(in_Type), in_Type, in_Position);
                 return false;

@@ -367,7 +367,7 @@ namespace Craft_World.WorldEngine
                         {
                             //we're in bounds! dont do nothing!
                             Point3D anchorPosition = new Point3D(x, y, z);
-                            HasbuiltPoints = false;
+                            HasBuiltPoints = false;
                             if (blockType == BlockType.ResurrectionStone)
                             {
                                 //this is a special block
@@ -1164,7 +1164,7 @@ namespace Craft_World.WorldEngine
         private float spfbPlusZ;
         private float spfbPlusX;
 
-        private bool HasbuiltPoints;
+        private bool HasBuiltPoints;
         private static RenderMode CurrentRenderMode = RenderMode.Standard;
         public int TimesUsed;
 
@@ -1395,7 +1395,7 @@ namespace Craft_World.WorldEngine
             SHOULDJUSTBUFFERFLIP = false;
         }
 
-        public void DetatchFromNeighbours()
+        public void DetachFromNeighbours()
         {
             #region This Fancy Code allows us to set the neigbhours values of our neigbhours values to null (so that they wont hold a reference of this and block garbage collection of it)
 
@@ -1509,7 +1509,7 @@ namespace Craft_World.WorldEngine
             }
         }
 
-        public bool HasAllNeigbours()
+        public bool HasAllNeighbours()
         {
             if (_N == null || _S == null || _E == null || _W == null || _NE == null || _NW == null || _SE == null || _SW == null)
             {
@@ -1518,9 +1518,9 @@ namespace Craft_World.WorldEngine
             return true;
         }
 
-        public bool HasAllNeigboursGenerated()
+        public bool HasAllNeighboursGenerated()
         {
-            if (!HasAllNeigbours())
+            if (!HasAllNeighbours())
             {
                 return false;
             }
@@ -1532,9 +1532,9 @@ namespace Craft_World.WorldEngine
             return true;
         }
 
-        private bool HasAllNeigboursLit()
+        private bool HasAllNeighboursLit()
         {
-            if (!HasAllNeigbours())
+            if (!HasAllNeighbours())
             {
                 return false;
             }

@@ -16,8 +16,8 @@ namespace Craft_World.WorldEngine
         public float MusicVolume;
         public float FXVolume;
         public bool MusicEnabled;
-        public float LookXSensativity;
-        public float LookYSensativity;
+        public float LookXSensitivity;
+        public float LookYSensitivity;
         public bool InvertY;
         public bool EnableVibration;
         public PhoneQualitySettings PhoneQuality;
@@ -25,7 +25,7 @@ namespace Craft_World.WorldEngine
         public int RegionViewDistance;
         public SettingWorldHeight WorldHeight;
         public int LastSelectedWorld;
-        public bool ScrollWheenBackwards;
+        public bool ScrollWheelBackwards;
         public bool PrimaryActionSwapped;
 
         public void SetDefaults()
@@ -33,8 +33,8 @@ namespace Craft_World.WorldEngine
             MusicVolume = 1.0f;
             FXVolume = 1.0f;
             MusicEnabled = true;
-            LookXSensativity = 0.5f;
-            LookYSensativity = 0.5f;
+            LookXSensitivity = 0.5f;
+            LookYSensitivity = 0.5f;
             InvertY = false;
             EnableVibration = true;
             PhoneQuality = PhoneQualitySettings.High;
@@ -42,7 +42,7 @@ namespace Craft_World.WorldEngine
             RegionViewDistance = 4;
             WorldHeight = SettingWorldHeight.OneTwentyEight;
             LastSelectedWorld = -1;
-            ScrollWheenBackwards = false;
+            ScrollWheelBackwards = false;
             // A desktop has a mouse: right button places (primary), left button digs (secondary).
             PrimaryActionSwapped = true;
         }
@@ -53,15 +53,15 @@ namespace Craft_World.WorldEngine
             MyExtensions.WriteLine(MusicVolume, sw);
             MyExtensions.WriteLine(FXVolume, sw);
             MyExtensions.WriteLine(MusicEnabled, sw);
-            MyExtensions.WriteLine(LookXSensativity, sw);
-            MyExtensions.WriteLine(LookYSensativity, sw);
+            MyExtensions.WriteLine(LookXSensitivity, sw);
+            MyExtensions.WriteLine(LookYSensitivity, sw);
             MyExtensions.WriteLine(InvertY, sw);
             MyExtensions.WriteLine(EnableVibration, sw);
             MyExtensions.WriteLine((int)PhoneQuality, sw);
             MyExtensions.WriteLine(RegionViewDistance, sw);
             MyExtensions.WriteLine((int)WorldHeight, sw);
             MyExtensions.WriteLine(LastSelectedWorld, sw);
-            MyExtensions.WriteLine(ScrollWheenBackwards, sw);
+            MyExtensions.WriteLine(ScrollWheelBackwards, sw);
             MyExtensions.WriteLine(PrimaryActionSwapped, sw);
         }
 
@@ -75,15 +75,15 @@ namespace Craft_World.WorldEngine
             MusicVolume = MyExtensions.Read(MusicVolume, sr);
             FXVolume = MyExtensions.Read(FXVolume, sr);
             MusicEnabled = MyExtensions.Read(MusicEnabled, sr);
-            LookXSensativity = MyExtensions.Read(LookXSensativity, sr);
-            LookYSensativity = MyExtensions.Read(LookYSensativity, sr);
+            LookXSensitivity = MyExtensions.Read(LookXSensitivity, sr);
+            LookYSensitivity = MyExtensions.Read(LookYSensitivity, sr);
             InvertY = MyExtensions.Read(InvertY, sr);
             EnableVibration = MyExtensions.Read(EnableVibration, sr);
             PhoneQuality = (PhoneQualitySettings)MyExtensions.Read((int)PhoneQuality, sr);
             RegionViewDistance = MyExtensions.Read(RegionViewDistance, sr);
             WorldHeight = (SettingWorldHeight)MyExtensions.Read((int)WorldHeight, sr);
             LastSelectedWorld = MyExtensions.Read(LastSelectedWorld, sr);
-            ScrollWheenBackwards = MyExtensions.Read(ScrollWheenBackwards, sr);
+            ScrollWheelBackwards = MyExtensions.Read(ScrollWheelBackwards, sr);
             PrimaryActionSwapped = MyExtensions.Read(PrimaryActionSwapped, sr);
         }
     }

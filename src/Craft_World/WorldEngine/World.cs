@@ -369,7 +369,7 @@ namespace Craft_World.WorldEngine
             g_Camera2D.Device.DepthStencilState = DepthStencilState.Default;
             g_Camera2D.Device.SamplerStates[0] = SamplerState.LinearWrap;
 
-            if (Player.GET.HasPlacedRessurectionStone)
+            if (Player.GET.HasPlacedResurrectionStone)
             {
                 // Set the lightmap values for the gem
                 ((EnvironmentMapEffect)GEMMODEL.Meshes[0].Effects[0]).DiffuseColor =
@@ -409,7 +409,7 @@ namespace Craft_World.WorldEngine
             g_Camera2D.Device.DepthStencilState = DepthStencilState.Default;
             g_Camera2D.Device.SamplerStates[0] = SamplerState.LinearWrap;
 
-            if (!Player.GET.HasPlacedRessurectionStone)
+            if (!Player.GET.HasPlacedResurrectionStone)
             {
                 foreach (ModelMesh mesh in GET.GEMMODEL.Meshes)
                 {
@@ -745,8 +745,8 @@ namespace Craft_World.WorldEngine
                 {
                     r.RegionObjects.Add(new WO_ResurrectionStone(new Vector3(x, y, z), ItemDirection.N));
 
-                    // Set HasPlacedRessurectionStone to true
-                    Player.GET.HasPlacedRessurectionStone = true;
+                    // Set HasPlacedResurrectionStone to true
+                    Player.GET.HasPlacedResurrectionStone = true;
 
                     // Update the spawn to where the player has placed the stone
                     Player.GET.SpawnPosition = new Vector3(x, y, z) + Vector3.Up * 2;
@@ -1075,7 +1075,7 @@ namespace Craft_World.WorldEngine
                     ContainmentType cont = r.RegionObjects[i].Bounds.Contains(new Vector3(x, y, z));
                     if(cont != ContainmentType.Disjoint)
                     {
-                        if (r.RegionObjects[i].CanPhysicsPassThough)
+                        if (r.RegionObjects[i].CanPhysicsPassThrough)
                         {
                             return false;
                         }
@@ -1501,7 +1501,7 @@ namespace Craft_World.WorldEngine
             }
         }
 
-        public string ShowAveradgePerlinTime(bool in_Restart)
+        public string ShowAveragePerlinTime(bool in_Restart)
         {
             double ave = 0;
 
@@ -1520,7 +1520,7 @@ namespace Craft_World.WorldEngine
             return AvePerlTimeString;
         }
 
-        public string ShowAveradgeLoadTime(bool in_Restart)
+        public string ShowAverageLoadTime(bool in_Restart)
         {
             double ave = 0;
 
@@ -1540,7 +1540,7 @@ namespace Craft_World.WorldEngine
             return AveLoadString;
         }
 
-        public string ShowAveradgeVertBuild(bool in_Restart)
+        public string ShowAverageVertBuild(bool in_Restart)
         {
             double ave = 0;
 
@@ -1560,7 +1560,7 @@ namespace Craft_World.WorldEngine
             return AveBuildString;
         }
 
-        public string ShowAveradgeLightTime(bool in_Restart)
+        public string ShowAverageLightTime(bool in_Restart)
         {
             double ave = 0;
 
@@ -1710,7 +1710,7 @@ namespace Craft_World.WorldEngine
                 Light();
                 Build();
 
-                if (!IsThereSaveingOrLoading())
+                if (!IsThereSavingOrLoading())
                 {
                     Region r;
                     while ((r = GetRegionToWorldRemove()) != null)
@@ -1777,7 +1777,7 @@ namespace Craft_World.WorldEngine
 
             for (int i = PreLightList.Count, ItemNumber = 0; ItemNumber < i; ItemNumber++)
             {
-                if (PreLightList[0].HasAllNeigboursGenerated())
+                if (PreLightList[0].HasAllNeighboursGenerated())
                 {
                     Region Next = PreLightList[0];
                     PreLightList.RemoveAt(0);
@@ -1803,7 +1803,7 @@ namespace Craft_World.WorldEngine
 
         private void LoadGenerateSave()
         {
-            if (IsThereSaveingOrLoading())
+            if (IsThereSavingOrLoading())
             {
                 int StartID = -1;
                 bool MakeRegionCount81 = false;
@@ -1837,7 +1837,7 @@ namespace Craft_World.WorldEngine
             }
         }
 
-        private bool IsThereSaveingOrLoading()
+        private bool IsThereSavingOrLoading()
         {
             return (StuffToLoad || StuffToSave);
         }
@@ -2030,7 +2030,7 @@ namespace Craft_World.WorldEngine
 
                 Region NewRegion = RegionsInMemory.DequeRegionFromInternalPool();
 
-                NewRegion.DetatchFromNeighbours();
+                NewRegion.DetachFromNeighbours();
                 NewRegion.ResetAndReadyForPipeline(Pos);
                 NewRegion.ResetNeighbours();
                                 

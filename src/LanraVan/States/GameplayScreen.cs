@@ -76,7 +76,7 @@ namespace LanraVan.States
 
         public PlayerBar HealthBar;
 
-        private readonly NORTALOR.History<float> ManagedMemoryUseageHistory = new NORTALOR.History<float>(100);
+        private readonly NORTALOR.History<float> ManagedMemoryUsageHistory = new NORTALOR.History<float>(100);
         private const float MemoryDeltaTimeInterval = 1f;
         private float MemoryDeltaTimer = MemoryDeltaTimeInterval;
 
@@ -458,7 +458,7 @@ namespace LanraVan.States
             PhotoCameraManager.GET.Update(in_GameTime);
         }
 
-        private void UpdateAndRenderStartSecuance(GameTime in_GameTime)
+        private void UpdateAndRenderStartSequence(GameTime in_GameTime)
         {
             if (this.IsNewGame && this.PlayIntro)
             {
@@ -629,7 +629,7 @@ namespace LanraVan.States
 
             if ((this.HasShownFinalBookMessage < NumToShowBeforeGlowingBook || IsBookGlowing || HasBookGlowed == false) && this.IsNewGame)
             {
-                UpdateAndRenderStartSecuance(in_GameTime);
+                UpdateAndRenderStartSequence(in_GameTime);
             }
             else
             {
@@ -682,7 +682,7 @@ namespace LanraVan.States
 
                 if (this.MemoryDeltaTimer < 0)
                 {
-                    this.ManagedMemoryUseageHistory.Push(GarbageCount);
+                    this.ManagedMemoryUsageHistory.Push(GarbageCount);
                     this.MemoryDeltaTimer = MemoryDeltaTimeInterval;
                 }
             }
@@ -690,7 +690,7 @@ namespace LanraVan.States
             return GarbageCount;
         }
 
-        private void RenderGeneralDebug(float SpaceingSize, float GarbageCount, float HeadingSize, float TextSize)
+        private void RenderGeneralDebug(float SpacingSize, float GarbageCount, float HeadingSize, float TextSize)
         {
             /// if there is gc debug enabled then render the math mem etc 
             /// otherwise render the darkness around the AVERAGE FPS
@@ -700,17 +700,17 @@ namespace LanraVan.States
                 RenderDebugData(HeadingSize, "PLAYER");
                 RenderDebugData(TextSize, "Player Position : " + Player.GET.Position.ToLittleString());
                 RenderDebugData(TextSize, "Player Velocity : " + Player.GET.Velocity.ToLittleString());
-                RenderDebugData(SpaceingSize, "");
+                RenderDebugData(SpacingSize, "");
                 RenderDebugData(HeadingSize, "RENDERING");
                 RenderDebugData(TextSize, "Regions Rendered: " + World.GET.RegionsAddedThisFrame);
                 RenderDebugData(TextSize, "Triangles Rendered: " + World.GET.TrianglesAddedThisFrame);
-                RenderDebugData(SpaceingSize, "");
+                RenderDebugData(SpacingSize, "");
                 RenderDebugData(HeadingSize, "PLACING");
                 RenderDebugData(TextSize, "Picking Location: " + Player.GET.targetPointInt);
                 RenderDebugData(TextSize, "Picking Location Float: " + Player.GET.targetPoint.ToLittleString());
                 RenderDebugData(TextSize, "Currently Touching: " + Player.GET.CurrentlyTouchingBlock);
                 RenderDebugData(TextSize, "Currently Placing : " + EquipmentManager.GET.HeldBlockType);
-                RenderDebugData(SpaceingSize, "");
+                RenderDebugData(SpacingSize, "");
                 RenderDebugData(HeadingSize, "OTHER DEBUG");
                 RenderDebugData(TextSize, "Camera Position : " + PeldezaGame.GameCamera.Position.ToLittleString());
                 RenderDebugData(TextSize, "Day Time: " + SkyDome.GET.GetDayTime);
@@ -728,14 +728,14 @@ namespace LanraVan.States
                 }
                 else
                 {
-                    RenderDebugData(SpaceingSize, "");
+                    RenderDebugData(SpacingSize, "");
                 }
 
                 RenderDebugData(HeadingSize, "GC DEBUG");
                 RenderDebugData(TextSize, "Managed Memory In Use: " + GarbageCount + "MB");
-                if (this.ManagedMemoryUseageHistory.Count > 1)
+                if (this.ManagedMemoryUsageHistory.Count > 1)
                 {
-                    RenderDebugData(TextSize, "Allocated Delta (Over " + MemoryDeltaTimeInterval + " Seconds): " + (ManagedMemoryUseageHistory[0] - ManagedMemoryUseageHistory[1]) + "MB");
+                    RenderDebugData(TextSize, "Allocated Delta (Over " + MemoryDeltaTimeInterval + " Seconds): " + (ManagedMemoryUsageHistory[0] - ManagedMemoryUsageHistory[1]) + "MB");
                 }
                 RenderDebugData(TextSize, "Garbage Collections: " + GCCount);
 
@@ -750,7 +750,7 @@ namespace LanraVan.States
             }
         }
 
-        private void RenderDebugPhysics(GameTime in_GameTime, float TextSize, float SpaceingSize, float HeadingSize)
+        private void RenderDebugPhysics(GameTime in_GameTime, float TextSize, float SpacingSize, float HeadingSize)
         {
         }
 

@@ -20,7 +20,7 @@ namespace SyleMex.WorldEngine
         public ItemType MyItemType;
         public Vector3 Position;
 
-        public Vector3 Vecocity;
+        public Vector3 Velocity;
         public Vector3 PositionOffset;
         public float SinOffset = 0.0f;
         public float TimeTillPickup = 0.0f;
@@ -85,19 +85,19 @@ namespace SyleMex.WorldEngine
                 IsHittingBottom = World.GET.BlockAtSafe((int)tmpPosition.X, (int)(tmpPosition.Y - 0.8f), (int)tmpPosition.Z) > BlockType.Mushroom;
             }
 
-            Vecocity.Y -= TimeDiv5;
+            Velocity.Y -= TimeDiv5;
 
             if (IsRenderingSection && !IsHittingBottom)
             {
-                Vecocity.Y = 0;
+                Velocity.Y = 0;
             }
 
             if (IsHittingBottom)
             {
-                if (Vecocity.Y < 0.001f) { Vecocity.Y = 0.001f; }
+                if (Velocity.Y < 0.001f) { Velocity.Y = 0.001f; }
                 if (World.GET.BlockAtSafe((int)tmpPosition.X, (int)tmpPosition.Y, (int)tmpPosition.Z) > BlockType.Mushroom)
                 {
-                    Vecocity.Y = 0.01f;
+                    Velocity.Y = 0.01f;
                 }
             }
 

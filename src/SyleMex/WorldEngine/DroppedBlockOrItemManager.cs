@@ -95,10 +95,10 @@ namespace SyleMex.WorldEngine
 					}
 				}
 
-				DroppedListRendering[i].Position += DroppedListRendering[i].Vecocity*(seconds*100);
-				DroppedListRendering[i].Vecocity *= 0.92f;
-				DroppedListRendering[i].Vecocity.X *= 0.97f;
-				DroppedListRendering[i].Vecocity.Z *= 0.97f;
+				DroppedListRendering[i].Position += DroppedListRendering[i].Velocity*(seconds*100);
+				DroppedListRendering[i].Velocity *= 0.92f;
+				DroppedListRendering[i].Velocity.X *= 0.97f;
+				DroppedListRendering[i].Velocity.Z *= 0.97f;
 			}
 
 			for (int i = 0; i < DroppedListRendering.Count; i++)
@@ -176,10 +176,10 @@ namespace SyleMex.WorldEngine
 			foreach (EffectPass effectPass in DroppedBlockEffect.CurrentTechnique.Passes)
 			{
 				effectPass.Apply();
-				using (var verticies = new VertexBuffer(g_Camera2D.Device, VertexPositionColorTexture.VertexDeclaration, GlobalVertArray.Count, BufferUsage.WriteOnly))
+				using (var vertices = new VertexBuffer(g_Camera2D.Device, VertexPositionColorTexture.VertexDeclaration, GlobalVertArray.Count, BufferUsage.WriteOnly))
 				{
-					verticies.SetData(GlobalVertArray.ToArray());
-					g_Camera2D.Device.SetVertexBuffer(verticies);
+					vertices.SetData(GlobalVertArray.ToArray());
+					g_Camera2D.Device.SetVertexBuffer(vertices);
 					g_Camera2D.Device.DrawPrimitives(PrimitiveType.TriangleList, 0, GlobalVertArray.Count/3);
 				}
 			}
@@ -372,8 +372,8 @@ namespace SyleMex.WorldEngine
 
         public DroppedBlockOrItem AddDroppedBlockOrItem(BlockType in_BlockType, Vector3 in_Position, float FlickSpeedMulti, bool PickUpInstantly, int Amount)
 		{
-			DroppedBlockOrItem RetreivedItem = GetABlockOrItemFromThePool();
-			if (RetreivedItem == null)
+			DroppedBlockOrItem RetrievedItem = GetABlockOrItemFromThePool();
+			if (RetrievedItem == null)
 			{
 				return null;
 			}
@@ -381,54 +381,54 @@ namespace SyleMex.WorldEngine
 			in_Position += new Vector3(0.5f, 0.5f, 0.5f);
 
 
-			RetreivedItem.ResetBlock(in_BlockType, in_Position, Amount);
-			SetVelocityAndTime(in_Position, FlickSpeedMulti, PickUpInstantly, RetreivedItem);
+			RetrievedItem.ResetBlock(in_BlockType, in_Position, Amount);
+			SetVelocityAndTime(in_Position, FlickSpeedMulti, PickUpInstantly, RetrievedItem);
 
-			if (RetreivedItem != null)
-				DroppedListRendering.Add(RetreivedItem);
+			if (RetrievedItem != null)
+				DroppedListRendering.Add(RetrievedItem);
 
-			return RetreivedItem;
+			return RetrievedItem;
 		}
 
 		public DroppedBlockOrItem AddDroppedBlockOrItem(ItemType in_ItemType, Vector3 in_Position, float FlickSpeedMulti, bool PickUpInstantly, int Amount)
 		{
-			DroppedBlockOrItem RetreivedItem = GetABlockOrItemFromThePool();
-			if (RetreivedItem == null)
+			DroppedBlockOrItem RetrievedItem = GetABlockOrItemFromThePool();
+			if (RetrievedItem == null)
 			{
 				return null;
 			}
 
-			RetreivedItem.ResetItem(in_ItemType, in_Position, Amount);
-			SetVelocityAndTime(in_Position, FlickSpeedMulti, PickUpInstantly, RetreivedItem);
-			if (RetreivedItem != null)
-				DroppedListRendering.Add(RetreivedItem);
+			RetrievedItem.ResetItem(in_ItemType, in_Position, Amount);
+			SetVelocityAndTime(in_Position, FlickSpeedMulti, PickUpInstantly, RetrievedItem);
+			if (RetrievedItem != null)
+				DroppedListRendering.Add(RetrievedItem);
 
-			return RetreivedItem;
+			return RetrievedItem;
 		}
 
-		private static void SetVelocityAndTime(Vector3 in_Position, float FlickSpeedMulti, bool PickUpInstantly, DroppedBlockOrItem RetreivedItem)
+		private static void SetVelocityAndTime(Vector3 in_Position, float FlickSpeedMulti, bool PickUpInstantly, DroppedBlockOrItem RetrievedItem)
 		{
-            RetreivedItem.Vecocity = PeldezaMath.Rand.GetRandomVector3(-0.005f, 0.005f);
-            RetreivedItem.Vecocity -= (in_Position - PeldezaGame.GameCamera.Position);
+            RetrievedItem.Velocity = PeldezaMath.Rand.GetRandomVector3(-0.005f, 0.005f);
+            RetrievedItem.Velocity -= (in_Position - PeldezaGame.GameCamera.Position);
 
-            if (RetreivedItem.Vecocity.Y > 0)
-                RetreivedItem.Vecocity.Y *= 0.03f;
+            if (RetrievedItem.Velocity.Y > 0)
+                RetrievedItem.Velocity.Y *= 0.03f;
 			else
-                RetreivedItem.Vecocity.Y *= 0.005f;
+                RetrievedItem.Velocity.Y *= 0.005f;
 
-            RetreivedItem.Vecocity.X *= 0.01f;
-            RetreivedItem.Vecocity.Z *= 0.01f;
+            RetrievedItem.Velocity.X *= 0.01f;
+            RetrievedItem.Velocity.Z *= 0.01f;
 
-            RetreivedItem.Vecocity.Y += 0.04f;
+            RetrievedItem.Velocity.Y += 0.04f;
 
-            RetreivedItem.Vecocity.Y *= FlickSpeedMulti;
-            RetreivedItem.Vecocity.X *= FlickSpeedMulti;
-            RetreivedItem.Vecocity.Z *= FlickSpeedMulti;
+            RetrievedItem.Velocity.Y *= FlickSpeedMulti;
+            RetrievedItem.Velocity.X *= FlickSpeedMulti;
+            RetrievedItem.Velocity.Z *= FlickSpeedMulti;
 
 			if (PickUpInstantly)
-				RetreivedItem.TimeTillPickup = 0;
+				RetrievedItem.TimeTillPickup = 0;
 			else
-				RetreivedItem.TimeTillPickup = 3;
+				RetrievedItem.TimeTillPickup = 3;
 		}
 
 		DroppedBlockOrItem GetABlockOrItemFromThePool()

@@ -15,17 +15,17 @@ namespace Craft_World.Source.Gameplay
 {
     public class WO_ResurrectionStone : WorldObjectBase
     {
-        public WO_ResurrectionStone() : base() { SetupRessurectionStone(); }
-        public WO_ResurrectionStone(long in_ID) : base(in_ID) { SetupRessurectionStone(); }
+        public WO_ResurrectionStone() : base() { SetupResurrectionStone(); }
+        public WO_ResurrectionStone(long in_ID) : base(in_ID) { SetupResurrectionStone(); }
         public WO_ResurrectionStone(Vector3 in_Pos, ItemDirection in_Direction)
             : base(in_Pos, ItemType.ResurrectionStone, in_Direction)
         {
-            SetupRessurectionStone();
+            SetupResurrectionStone();
             Bounds = new BoundingBox(in_Pos, in_Pos + Vector3.One);
             com.mtiks.winmobile.mtiks.Instance.postEventAttributes("Has placed a " + TypeOfBlock, new Dictionary<string, string> { { "Location :", in_Pos.ToString() } });
         }
 
-        void SetupRessurectionStone()
+        void SetupResurrectionStone()
         {
             DiggingDamage *= 0.2f;
             ComplexType = ComplexItemType.ComplexObject;
@@ -61,7 +61,7 @@ namespace Craft_World.Source.Gameplay
         public override void AddToWorld(Point3D in_InPos) { }
         public override void RemoveFromWorld(Point3D in_InPos)
         {
-            Player.GET.HasPlacedRessurectionStone = false;
+            Player.GET.HasPlacedResurrectionStone = false;
             Player.GET.SpawnPosition = Player.GET.GetDefaultSpawnPosition;
         }
         protected override void SaveItem(StreamWriter sw) { System.MyExtensions.WriteLine(Position, sw); }

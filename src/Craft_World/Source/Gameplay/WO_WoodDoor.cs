@@ -36,7 +36,7 @@ namespace Craft_World.Source.Gameplay
             TypeOfBlock = BlockType.WoodDoor;
             TypeOfItem = ItemType.WoodDoor;
 
-            CanPhysicsPassThough = false;
+            CanPhysicsPassThrough = false;
             ObjectSize = new Vector3(1, 2, 1);
             Bounds = new BoundingBox(Position, Position + ObjectSize);
         }

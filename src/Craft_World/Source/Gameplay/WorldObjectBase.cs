@@ -36,7 +36,7 @@ namespace Craft_World.Source.Gameplay
         protected float PenaltyDamageMulti;
 
         public BoundingBox Bounds;
-        public bool CanLightPassThough, CanPhysicsPassThough;
+        public bool CanLightPassThrough, CanPhysicsPassThrough;
         protected ComplexItemType ComplexType;
         public ItemDirection Direction;
         protected bool HasBeenLoaded;
@@ -92,14 +92,14 @@ namespace Craft_World.Source.Gameplay
         public WorldObjectBase()
         {
             ID = Inventory.Inventory.GET.GetNewID();
-            CanLightPassThough = true;
-            CanPhysicsPassThough = true;
+            CanLightPassThrough = true;
+            CanPhysicsPassThrough = true;
         }
 
         public WorldObjectBase(long in_ID)
         {
-            CanLightPassThough = true;
-            CanPhysicsPassThough = true;
+            CanLightPassThrough = true;
+            CanPhysicsPassThrough = true;
             ID = in_ID;
         }
 
