@@ -152,7 +152,7 @@ namespace Craft_World
                 
 
                 Point3D FF = new Point3D(BD.Pos) + Vector3.Forward;
-                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.Pickup) == 0)
+                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.SolidPhysical) == 0)
                 {
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fxyz, u[0]);
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fS, u[1]);
@@ -165,7 +165,7 @@ namespace Craft_World
 
 
                 FF = new Point3D(BD.Pos) - Vector3.Forward;
-                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.Pickup) == 0)
+                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.SolidPhysical) == 0)
                 {
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fxZ, u[6]);
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fXZ, u[7]);
@@ -178,7 +178,7 @@ namespace Craft_World
                 
 
                 FF = new Point3D(BD.Pos) + Vector3.Up;
-                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.Pickup) == 0)
+                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.SolidPhysical) == 0)
                 {
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fxyz, u[12]);
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fXZ, u[13]);
@@ -191,7 +191,7 @@ namespace Craft_World
 
 
                 FF = new Point3D(BD.Pos) - Vector3.Up;
-                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.Pickup) == 0)
+                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.SolidPhysical) == 0)
                 {
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fS, u[18]);
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fSZ, u[19]);
@@ -204,7 +204,7 @@ namespace Craft_World
 
 
                 FF = new Point3D(BD.Pos) - Vector3.Right;
-                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.Pickup) == 0)
+                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.SolidPhysical) == 0)
                 {
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fxyz, u[24]);
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fSZ, u[25]);
@@ -217,7 +217,7 @@ namespace Craft_World
 
 
                 FF = new Point3D(BD.Pos) + Vector3.Right;
-                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.Pickup) == 0)
+                if ((World.GET.BlockAtSafe(FF.X, FF.Y, FF.Z) & BlockType.SolidPhysical) == 0)
                 {
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fXY, u[30]);
                     BreakCubeVerts[CurrentIndex + BlockFaces++] = new VertexPositionTexture(fSY, u[31]);

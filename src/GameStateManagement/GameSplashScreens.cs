@@ -61,13 +61,13 @@ namespace GameStateManagement
 
             MenuManager.GET.Update(in_GameTime);
 
-            if (g_Controller.GET.IsButtonDown(MouseButton.LeftButton)
+            if (g_Controller.GET.IsButtonDown(MouseButton.Left)
                 || g_Controller.GET.IsButtonDown(Button.A))
             {
                 FadeFast = true;
             }
 
-            if (g_Controller.GET.IsButtonDown(MouseButton.LeftButton) == true
+            if (g_Controller.GET.IsButtonDown(MouseButton.Left) == true
                 && TimeTillScreenRemove < 4)
             {
                 TimeTillScreenRemove = 4;
@@ -570,7 +570,7 @@ namespace GameStateManagement
                     g_Camera2D.RenderTextCentered(Lines[i], (HelpLocation + new Vector2(0, i * 40 * MenuEntryBase.GetScreenScaleVS800by480().Y)), 0.75f, myWhite);
                 }
 
-                if (TimeSpentLoadingOrSaving > 10 || g_Controller.GET.IsButtonDown(MouseButton.LeftButton) == true )
+                if (TimeSpentLoadingOrSaving > 10 || g_Controller.GET.IsButtonDown(MouseButton.Left) == true )
                 {
                     TutorialToRender = Rand.Next(0, SmallTutorials.Count);
                     TimeSpentLoadingOrSaving = 0;

@@ -74,7 +74,7 @@ namespace GameStateManagement
 
             Rectangle FullSlideRect = SliderRect;
 
-            if (g_Controller.GET.IsButtonHeld(MouseButton.LEFT))
+            if (g_Controller.GET.IsButtonHeld(MouseButton.Left))
             {
                 FullSlideRect.Inflate(20, 0);
                 if (FullSlideRect.Contains(g_Controller.GET.MousePositionOnScreen))

@@ -280,7 +280,7 @@ namespace Craft_World.Inventory
                             return;
                         }
                         //Drops block as dropped stack
-                        if (MouseInventoryStack.MyBlockType != BlockType.Item && MouseInventoryStack.MyBlockType != BlockType.Empty)
+                        if (MouseInventoryStack.MyBlockType != BlockType.Item && MouseInventoryStack.MyBlockType != BlockType.None)
                         {
                             DroppedBlockOrItemManager.GET.AddDroppedBlockOrItem(MouseInventoryStack.MyBlockType,
                                 PeldezaGame.GameCamera.Position + new Vector3(-PeldezaGame.GameCamera.View.Forward.X,

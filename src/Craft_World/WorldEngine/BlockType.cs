@@ -3,9 +3,7 @@ namespace Craft_World.WorldEngine
     public enum BlockType : byte
     {
         None = 0,
-        Empty = None,
         SolidPhysical = 1, // mask: odd ids are solid blocks
-        Pickup = SolidPhysical,
         Water = 2,
         Grass1 = 10,
         Grass2 = 12,

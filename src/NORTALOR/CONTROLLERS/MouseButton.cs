@@ -4,8 +4,5 @@ namespace NORTALOR.CONTROLLERS
     {
         Left,
         Right,
-        LeftButton = Left,
-        LeftMouse = Left,
-        LEFT = Left,
     }
 }

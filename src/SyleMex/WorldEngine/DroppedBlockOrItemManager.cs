@@ -227,7 +227,7 @@ namespace SyleMex.WorldEngine
 				!EquipmentManager.GET.HeldItemStack.IsStackEmpty() &&
 				EquipmentManager.GET.HeldItemStack.MyItemType != ItemType.ResurrectionStone)
 			{
-				if (EquipmentManager.GET.HeldItemStack.MyBlockType != BlockType.Empty && EquipmentManager.GET.HeldItemStack.MyBlockType != BlockType.Item)
+				if (EquipmentManager.GET.HeldItemStack.MyBlockType != BlockType.None && EquipmentManager.GET.HeldItemStack.MyBlockType != BlockType.Item)
 				{
 					ConstructCube(EquipmentManager.GET.HeldItemStack.MyBlockType,
 						LanraVan.Player.GET.PlayerHandTip,
