@@ -17,10 +17,6 @@ namespace DorteRen
         Background,
         Middleground,
         Foreground,
-        First = Middleground,
-        Second = Foreground,
-        BELOW_PARENT = Background,
-        PARENT = Middleground,
     }
     public abstract class Control
     {

@@ -127,7 +127,7 @@ namespace Craft_World.Inventory
             PlayerCraftingWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneBackground, null,
                 RenderingLayer.Background);
             PlayerCraftingWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneForeground, null,
-                RenderingLayer.Second);
+                RenderingLayer.Foreground);
 
             PlayerCraftingWindow.SetIsOpen = false;
 
@@ -195,8 +195,8 @@ namespace Craft_World.Inventory
 
             //Setup Visual aspects
             in_ResultButton.AttachRendering(ResultStack.RenderButtonBackplate, RenderingLayer.Background);
-            in_ResultButton.AttachRendering(ResultStack.RenderInventoryButton, RenderingLayer.First);
-            in_ResultButton.AttachRendering(ResultStack.RenderStackQuant, RenderingLayer.Second);
+            in_ResultButton.AttachRendering(ResultStack.RenderInventoryButton, RenderingLayer.Middleground);
+            in_ResultButton.AttachRendering(ResultStack.RenderStackQuant, RenderingLayer.Foreground);
             in_ResultButton.OnMouseLeftClick = onMouseLeftClick;
             in_ResultButton.OnMouseLeftRelease += onReleaseLeft;
         }

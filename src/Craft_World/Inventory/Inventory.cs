@@ -68,7 +68,7 @@ namespace Craft_World.Inventory
         private void BuildBeltMenu()
         {          
             Vector2 WindowPosition = new Vector2(NORTALOR.RENDERING_2D.g_Camera2D.ScreenWidthDiv2, g_Camera2D.ScreenHeight - MenuManager.ButtonSize.Y / 2);
-            BeltWindow = new MenuWindow("", WindowPosition, InventoryBeltSize, 1, WindowFocusType.NotFocused);                                           
+            BeltWindow = new MenuWindow("", WindowPosition, InventoryBeltSize, 1, WindowFocusType.Passive);                                           
             BeltWindow.SetIsOpen = true;
             SetupInventoryWindow(BeltWindow, PlayerBelt, InventoryBeltSize, 1);
             for (int i = 0; i < InventoryBeltSize; i++)
@@ -86,7 +86,7 @@ namespace Craft_World.Inventory
         }
         private void BuildInventoryMenu()
         {
-            InventoryWindow = new MenuWindow("Backpack", MenuManager.GET.RightSideWindowPosition, MenuManager.GET.RightWindowSize, InventoryAreaX, InventoryAreaY, WindowFocusType.Focused);
+            InventoryWindow = new MenuWindow("Backpack", MenuManager.GET.RightSideWindowPosition, MenuManager.GET.RightWindowSize, InventoryAreaX, InventoryAreaY, WindowFocusType.TakeMouse);
             InventoryWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneBackground, null, RenderingLayer.Background);
             InventoryWindow.AttachRendering(MenuRenderer.GET.RenderWindowStoneForeground, null, RenderingLayer.Foreground);
 

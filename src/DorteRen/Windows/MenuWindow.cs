@@ -17,10 +17,6 @@ namespace DorteRen.Windows
         Full,                       // takes the mouse and pauses the game
         SelfCollapseOnLossOfFocus,  // as Both, and closes on a click outside it
         MAX_TYPES,
-        NotFocused = Passive,
-        Focused = TakeMouse,
-        MODAL = Modal,
-        NeuronFocus = Modal,        // a chest's window (Modal) closes as the help window does: Esc or the bag button
     }
     public class MenuWindow : Control
     {

@@ -323,7 +323,7 @@ namespace LanraVan.States
             this.HelpOverlayWindow = new MenuWindow("",
                                                     new Vector2(g_Camera2D.ScreenWidthDiv2, g_Camera2D.ScreenHeightDiv2),
                                                     new Vector2(g_Camera2D.ScreenWidth, g_Camera2D.ScreenHeight),
-                                                    0, 0, WindowFocusType.NeuronFocus);
+                                                    0, 0, WindowFocusType.Modal);
 
             this.HelpOverlayWindow.OnClose = delegate
             {
@@ -422,9 +422,9 @@ namespace LanraVan.States
 
             if (g_Controller.GET.IsKeyDown(Keys.Escape) || g_Controller.GET.IsButtonDown(Button.MenuRight))
             {
-                if (MenuManager.GET.AnyWindowHasOpen(WindowFocusType.NeuronFocus, WindowFocusType.SelfCollapseOnLossOfFocus))
+                if (MenuManager.GET.AnyWindowHasOpen(WindowFocusType.Modal, WindowFocusType.SelfCollapseOnLossOfFocus))
                 {
-                    MenuManager.GET.CloseAllWindows(WindowFocusType.NeuronFocus, WindowFocusType.SelfCollapseOnLossOfFocus);
+                    MenuManager.GET.CloseAllWindows(WindowFocusType.Modal, WindowFocusType.SelfCollapseOnLossOfFocus);
                 }
                 else
                 {
@@ -800,9 +800,9 @@ namespace LanraVan.States
 
             HUDOpenInventory.OnMouseLeftClick = delegate
             {
-                if (MenuManager.GET.AnyWindowHasOpen(WindowFocusType.NeuronFocus, WindowFocusType.SelfCollapseOnLossOfFocus))
+                if (MenuManager.GET.AnyWindowHasOpen(WindowFocusType.Modal, WindowFocusType.SelfCollapseOnLossOfFocus))
                 {
-                    MenuManager.GET.CloseAllWindows(WindowFocusType.NeuronFocus, WindowFocusType.SelfCollapseOnLossOfFocus);
+                    MenuManager.GET.CloseAllWindows(WindowFocusType.Modal, WindowFocusType.SelfCollapseOnLossOfFocus);
                 }
                 else
                 {

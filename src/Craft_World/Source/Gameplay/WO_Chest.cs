@@ -43,9 +43,9 @@ namespace Craft_World.Source.Gameplay
             Bounds = new BoundingBox(Position, Position + Vector3.One);
 
             Items = new InventoryStack[ChestSpaceX, ChestSpaceY];
-            ChestMenu = new MenuWindow("Chest", MenuManager.GET.LeftSideWindowPosition, MenuManager.GET.LeftWindowSize, ChestSpaceX, ChestSpaceY, WindowFocusType.MODAL);
-            ChestMenu.AttachRendering(MenuRenderer.GET.RenderWindowStoneBackground, null, RenderingLayer.BELOW_PARENT);
-            ChestMenu.AttachRendering(MenuRenderer.GET.RenderWindowStoneForeground, null, RenderingLayer.PARENT);
+            ChestMenu = new MenuWindow("Chest", MenuManager.GET.LeftSideWindowPosition, MenuManager.GET.LeftWindowSize, ChestSpaceX, ChestSpaceY, WindowFocusType.Modal);
+            ChestMenu.AttachRendering(MenuRenderer.GET.RenderWindowStoneBackground, null, RenderingLayer.Background);
+            ChestMenu.AttachRendering(MenuRenderer.GET.RenderWindowStoneForeground, null, RenderingLayer.Middleground);
 
             Craft_World.Inventory.Inventory.GET.SetupInventoryWindow(ChestMenu, Items, ChestSpaceX, ChestSpaceY);
 
